@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Alvimex
+{
+    /// <summary>
+    /// Same behavior as EnemyMultiGunTrigger.
+    /// </summary>
+    public class EnemySplitGunTrigger : EnemyMultiGunTrigger
+    {
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+using UnityEngine.InputSystem.XInput;
+using UnityEngine.Profiling;
+using UnityEngine.SceneManagement;
+
+namespace Alvimex.KdDebug
+{
+    public class PlayingDebug : MonoBehaviour
+    {
+
+
+   
+    }
+}

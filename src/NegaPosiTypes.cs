@@ -1,0 +1,12 @@
+namespace Alvimex
+{
+    /// <summary>
+    /// Normal is 0, the default; values follow declaration order.
+    /// </summary>
+    public enum NegaPosiTypes
+    {
+        Normal,
+        Negative,
+        Positive
+    }
+}

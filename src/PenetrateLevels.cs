@@ -1,0 +1,12 @@
+namespace Alvimex
+{
+    /// <summary>
+    /// None is 0, the default; values follow declaration order.
+    /// </summary>
+    public enum PenetrateLevels
+    {
+        None,
+        WeakPenetrate,
+        EnemyPenetrate,
+    }
+}

@@ -1,0 +1,20 @@
+using Alvimex.ChallengeSystem;
+using UnityEngine;
+using UnityEngine.Playables;
+
+namespace Alvimex.Timeline
+{
+    public class SmallExplosionsPlay : PlayableBehaviour
+    {
+        /// <summary>
+        /// Explosions run on the timeline's target boss for the clip length. This assumes the
+        /// current room is a BossRoom.
+        /// </summary>
+        public override void OnBehaviourPlay(Playable playable, FrameData info)
+        {
+            if (!Application.isPlaying) return;
+            ((BossRoom)PlayingManager.Inst.Room).TimelineTargetBoss
+                .PlaySmallExplosions((float)playable.GetDuration());
+        }
+    }
+}
