@@ -679,7 +679,7 @@ namespace Alvimex
             else {
                 blownObjects[0].SetSpriteColor(new Color(0.754717f, 0.754717f, 0.754717f));
             }
-            SetEmptyAnimations();
+            SetEmptyAnimations(5);
             // MixDuration 0 makes the death pose on track 1 snap in without blending from the
             // current animation.
             skAnim.AnimationState.SetAnimation(1, "Dead_TailGun", false).MixDuration = 0;

@@ -183,7 +183,7 @@ namespace Alvimex
 
         public void OnTrigger(TargetEventData eventData)
         {
-            if (eventData.eventType == TargetEventTypes.EnemyDead && IsAllDead())
+            if (eventData.eventType == TargetEventTypes.Dead && IsAllDead())
             {
                 OnAllDead((Enemy)eventData.data);
             }

@@ -146,7 +146,7 @@ namespace Alvimex
         /// reassigned.
         /// </summary>
         private void ExitPreRoom() {
-            ((StageRoom)PlayingManager.Inst.Room).Exit();
+            ((StageRoom)PlayingManager.Inst.Room).Exit(null);
             KdSubject.Trigger(new SystemEventData(SystemEventTypes.ExitRoom, null));
             Pool.DespawnAllExceptItem();
             PlayingManager.Inst.Room.gameObject.SetActive(false);

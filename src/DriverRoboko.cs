@@ -4,6 +4,7 @@ namespace Alvimex
 	using Spine;
 	using System.Collections;
 	using UnityEngine;
+	using Event = Spine.Event;
 	/// <summary>
 	/// Driver robot. Only the strong, non-easy variant stands up and throws knives; every knife
 	/// call does nothing otherwise.

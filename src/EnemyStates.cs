@@ -59,5 +59,6 @@ namespace Alvimex
         Chakram,
         LaunchLightningRod,
         Barrier,                      
+        None,
     }
 }

@@ -9,6 +9,7 @@ namespace Alvimex
         /// <summary>
         /// Bits 0 to 4 are unused, so the lowest member is 32.
         /// </summary>
+        None = 0,
         GunRoboko = 1 << 5,
         MeleeRoboko = 1 << 6,
         Shield = 1 << 7,

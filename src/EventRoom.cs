@@ -1,3 +1,4 @@
+using Alvimex.RandomEvents;
 using UnityEngine;
 
 namespace Alvimex

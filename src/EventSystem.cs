@@ -4,23 +4,6 @@ using UnityEngine.Serialization;
 
 namespace Alvimex
 {
-    public enum SystemEventTypes
-    {
-        ChangeLanguage,
-    }
-
-    public enum TargetEventTypes
-    {
-        ObjectDestroyEnd,
-    }
-    
-    public enum PlayerEventTypes
-    {
-        BarrierBreak,
-        ShieldBreak,
-        SpawnGimmick,
-    }
-
     public enum PlayerAttackEventTypes
     {
         All,

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Alvimex.Game.Sound;
 using MonsterLove.StateMachine;
 using MyBox;
 using Spine;

@@ -169,7 +169,7 @@ namespace Alvimex
                 moveLand.Play(legPoints[0].position, Vector3.forward, 0.5f, UnityEngine.Random.Range(0.7f, 1f));
 
                 moveLand.IsMute = true;
-                moveLand.Play(legPoints[3].position);
+                moveLand.Play(legPoints[3].position, Vector3.forward);
             }
             else if (e.Data.Name == "MoveLand_R")
             {
@@ -177,7 +177,7 @@ namespace Alvimex
                 moveLand.Play(legPoints[1].position, Vector3.forward, 0.5f, UnityEngine.Random.Range(0.7f, 1f));
 
                 moveLand.IsMute = true;
-                moveLand.Play(legPoints[2].position);
+                moveLand.Play(legPoints[2].position, Vector3.forward);
             }
         }
     }

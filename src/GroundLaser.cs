@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Alvimex.Game.Sound;
 using MyBox;
 using System.Collections;
 using UnityEngine;

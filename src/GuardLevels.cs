@@ -1,7 +1,7 @@
 namespace Alvimex
 {
     /// <summary>
-    /// Values follow declaration order, from Weak at 0 to NoPenetrate at 3.
+    /// Values follow declaration order, from Weak at 0 to HyperDeft at 4.
     /// </summary>
     public enum GuardLevels
     {
@@ -9,5 +9,6 @@ namespace Alvimex
         Enemy,
         Shield,
         NoPenetrate,
+        HyperDeft,
     }
 }

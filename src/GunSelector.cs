@@ -49,7 +49,7 @@ namespace Alvimex
             // Cached so that Show can tell when the resolution has changed and rebuild the cell
             // meshes only in that case.
             screenWidth = Screen.width;
-            explain.alignment = (Language)SaveManager.Inst.Global.lang == Language.JA ? TMPro.TextAlignmentOptions.Midline : TMPro.TextAlignmentOptions.MidlineRight;
+            explain.alignment = SaveManager.Inst.Global.lang == Languages.Ja ? TMPro.TextAlignmentOptions.Midline : TMPro.TextAlignmentOptions.MidlineRight;
         }
 
         private void Update()

@@ -18,7 +18,7 @@ namespace Alvimex {
 
         void Update() {
             // Any state other than Normal ends the critical window.
-            if(player.Character.ConditionState.CurrentState != KdConditionStates.Normal) {
+            if(player.Character.ConditionState.CurrentState != KdCharacterConditions.Normal) {
                 criticalTime = 0f;
             }
         }

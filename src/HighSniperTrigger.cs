@@ -69,7 +69,7 @@ namespace Alvimex {
         bool IsStopped() {
             // Counts as standing still only with move input enabled, Normal state, zero stick
             // input, and no dash or melee.
-            if(InputManager.Inst.MoveAction.enabled && player.Character.ConditionState.CurrentState == KdConditionStates.Normal) {
+            if(InputManager.Inst.MoveAction.enabled && player.Character.ConditionState.CurrentState == KdCharacterConditions.Normal) {
                 if(InputManager.Inst.Movement.magnitude == 0f && !player.Dash.IsDashing()
                    && !player.Melee.IsMeleeing()) {
                     return true;

@@ -337,7 +337,7 @@ namespace Alvimex
                 guns[i].gameObject.SetActive(true);
 
                 // assign a gun type to each slot
-                var itemId = i == 0 ? GunIds.Handgun : (i == 1 ? GunIds.Shotgun : GunIds.RocketGun);
+                var itemId = i == 0 ? GunIds.Handgun : (i == 1 ? GunIds.Shotgun : GunIds.RocketLauncher);
                 guns[i].Init(itemId);
                 Instantiate(gunSpawnEffect, guns[i].transform.position, Quaternion.identity);
             }

@@ -110,7 +110,7 @@ namespace Alvimex {
         }
 
         public void OnTrigger(TargetEventData eventData) {
-            if (eventData.eventType != TargetEventData.EventType.dead) return;
+            if (eventData.eventType != TargetEventTypes.Dead) return;
 
             var target = (Enemy)eventData.data;
             // The idol's death clears all notes, kills every reviver with exp and one money drop

@@ -609,7 +609,7 @@ namespace Alvimex {
 			string o = "<Gamepad>/buttonSouth";
 			string x = "<Gamepad>/buttonEast";
 
-			if(type == EnterCancelTypes.A) {
+			if(type == EnterCancelTypes.XInput) {
 				playerInput.actions["Select"].ApplyBindingOverride(1, o);
 				playerInput.actions["Cancel"].ApplyBindingOverride(1, x);
 			} else {

@@ -61,7 +61,7 @@ namespace Alvimex
         [SerializeField] private ParticleSystem auraEffect;
         [SerializeField] private WaitPair barrierWait;
 
-        [SerializeField] protected EnemyStates repeatWeaponState;
+        [SerializeField] protected EnemyStates repeatWeaponState = EnemyStates.None;
 
         private LastBossDecision decision;
         private LastBossDash dash;

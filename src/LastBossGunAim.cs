@@ -49,7 +49,7 @@ namespace Alvimex
 			base.transform.SetLocalPositionX(currentX);
 			if (lastBoss.skAnim.AnimationState.GetCurrent(trackIndex) != null)
 			{
-				Vector3 cameraPoint = Utils.GetCameraPoint(baseDistanceTransform.position);
+				Vector3 cameraPoint = Utils.GetCameraPoint(baseDistanceTransform.position, Consts.defaultYPlane);
 				float num = Vector3.Distance(player.center.position, cameraPoint) - offsetX;
 				// Pulls the gun in only when the player is on the far side of the camera point
 				// from the boss.

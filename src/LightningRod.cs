@@ -49,7 +49,7 @@ namespace Alvimex
 				elecLasers[i].gameObject.SetActive(false);
 			}
 			skAnim.AnimationState.Event += OnEvent;
-			ToggleHitter(isActive: false);
+			ToggleHitter(toggle: false);
 		}
 
 		private IEnumerator Init_Enter()
@@ -58,7 +58,7 @@ namespace Alvimex
 			yield return new WaitUntil(() => t.IsComplete);
 			landEffect.Play(base.transform.position, Vector3.forward);
 			skAnim.AnimationState.SetAnimation(0, "Idle", loop: true);
-			ToggleHitter(isActive: true);
+			ToggleHitter(toggle: true);
 			fsm.ChangeState(EnemyStates.Idle);
 		}
 
@@ -112,7 +112,7 @@ namespace Alvimex
 		{
 			if (e.Data.Name == "ColliderOn")
 			{
-				ToggleHitter(isActive: true);
+				ToggleHitter(toggle: true);
 			}
 		}
 	}

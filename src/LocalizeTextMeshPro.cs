@@ -17,12 +17,12 @@ namespace Alvimex {
 		protected override void Awake() {
 			if (Application.isPlaying) {
 				font = LangManager.Inst.FontSet.fontAssets[(int)weight];
-				if (weight == Weights.B && localizeMaterial != FontMaterials.Normal) {
-					// Each material array skips Normal, so it is indexed with enum value minus 1.
+				if (weight == Weights.B && localizeMaterial != FontMaterials.Default) {
+					// Each material array skips Default, so it is indexed with enum value minus 1.
 					fontSharedMaterial = LangManager.Inst.FontSet.bMaterials[(int)localizeMaterial - 1];
-				} else if (weight == Weights.Eb && localizeMaterial != FontMaterials.Normal) {
+				} else if (weight == Weights.Eb && localizeMaterial != FontMaterials.Default) {
 					fontSharedMaterial = LangManager.Inst.FontSet.ebMaterials[(int)localizeMaterial - 1];
-				} else if (weight == Weights.Rg && localizeMaterial != FontMaterials.Normal) {
+				} else if (weight == Weights.Rg && localizeMaterial != FontMaterials.Default) {
 					fontSharedMaterial = LangManager.Inst.FontSet.rgMaterials[(int)localizeMaterial - 1];
 				}
 				if (!string.IsNullOrEmpty(textId)) {

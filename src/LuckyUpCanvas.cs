@@ -28,7 +28,7 @@ namespace Alvimex
         private void Refresh()
         {
             var word = LangManager.Inst.GetWord("LuckyUpCount").Replace("%s", StageStatus.Current.luckUpCount.ToString());
-            if (SaveManager.Inst.Global.lang is Lang.en)
+            if (SaveManager.Inst.Global.lang is Languages.En)
             {
                 // Plural "s" is appended to the whole text only above one, so 0 and 1 stay
                 // singular.

@@ -198,7 +198,7 @@ namespace Alvimex
 					circlePositions[i] = GetMultiAttackPos(i, roundShotDistanceToOther);
 
 				shotTeleportEffects[i] = Pool.Effects.Spawn(shotTeleportEffectPrefab, circlePositions[i]).GetComponent<TeleportShotEffect>();
-				shotTeleportEffects[i].Show();
+				shotTeleportEffects[i].Show(teleportEffectDuration);
 			}
 
 			yield return shotWait.DelayWait;
@@ -257,7 +257,7 @@ namespace Alvimex
 				pos.y = Consts.defaultYPlane;
 				circleProjectiles[i] = Pool.EnemyAttacks.Spawn(circleProjectileSubPrefab, pos).GetComponent<CircleProjectile>();
 
-				shotTeleportEffects[i].Hide();
+				shotTeleportEffects[i].Hide(teleportEffectDuration);
 				yield return randomShotWait.CooldownWait;
 			}
 
@@ -289,7 +289,7 @@ namespace Alvimex
 
 			foreach (var effect in shotTeleportEffects)
 				if (effect != null && effect.gameObject.activeSelf)
-					effect.Hide();
+					effect.Hide(teleportEffectDuration);
 		}
 
 		// 구체 삭제 함수

@@ -68,7 +68,7 @@ namespace Alvimex
                 continue;
             }
             // These run only after the boss is placed, and each one takes a room still of type
-            // None. So they never reuse Start, PreBoss or Boss.
+            // Battle (unassigned). So they never reuse Start, PreBoss or Boss.
             SetShop();
             SetSkill();
             SetGun();
@@ -387,7 +387,7 @@ namespace Alvimex
         }
 
         /// <summary>
-        /// Loops until it draws a room of type None, so at least one must remain.
+        /// Loops until it draws a room still of type Battle (unassigned), so at least one must remain.
         /// </summary>
         RoomData PickRandomEmptyRoom()
         {
@@ -396,7 +396,7 @@ namespace Alvimex
             {
                 d = PickRandom();
             }
-            while (d.type != RoomType.None);
+            while (d.type != RoomType.Battle);
             return d;
         }
 

@@ -122,7 +122,7 @@ namespace Alvimex
         }
 
         private void TriggerBossStart(Enemy enemy) {
-            var eventType = SystemEventTypes.BossStarted;
+            var eventType = SystemEventTypes.BossStart;
             var enemies = new List<Enemy> {enemy};
             KdSubject.Trigger(new SystemEventData(eventType, enemies));
         }

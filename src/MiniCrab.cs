@@ -4,9 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using PathologicalGames;
 using Spine;
-using icbCSharp.ParameterObject;
 using MonsterLove.StateMachine;
-using KdClassExtension;
 
 namespace Alvimex
 {
@@ -224,7 +222,7 @@ namespace Alvimex
 
         private void Aim()
         {
-            AimToPlayer(aimDirection, aimArm, gunTrigger);
+            AimToPlayer(aimDirection, aimArm, gunTrigger, false);
             // Aiming to the right (z under 90 or over 270 degrees) flips the claw on Y so it is
             // not drawn upside down.
             if (aimDirection.eulerAngles.z < 90f || aimDirection.eulerAngles.z > 270f)

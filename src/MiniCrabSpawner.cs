@@ -96,7 +96,7 @@ namespace Alvimex
 		{
 			if (isDead) return;
 			switch (eventData.eventType) {
-				case TargetEventTypes.Destroy:
+				case TargetEventTypes.Dead:
 					var targetData = (Enemy)eventData.data;
 					if (targetData == winMiniCrab)
 						winMiniCrab = null;

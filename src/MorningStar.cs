@@ -106,12 +106,12 @@ namespace Alvimex
 				ball.gameObject.SetActive(true);
 			frameCount++;
 
-			var shotPos = Utils.GetCameraPoint(shotPoint.position);
+			var shotPos = Utils.GetCameraPoint(shotPoint.position, Consts.defaultYPlane);
 			chain.SetPosition(0, shotPos);
 
 			// Projects a point 10 units along the shot point's right axis to get the swing
 			// direction in camera space.
-			var dirPos = Utils.GetCameraPoint(shotPoint.position + shotPoint.right * 10f);
+			var dirPos = Utils.GetCameraPoint(shotPoint.position + shotPoint.right * 10f, Consts.defaultYPlane);
 			var dir = (dirPos - shotPos).normalized;
 
 			SetMove();

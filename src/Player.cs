@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using TMPro;
 using DG.Tweening;
 using UnityEngine.InputSystem.LowLevel;
-using StarterAssets;
 
 namespace Alvimex {
 	public class Player : TargetBase,

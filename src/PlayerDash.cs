@@ -86,6 +86,7 @@ namespace Alvimex
         public override void DashStart(Vector3 dir)
         {
             base.DashStart(dir);
+            KdSubject.Trigger(new PlayerEventData(PlayerEventTypes.Dash));
 
             // Clearing the window keeps the same waiting press from starting a second dash.
             dashButtonPressedEndTime = 0f;

@@ -10,6 +10,9 @@ namespace Alvimex
         MeleeSequenceReset,
         Dead,
         ChangeGun,
-        UpgradeGun
+        UpgradeGun,
+        Init,
+        Lightning,
+        Dash
     }
 }

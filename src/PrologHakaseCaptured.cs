@@ -172,7 +172,7 @@ namespace Alvimex
                     // The flag is reset before Show so that a completion left over from the
                     // previous line cannot release the wait early.
                     isFukidashiComplete = false;
-                    fukidashiPoints[fukidashiPointOrders[i]].Show("M_Prolog" + i, actionOnComplete: OnCompleteFukidashi);
+                    fukidashiPoints[fukidashiPointOrders[i]].Show("M_Prolog" + i, onComplete: OnCompleteFukidashi);
 
                     yield return new WaitUntil(() => isFukidashiComplete);
                 }

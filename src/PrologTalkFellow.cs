@@ -83,7 +83,7 @@ namespace Alvimex
                 }
 
                 isFukidashiComplete = false;
-                fukidashiPoints[fukidashiPointOrders[i]].Show("M_FirstTalk" + i, actionOnComplete: OnCompleteFukidashi);
+                fukidashiPoints[fukidashiPointOrders[i]].Show("M_FirstTalk" + i, onComplete: OnCompleteFukidashi);
 
                 yield return new WaitUntil(() => isFukidashiComplete);
 

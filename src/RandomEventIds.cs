@@ -7,8 +7,9 @@ namespace Alvimex
     public enum RandomEventIds
     {
         /// <summary>
-        /// No member is 0, so an empty set has no name.
+        /// None is 0, the empty set.
         /// </summary>
+        None = 0,
         HpRecovery = 1 << 0,
         InstantHpShop = 1 << 1,
         HpToMoneyShop = 1 << 2,

@@ -137,14 +137,14 @@ namespace Alvimex
         }
         IEnumerator SecondShot(Vector3 from)
         {
-            reflectSecondEffect.Play(pos: from);
+            reflectSecondEffect.Play(from, Vector3.forward);
             yield return waitSecond;
             SpawnBullet(lineRenderers[shotPhase].GetPosition(0), lineRenderers[shotPhase].GetPosition(1), lineRenderers[shotPhase]);
 
         }
         IEnumerator LastShot(Vector3 from)
         {
-            reflectLastEffect.Play(pos: from);
+            reflectLastEffect.Play(from, Vector3.forward);
 
             yield return waitLast;
             for (int i = 0; i < lastLineCount; i++)

@@ -77,7 +77,7 @@ namespace Alvimex
             {
                 var slash = "/";
                 // Japanese text puts spaces around the slash.
-                if (SaveManager.Inst.Global.lang == LangIds.Ja)
+                if (SaveManager.Inst.Global.lang == Languages.Ja)
                     slash = " / ";
 
                 modeTextId += slash + LangManager.Inst.GetWord("Challenge") + " " + Challenge.GetCurrentChallengeNo().ToString();

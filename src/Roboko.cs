@@ -26,7 +26,7 @@ namespace Alvimex
         private static readonly int[] hps = new int[] { 50, 70, 100 };
 
 
-        public RobokoLevels DesignatedRobokoLevel { get; set; }
+        public RobokoLevels DesignatedRobokoLevel { get; set; } = RobokoLevels.None;
 
 
 

@@ -7,6 +7,7 @@ namespace Alvimex
     { 
         Normal,
         Veteran,
-        Elite
+        Elite,
+        None
     }
 }

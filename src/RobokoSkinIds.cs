@@ -11,6 +11,11 @@ namespace Alvimex
         Lv2Blue,
         Lv2Red,
         Lv3Blue,
-        Lv3Red
+        Lv3Red,
+        Debug,
+        FormerWhite,
+        FormerPink,
+        ペプシ,
+        スプライト
     }
 }

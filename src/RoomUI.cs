@@ -153,7 +153,7 @@ namespace Alvimex
                     case TreasureType.Money: return (int)Icon.Gold;
                     case TreasureType.Gun: return (int)Icon.Gun;
                     case TreasureType.Skill: return (int)Icon.Skill;
-                    case TreasureType.Life:
+                    case TreasureType.Hp1:
                     case TreasureType.Hp2:
                     case TreasureType.Hp3:
                     case TreasureType.Hp5:

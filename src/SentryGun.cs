@@ -132,7 +132,7 @@ namespace Alvimex
         {
             if (fsm.LastState == EnemyStates.Ready)
             {
-                explosionEffect.Play(transform.position);
+                explosionEffect.Play(transform.position, Vector3.forward);
             }
             else
             {

@@ -144,7 +144,7 @@ namespace Alvimex
 
         bool IsLoopGunAnim(GunIds id)
         {
-            return id >= GunIds.Shotgun1 && id <= GunIds.Shotgun4
+            return id >= GunIds.Shotgun && id <= GunIds.FullAutoShotgun
             || id == GunIds.FullAutoShotgun
             || id == GunIds.GhostGun
             || id == GunIds.FlameThrower;

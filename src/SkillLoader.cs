@@ -156,7 +156,7 @@ namespace Alvimex
         /// <summary>
         /// Takes the first skill in draw order inside [min, max] and removes it from the pool.
         /// </summary>
-        public static SkillIds GetByRare(int min, int max, bool isShop)
+        public static SkillIds GetByRare(int min, int max, bool isShop = false)
         {
             for (int i = 0; i < randomSkillIds.Count; i++)
             {

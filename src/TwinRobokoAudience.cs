@@ -61,7 +61,7 @@ namespace Alvimex
 
         public void OnTrigger(TargetEventData eventData)
         {
-            if (eventData.eventType == TargetEventTypes.BossDead)
+            if (eventData.eventType == TargetEventTypes.Dead)
             {
                 deadCount++;
                 // Only the second boss death triggers a reaction, so later deaths are ignored.

@@ -147,7 +147,7 @@ namespace Alvimex
         }
 
         // 指定したポジションをカメラ平面上の座標に変換
-        public static Vector3 GetCameraPoint(Vector3 pos, float plane)
+        public static Vector3 GetCameraPoint(this Vector3 pos, float plane)
         {
             Vector3 n = Vector3.up; // 法線
             Vector3 P0 = pos; // 平面上の任意の点

@@ -1,4 +1,3 @@
-using SaveData;
 using UnityEngine;
 using UnityEngine.Events;
 

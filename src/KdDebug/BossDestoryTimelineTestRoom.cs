@@ -62,7 +62,7 @@ namespace Alvimex.KdDebug
             SingletonMonoBehaviour<ScreenEffect>.Inst.SetColor(Color.clear);
             beatTimeline.Stop();
 
-            player.Win();
+            player.Win(false);
             SpawnBoss();
         }
         protected override void SpawnBoss()

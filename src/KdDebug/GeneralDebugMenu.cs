@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using Alvimex.RandomEvents;
 using UnityEngine;
 using UnityEngine.UI;
 

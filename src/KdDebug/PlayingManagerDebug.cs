@@ -24,7 +24,7 @@ namespace Alvimex.KdDebug
 
             if (needEnter)
             {
-                GM.StageNo = stageNo;
+                GameManager.Inst.StageNo = stageNo;
                 // Picks the asset suffix; for example, 3 loads DungeonScriptableObject3 and
                 // EnemyScriptableObject3.
                 int p = stageProgress;
@@ -63,10 +63,10 @@ namespace Alvimex.KdDebug
 
                 // 簡易データ作成
                 var roomData = new RoomData(1, 1);
-                if (n) roomData.neighbors[0] = new RoomData(2); // 0=北
-                if (e) roomData.neighbors[1] = new RoomData(2); // 1=東
-                if (s) roomData.neighbors[2] = new RoomData(2); // 2=南
-                if (w) roomData.neighbors[3] = new RoomData(2); // 3=西
+                if (n) roomData.neighbors[0] = new RoomData(1, 0); // 0=北
+                if (e) roomData.neighbors[1] = new RoomData(2, 1); // 1=東
+                if (s) roomData.neighbors[2] = new RoomData(1, 2); // 2=南
+                if (w) roomData.neighbors[3] = new RoomData(0, 1); // 3=西
                 stageRoom.Init(roomData, entranceAsset);
 
                 // エントランス開ける

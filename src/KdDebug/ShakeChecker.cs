@@ -1,4 +1,3 @@
-using Alvimex.Camera;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Alvimex.ChallengeSystem;
 using UnityEngine;
 using UnityEngine.Events;
 using Spine.Unity;

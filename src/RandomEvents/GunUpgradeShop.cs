@@ -1,4 +1,3 @@
-using Alvimex.ChallengeSystem;
 using UnityEngine;
 
 namespace Alvimex.RandomEvents

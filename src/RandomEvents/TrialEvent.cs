@@ -58,15 +58,15 @@ namespace Alvimex.RandomEvents
 			if (!enabled) return;
 
 			transform.parent.GetComponent<EventRoboko>().FinishRobokoEvent();
-			DropItemSpawner.Inst.DropTreasureBox(transform.position + Vector3.right * 3, TreasureType.Skill, forceBonus: true);
+			DropItemSpawner.Inst.DropTreasureBox(transform.position + Vector3.right * 3, TreasureType.Skill, isPosFixed: true);
 			// Knife-only challenges get two skill chests instead of a skill and a gun.
 			if (Challenge.IsKnifeOnly())
 			{
-				DropItemSpawner.Inst.DropTreasureBox(transform.position + Vector3.right * -3, TreasureType.Skill, forceBonus: true);
+				DropItemSpawner.Inst.DropTreasureBox(transform.position + Vector3.right * -3, TreasureType.Skill, isPosFixed: true);
 			}
 			else
 			{
-				DropItemSpawner.Inst.DropTreasureBox(transform.position + Vector3.right * -3, TreasureType.Gun, forceBonus: true);
+				DropItemSpawner.Inst.DropTreasureBox(transform.position + Vector3.right * -3, TreasureType.Gun, isPosFixed: true);
 			}
 
 			fukidashiPoint.ShowParallel(end, Consts.fukidashiDuration);

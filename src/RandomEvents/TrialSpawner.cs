@@ -40,7 +40,7 @@ namespace Alvimex.RandomEvents
 
 			// The spawner is shared with the room so the room sees these enemies.
 			room.Spawner = spawner
-				= new EnemySpawner(PlayingManager.Inst.NavMeshPath, 5, disableEnemyTypes: disableEnemyTypes
+				= new EnemySpawner(PlayingManager.Inst.NavMeshPath, 5, disableTypes: disableEnemyTypes
 				);
 
 			// Lifts the spawner's max-spawn cap.

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Alvimex.ChallengeSystem;
 
 namespace Alvimex.Timeline
 {
