@@ -28,7 +28,7 @@ namespace Alvimex {
 			base.OnEndPlayerMove();
 			// The south door shuts once the player has walked in, so there is no way back.
 			SingletonMonoBehaviour<SoundManager>.Inst.PlaySEForce(entranceAsset.closeClip);
-			entranceAsset.entrances[(int)Dir4.South].Close();
+			entranceAsset.entrances[(int)DirCross.S].Close();
 		}
 		protected override void Enter() {
 			SingletonMonoBehaviour<VolumeManager>.Inst.SetProfile(volumeProfile);

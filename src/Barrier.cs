@@ -21,7 +21,7 @@ namespace Alvimex
             transform.localScale = Vector3.zero;
             transform.DOScale(Vector3.one, 0.2f).SetLink(gameObject).SetEase(Ease.OutBack).onComplete = () =>
             {
-                barrierSetEffect.Play(transform.position);
+                barrierSetEffect.Play(transform.position, Vector3.forward);
             };
         }
         public void OnDamage(bool isDamaged)

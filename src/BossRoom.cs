@@ -63,7 +63,7 @@ namespace Alvimex {
 				beatTimeline = Instantiate(beatTimelinePrefab, transform);
 			if (SingletonMonoBehaviour<GameManager>.Inst.IsVirtualBossBattle()) {
 				PlayerStatus.Current.GetVirtualBossBattleItems();
-				EnterFromEntrance((int)Dir4.South);
+				EnterFromEntrance((int)DirCross.S);
 			}
 		}
 
@@ -98,9 +98,9 @@ namespace Alvimex {
 		}
 
 		protected virtual void CheatEntrance() {
-			entranceAsset.entrances[(int)Dir4.North].RefreshEntrance(entrancePoints[(int)Dir4.North], roomData);
+			entranceAsset.entrances[(int)DirCross.N].RefreshEntrance(entrancePoints[(int)DirCross.N], roomData);
 			// The north door leads to the next stage, not to a normal room.
-			entranceAsset.entrances[(int)Dir4.North].EnterAction = ToNextStage;
+			entranceAsset.entrances[(int)DirCross.N].EnterAction = ToNextStage;
 			
 		}
 
@@ -122,7 +122,7 @@ namespace Alvimex {
 				// The replacement object covers the south door during the fight; OnLastExplosion
 				// removes it again.
 				doorReplacedObject.SetActive(true);
-				entranceAsset.entrances[(int)Dir4.South].gameObject.SetActive(false);
+				entranceAsset.entrances[(int)DirCross.S].gameObject.SetActive(false);
 				yield return new WaitForSeconds(boss0.GetInitCameraStayDuration());
 				SingletonMonoBehaviour<CameraManager>.Inst.DisableSubVCam();
 			} else {
@@ -168,7 +168,7 @@ namespace Alvimex {
 		public void OnLastExplosion() {
 			TimelineTargetBoss.PlayLastExplosion();
 			doorReplacedObject.SetActive(false);
-			entranceAsset.entrances[(int)Dir4.South].gameObject.SetActive(true);
+			entranceAsset.entrances[(int)DirCross.S].gameObject.SetActive(true);
 		}
 
 		public virtual void OnBeatTimelineEnd() {
@@ -227,7 +227,7 @@ namespace Alvimex {
 
 		public override void Exit(RoomData nextRoom) {
 			base.Exit(nextRoom);
-			entranceAsset.entrances[(int)Dir4.North].EnterAction = null;
+			entranceAsset.entrances[(int)DirCross.N].EnterAction = null;
 			SingletonMonoBehaviour<PlayingManager>.Inst.PlayBGM();
 			SingletonMonoBehaviour<CameraManager>.Inst.ResetCameraDistance();
 			SingletonMonoBehaviour<CameraManager>.Inst.ToggleSubCameraConfiner(false);

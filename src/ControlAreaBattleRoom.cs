@@ -23,7 +23,7 @@ namespace Alvimex {
 				PlayerStatus.Current.GetVirtualBossBattleItems();
 				// In a virtual battle the entry side alternates by stage: even stages enter from
 				// the West.
-				EnterFromEntrance(SingletonMonoBehaviour<GameManager>.Inst.StageNo % 2 == 0 ? (int)Dir4.West : (int)Dir4.East);
+				EnterFromEntrance(SingletonMonoBehaviour<GameManager>.Inst.StageNo % 2 == 0 ? (int)DirCross.W : (int)DirCross.E);
 			}
 		}
 
@@ -38,7 +38,7 @@ namespace Alvimex {
 
 		public override void EnterFromEntrance(int fromDir) {
 			base.EnterFromEntrance(fromDir);
-			if(fromDir == (int)Dir4.East)
+			if(fromDir == (int)DirCross.E)
 				rightEmission.SetActive(true);
 			else
 				leftEmission.SetActive(true);

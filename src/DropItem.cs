@@ -166,7 +166,7 @@ namespace Alvimex
                 //お金が十分な状態だけ買える
                 var result = ShopItem.CanBuy();
 
-                if (result == CanBuyTypes.CanBuy)
+                if (result == CanBuyTypes.Can)
                 {
                     Consume();
                     PlayerStatus.Current.GainMoney(-ShopItem.Price);

@@ -96,7 +96,7 @@ namespace Alvimex
             flameParticle.transform.forward = gunTrigger.GetBulletForward(flameParticle.transform.position);
 
             //ライト効果調整
-            var offsetZ = dir4 == Dir4.N || dir4 == Dir4.NW ? 1.2f : 0.5f;
+            var offsetZ = dir4 == Dir4.NE || dir4 == Dir4.NW ? 1.2f : 0.5f;
             lightEffect.transform.localPosition = flameParticle.transform.forward * offsetZ + Vector3.up * 1f;
 
             // The flame and its hit areas start only after flameDelay in this state. The state

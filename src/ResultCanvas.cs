@@ -102,11 +102,11 @@ namespace Alvimex
             {
                 // Difficulties are compared as ordered, so clearing a higher one also unlocks
                 // every lower one.
-                if (difficulty >= Difficulty.EASY)
+                if (difficulty >= Difficulty.Easy)
                     AchievementManager.Inst.UnlockAchievement(Achievements.ClearEasy);
-                if (difficulty >= Difficulty.NORMAL)
+                if (difficulty >= Difficulty.Normal)
                     AchievementManager.Inst.UnlockAchievement(Achievements.ClearNormal);
-                if (difficulty >= Difficulty.HARD)
+                if (difficulty >= Difficulty.Hard)
                     AchievementManager.Inst.UnlockAchievement(Achievements.ClearHard);
 
                 Challenge.OnClearGame();

@@ -118,7 +118,7 @@ namespace Alvimex
             ghost.SetActive(true);
             // The ghost sits at nZ when facing north and at sZ otherwise, so the trail draws on
             // the correct side of the body.
-            ghost.transform.SetLocalPositionZ(roboko.GetDir4().Normalize() == Dir4.N ? nZ : sZ);
+            ghost.transform.SetLocalPositionZ(roboko.GetDir4().Normalize() == Dir4.NE ? nZ : sZ);
             foreach (var item in ghosts)
             {
                 item.startColor = item.endColor = Color.white;

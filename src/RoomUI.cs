@@ -120,8 +120,8 @@ namespace Alvimex
 
             // Each tile draws only its right and down aisles, so each link between rooms is drawn
             // once. An aisle appears if either side has been entered.
-            aisle.H = RoomData.neighbors[(int)Direction.Right] != null && (RoomData.isEntered || RoomData.neighbors[(int)Direction.Right].isEntered);
-            aisle.V = RoomData.neighbors[(int)Direction.Down] != null && (RoomData.isEntered || RoomData.neighbors[(int)Direction.Down].isEntered);
+            aisle.H = RoomData.neighbors[(int)DirCross.E] != null && (RoomData.isEntered || RoomData.neighbors[(int)DirCross.E].isEntered);
+            aisle.V = RoomData.neighbors[(int)DirCross.S] != null && (RoomData.isEntered || RoomData.neighbors[(int)DirCross.S].isEntered);
             
             SetCurrentRoomHover();
         }

@@ -403,7 +403,7 @@ namespace Alvimex
             {
                 // Trail child offset depends on the facing, so the trail draws on the right side
                 // of the body when facing up.
-                item.transform.GetChild(0).SetLocalPositionZ(dir4.Normalize() == Dir4.Up ? 0.1f : -0.1f);
+                item.transform.GetChild(0).SetLocalPositionZ(dir4.Normalize() == Dir4.NE ? 0.1f : -0.1f);
                 item.SetActive(toggle);
             }
 

@@ -1,0 +1,9 @@
+namespace Alvimex
+{
+	public enum CrabMoveStates
+	{
+		Stop,
+		Move,
+		Dead,
+	}
+}

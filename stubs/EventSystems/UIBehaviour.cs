@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.EventSystems (UIBehaviour): the UI components' base with the overridable message methods.
+namespace UnityEngine.EventSystems {
+	public abstract class UIBehaviour : MonoBehaviour {
+		protected virtual void Awake() { }
+		protected virtual void OnEnable() { }
+		protected virtual void Start() { }
+		protected virtual void OnDisable() { }
+		protected virtual void OnDestroy() { }
+		protected virtual void OnValidate() { }
+		protected virtual void Reset() { }
+		protected virtual void OnRectTransformDimensionsChange() { }
+		protected virtual void OnTransformParentChanged() { }
+		protected virtual void OnCanvasGroupChanged() { }
+
+		public virtual bool IsActive() {
+			return isActiveAndEnabled;
+		}
+
+		public bool IsDestroyed() {
+			return this == null;
+		}
+	}
+}

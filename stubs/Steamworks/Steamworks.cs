@@ -1,0 +1,93 @@
+// Stand-in for Steamworks.NET (namespace Steamworks): a Steam client that is not running; nothing initialises and no achievement is stored.
+using System;
+
+namespace Steamworks
+{
+	public struct AppId_t
+	{
+		public uint m_AppId;
+
+		public AppId_t(uint value)
+		{
+			m_AppId = value;
+		}
+
+		public override string ToString()
+		{
+			return m_AppId.ToString();
+		}
+	}
+
+	public struct CSteamID
+	{
+		public ulong m_SteamID;
+
+		public CSteamID(ulong id)
+		{
+			m_SteamID = id;
+		}
+
+		public override string ToString()
+		{
+			return m_SteamID.ToString();
+		}
+	}
+
+	public static class SteamAPI
+	{
+		public static bool Init()
+		{
+			return false;
+		}
+
+		public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
+		{
+			return false;
+		}
+
+		public static void RunCallbacks()
+		{
+		}
+
+		public static void Shutdown()
+		{
+		}
+	}
+
+	public static class SteamUser
+	{
+		public static CSteamID GetSteamID()
+		{
+			return new CSteamID(0);
+		}
+	}
+
+	public static class SteamUserStats
+	{
+		public static bool RequestCurrentStats()
+		{
+			return false;
+		}
+
+		public static bool GetAchievement(string pchName, out bool pbAchieved)
+		{
+			pbAchieved = false;
+			return false;
+		}
+
+		public static bool SetAchievement(string pchName)
+		{
+			return false;
+		}
+
+		public static bool StoreStats()
+		{
+			return false;
+		}
+
+		public static bool ResetAllStats(bool bAchievementsToo)
+		{
+			return false;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+// Stand-in for TMPro (TMP_Asset, TMP_FontAsset): a font asset holding its material.
+using UnityEngine;
+
+namespace TMPro {
+	public abstract class TMP_Asset : ScriptableObject {
+		public int hashCode;
+		public Material material;
+	}
+
+	public class TMP_FontAsset : TMP_Asset { }
+
+	public class TMP_SpriteAsset : TMP_Asset { }
+}
