@@ -4,6 +4,7 @@ using System.IO;
 using Alvimex;
 using DG.Tweening;
 using UnityEngine;
+using UnityEngine.InputSystem;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -36,6 +37,7 @@ namespace Game.Tests
 		{
 			FrameDriver.Reset();
 			DOTween.KillAll();
+			InputSystem.Reset();
 			Debug.Logged += OnLogged;
 		}
 
