@@ -45,9 +45,12 @@ namespace Alvimex {
 			sliderRect.SetWidth(width);
 		}
 
+		/// <summary>
+		/// The callback runs first, so a label made from the applied setting shows the new value.
+		/// </summary>
 		private void OnValueChanged(float n) {
-			RefreshValueText(n);
 			ChangeCallback?.Invoke(n);
+			RefreshValueText(n);
 		}
 
 		private void RefreshValueText(float n) {

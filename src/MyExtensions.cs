@@ -343,8 +343,15 @@ namespace Alvimex
 		#endregion
 
 		#region Collections
+		/// <summary>
+		/// A random element, or default (null) for an empty list.
+		/// </summary>
 		public static T PickRandom<T>(this IList<T> list)
 		{
+			if (list.Count == 0)
+			{
+				return default;
+			}
 			return list[UnityEngine.Random.Range(0, list.Count)];
 		}
 

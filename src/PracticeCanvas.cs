@@ -10,22 +10,19 @@ namespace Alvimex {
 		[SerializeField]
 		private float fadeDuration = 0.3f;
 
-		private CanvasGroup canvasGroup;
 		private Tween fade;
 
-		private void Awake() {
-			canvasGroup = GetComponent<CanvasGroup>();
-		}
-
+		// Home calls Leave at its Start while the canvas may still be inactive (its Awake not run
+		// yet), so the group is looked up on use.
 		public void Enter() {
 			gameObject.SetActive(true);
 			fade?.Kill();
-			fade = canvasGroup.DOFade(1f, fadeDuration).SetLink(gameObject);
+			fade = GetComponent<CanvasGroup>().DOFade(1f, fadeDuration).SetLink(gameObject);
 		}
 
 		public void Leave() {
 			fade?.Kill();
-			fade = canvasGroup.DOFade(0f, fadeDuration).SetLink(gameObject).OnComplete(() => gameObject.SetActive(false));
+			fade = GetComponent<CanvasGroup>().DOFade(0f, fadeDuration).SetLink(gameObject).OnComplete(() => gameObject.SetActive(false));
 		}
 	}
 }

@@ -292,11 +292,23 @@ namespace UnityEngine.InputSystem {
 			var op = new RebindingOperation().WithAction(action);
 			if (bindingIndex >= 0) {
 				op.WithTargetBinding(bindingIndex);
+				var groups = action.m_Bindings[bindingIndex].groups;
+				var asset = action.actionMap?.asset;
+				if (asset != null && !string.IsNullOrEmpty(groups)) {
+					foreach (var scheme in asset.controlSchemes) {
+						if (Array.Exists(groups.Split(';'), g => string.Equals(g, scheme.bindingGroup, StringComparison.OrdinalIgnoreCase))) {
+							foreach (var requirement in scheme.deviceRequirements) {
+								op.WithControlsHavingToMatchPath(requirement.controlPath);
+							}
+						}
+					}
+				}
 			}
 			return op;
 		}
 
 		// Waits for a button press (set through the controls), then applies it as an override on the target binding.
+		// A target binding in a control scheme's group only takes controls of that scheme's devices.
 		// A press on a control named by WithCancelingThrough cancels; controls named by WithControlsExcluding (or below
 		// them) are ignored.
 		public sealed class RebindingOperation : IDisposable {

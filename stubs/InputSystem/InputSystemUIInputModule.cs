@@ -55,7 +55,32 @@ namespace UnityEngine.InputSystem.UI {
 			return action != null ? InputActionReference.Create(action) : reference;
 		}
 
-		private static InputAction ActionOf(InputActionReference reference) {
+		// Like the real module, it turns on the actions it reads while it is enabled.
+		protected override void OnEnable() {
+			base.OnEnable();
+			ToggleActions(true);
+		}
+
+		protected override void OnDisable() {
+			base.OnDisable();
+			ToggleActions(false);
+		}
+
+		private void ToggleActions(bool toggle) {
+			foreach (var reference in new[] { m_MoveAction, m_SubmitAction, m_CancelAction, m_PointAction, m_LeftClickAction, m_ScrollWheelAction }) {
+				var action = ActionOf(reference);
+				if (action == null) {
+					continue;
+				}
+				if (toggle) {
+					action.Enable();
+				} else {
+					action.Disable();
+				}
+			}
+		}
+
+				private static InputAction ActionOf(InputActionReference reference) {
 			return reference != null ? reference.action : null;
 		}
 

@@ -52,6 +52,8 @@ namespace UnityEngine
 			foreach (Coroutine co in coroutines.ToArray()) co.Stop();
 			coroutines.Clear();
 			pendingStart.Clear();
+			// Asset loads still pending finish (an engine load always does); scene loads are dropped.
+			foreach (AsyncOperation op in operations) if (op is ResourceRequest) op.Complete();
 			operations.Clear();
 			pendingDestroy.Clear();
 			suppressLifecycle = 0;

@@ -38,6 +38,8 @@ namespace Game.Tests
 			FrameDriver.Reset();
 			DOTween.KillAll();
 			InputSystem.Reset();
+			// Assets loaded by an earlier test are forgotten, as in a fresh run of the game.
+			((System.Collections.IDictionary)typeof(AssetManager).GetField("requests", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
 			Debug.Logged += OnLogged;
 		}
 
