@@ -90,7 +90,6 @@ namespace Alvimex
             KdSubject.Trigger(new SystemEventData(SystemEventTypes.ExitRoom));
             Pool.DespawnAllExceptItem();
             preRoom.gameObject.SetActive(false);
-            EndArena();
 
             currentId = id;
             step++;
@@ -206,30 +205,16 @@ namespace Alvimex
         }
 
         /// <summary>
-        /// Starts the arena's own conditions: the clear time and the no-damage check, and the
-        /// damage handicap while the arena lasts.
+        /// Starts the arena's own conditions: the clear time and the no-damage check.
         /// </summary>
         private void StartArena()
         {
             battleStartTime = Time.time;
             isDamaged = false;
-            if (currentId == ArenaIds.DamageHalf)
-            {
-                PlayerStatus.Current.DamagePercent -= 50;
-            }
-        }
-
-        private void EndArena()
-        {
-            if (currentId == ArenaIds.DamageHalf)
-            {
-                PlayerStatus.Current.DamagePercent += 50;
-            }
         }
 
         /// <summary>
-        /// The arena's reward, given when its battle ends: a chest for rewards and won bonuses, a
-        /// stat change for the stat arenas.
+        /// The arena's reward, given when its battle ends: a chest for rewards and won bonuses.
         /// </summary>
         private void GiveReward()
         {
@@ -275,15 +260,6 @@ namespace Alvimex
                     break;
                 case ArenaIds.NoDamageBonusMoney:
                     if (!isDamaged) spawner.DropTreasureBox(pos, TreasureType.Money).SetMoney(30);
-                    break;
-                case ArenaIds.GunUp:
-                    PlayerStatus.Current.DamagePercent += 10;
-                    break;
-                case ArenaIds.KnifeUp:
-                    PlayerStatus.Current.knifeDamageAdd += 1;
-                    break;
-                case ArenaIds.MoveUp:
-                    PlayerStatus.Current.moveSpeedMulti += 0.1f;
                     break;
             }
         }

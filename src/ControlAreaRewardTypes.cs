@@ -1,7 +1,8 @@
 namespace Alvimex
 {
 	/// <summary>
-	/// Rewards handed out over the control-area battle rooms.
+	/// Rewards handed out over the control-area battle rooms. Gear is the skill reward: the
+	/// controller deals Gear and the room drops a skill chest for Skill, one value under two names.
 	/// </summary>
 	public enum ControlAreaRewardTypes
 	{
@@ -9,6 +10,6 @@ namespace Alvimex
 		Hp,
 		Money,
 		Gear,
-		Skill,
+		Skill = Gear,
 	}
 }

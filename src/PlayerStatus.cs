@@ -193,6 +193,12 @@ namespace Alvimex
 			int index = ownGuns.FindIndex(g => g.id == id);
 			if (index >= 0)
 			{
+				// The replaced gun leaves the hand first, so its equip effect is not applied twice.
+				var player = GetPlayer();
+				if (equipedGunId == id && player != null)
+				{
+					ownGuns[index].OnUnEquip(player);
+				}
 				ownGuns[index] = gun;
 			}
 			else

@@ -208,7 +208,8 @@ namespace Game.Tests
 			var gui = Resources.CreatePrefab("GUI", typeof(GUIManager));
 			var manager = gui.GetComponent<GUIManager>();
 			Set(manager, "playTimeCanvas", Child<TimeCanvas>(gui, "PlayTime"));
-			Child<Image>(gui, "ScreenEffect").gameObject.AddComponent<ScreenEffect>();
+			var fade = Child<Image>(gui, "ScreenEffect");
+			Set(fade.gameObject.AddComponent<ScreenEffect>(), "image", fade);
 
 			var roomUI = Resources.CreatePrefab("RoomUI", typeof(RectTransform), typeof(CanvasGroup), typeof(RoomUI));
 			var r = roomUI.GetComponent<RoomUI>();
@@ -416,20 +417,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job14_MapKeyExpandsAndCollapsesTheMap()
+		public void Job14_MapJumpsBackToAnEnteredRoom()
 		{
 			EnterDungeon();
+			var start = PlayingManager.Inst.CurrentRoomData;
+			int dir = start.GetActiveNeighborIndex();
+			start.instance.OpenEntrance();
+			Step(30);
+			Entrances()[dir].OnTriggerMoveCol();
+			Step(200);
+			Assert.Same(start.neighbors[dir], PlayingManager.Inst.CurrentRoomData);
 			var mapCanvas = UnityEngine.Object.FindObjectOfType<MapCanvas>();
-			Assert.NotNull(mapCanvas);
 
 			Press("<Keyboard>/m");
 			Step(30);
 			Assert.Equal(17, mapCanvas.GetComponent<Canvas>().sortingOrder);
-			Assert.Equal(PlayingManager.Inst.MapData.roomNum, mapCanvas.GetComponentsInChildren<RoomUI>().Length);
-			// Map again collapses it. (Jumping needs Select/Point, which the expanded map's
-			// DisablePlayerInput("Map") turns off while they sit in the "Player" map.)
-			Press("<Keyboard>/m");
-			Step(30);
+			// The player points at the start room's tile and presses Select.
+			var tile = mapCanvas.GetComponentsInChildren<RoomUI>().Single(r => r.RoomData == start);
+			var corners = new Vector3[4];
+			tile.GetComponent<RectTransform>().GetWorldCorners(corners);
+			UnityEngine.InputSystem.LowLevel.InputState.Set("<Mouse>/position", (Vector2)((corners[0] + corners[2]) / 2));
+			Step();
+			Press("<Keyboard>/enter");
+			Step(200);
+			Assert.Same(start, PlayingManager.Inst.CurrentRoomData);
+			Assert.True(start.instance.gameObject.activeSelf);
+			// A jump lands the player in the middle of the room.
+			var pos = PlayingManager.Inst.Player.transform.position;
+			Assert.Equal(start.instance.center.x, pos.x, 2);
+			Assert.Equal(start.instance.center.z, pos.z, 2);
+			Assert.True(SaveManager.Inst.Game.hasJumpedMap);
 			Assert.NotEqual(17, mapCanvas.GetComponent<Canvas>().sortingOrder);
 			Assert.True(InputManager.Inst.MoveAction.enabled);
 			NoErrors();

@@ -1,0 +1,535 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Alvimex;
+using Cinemachine;
+using PathologicalGames;
+using Spine.Unity;
+using Spine.Unity.Examples;
+using UnityEngine;
+using UnityEngine.InputSystem.LowLevel;
+using Xunit;
+using static Host.Scenes;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Jobs 20-23: gun switching and ammo, the player's actions, damage, enemies. The Player,
+	/// Camera, GUI and DropItemSpawner prefabs and the content tables are not written, so the
+	/// helpers below build them as the prefabs would hold them and hand them to the engine.
+	/// </summary>
+	public class CombatTests : GameTest
+	{
+		// ---- setup ----
+
+		static readonly System.Collections.Generic.List<string> keys = new System.Collections.Generic.List<string>();
+
+		static void Asset(string key, UnityEngine.Object asset)
+		{
+			keys.Add(key);
+			AssetManager.Unload(key);
+			Resources.Register(key, asset);
+		}
+
+		// The loaders read their tables once per process, so every test class hands the same full
+		// tables (all ids); a test tunes the entries it needs and puts them back when it ends.
+		static readonly System.Collections.Generic.List<(object live, object saved)> tuned = new System.Collections.Generic.List<(object, object)>();
+
+		static void Tune<T>(T entry, Action<T> change) where T : class
+		{
+			var copy = typeof(T).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(entry, null);
+			tuned.Add((entry, copy));
+			change(entry);
+		}
+
+		public override void Dispose()
+		{
+			foreach (var (live, saved) in tuned)
+				foreach (var f in live.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) f.SetValue(live, f.GetValue(saved));
+			tuned.Clear();
+			// Later tests load these keys afresh (AssetManager's table is static).
+			keys.ForEach(AssetManager.Unload);
+			keys.Clear();
+			base.Dispose();
+		}
+
+		static readonly GameObject effectPrefab = Resources.CreatePrefab("Effect");
+
+		/// <summary>Fills the EffectDefine and GameObject fields the way the inspector would.</summary>
+		static T Filled<T>(T target) where T : class
+		{
+			foreach (var f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (f.FieldType == typeof(EffectDefine) && f.GetValue(target) == null) f.SetValue(target, new EffectDefine { effect = effectPrefab });
+				else if (f.FieldType.IsArray && f.GetValue(target) == null) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+				else if (f.FieldType == typeof(HitEffectSet) && f.GetValue(target) == null)
+					f.SetValue(target, new HitEffectSet { normalEffect = new EffectDefine(), platformEffect = new EffectDefine(), brakeEffect = new EffectDefine() });
+				else if (f.FieldType == typeof(GameObject) && f.GetValue(target) == null && target is ScriptableObject) f.SetValue(target, Resources.CreatePrefab(f.Name));
+			}
+			return target;
+		}
+
+		static GameObject Node(GameObject parent, string name, params Type[] components)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			foreach (var t in components) go.AddComponent(t);
+			return go;
+		}
+
+		static SingleGunTrigger handgunTrigger;
+
+		static void RegisterTables()
+		{
+			var trigger = Resources.CreatePrefab("HandgunTrigger", typeof(SingleGunTrigger));
+			var bullet = Resources.CreatePrefab("HandgunBullet", typeof(Rigidbody), typeof(PlayerGunBullet));
+			Filled(bullet.GetComponent<PlayerGunBullet>()).damageSourceFlag = DamageSourceFlags.Gun;
+			Set(trigger.GetComponent<SingleGunTrigger>(), "gunBulletPrefab", bullet.transform);
+			handgunTrigger = trigger.GetComponent<SingleGunTrigger>();
+
+			var guns = ScriptableObject.CreateInstance<GunScriptableObject>();
+			var gunIds = ((GunIds[])Enum.GetValues(typeof(GunIds))).Where(id => id != GunIds.None).ToArray();
+			guns.gunData = gunIds.Select((id, i) => new GunData { id = id, rare = i % 10, ammo = 10, damage = 1, cooldown = 0.1f, isEvent = id == GunIds.PinchGun || id == GunIds.FullHpGun }).ToArray();
+			Asset("GunScriptableObject", guns);
+			var skills = ScriptableObject.CreateInstance<SkillScriptableObject>();
+			var skillIds = ((SkillIds[])Enum.GetValues(typeof(SkillIds))).Where(id => id != SkillIds.None).ToArray();
+			skills.settings = skillIds.Select((id, i) => new SkillSetting { id = id, rare = i % 10, fVal1 = 1, fVal2 = 0.1f }).ToArray();
+			Asset("SkillScriptableObject", skills);
+			var events = ScriptableObject.CreateInstance<RandomEventScriptableObject>();
+			events.events = new RandomEvent[0];
+			Asset("RandomEventScriptableObject", events);
+			Asset("EffectScriptableObject", Filled(ScriptableObject.CreateInstance<EffectScriptableObject>()));
+		}
+
+		static GameObject PlayerPrefab()
+		{
+			var root = Resources.CreatePrefab("Player");
+			var model = Node(root, "Model", typeof(SkeletonAnimation), typeof(AnimParam), typeof(EyeBlink), typeof(SpineCharacterEffect), typeof(PlayerBaseAnim));
+			var skAnim = model.GetComponent<SkeletonAnimation>();
+			model.GetComponent<AnimParam>().skAnim = skAnim;
+			Set(model.GetComponent<EyeBlink>(), "skAnim", skAnim);
+			Filled(model.GetComponent<PlayerBaseAnim>());
+			Set(model.GetComponent<PlayerBaseAnim>(), "gameOverRecoverylandEvent", ScriptableObject.CreateInstance<EventDataReferenceAsset>());
+			Set(model.GetComponent<PlayerBaseAnim>(), "dropAndStartEvent", ScriptableObject.CreateInstance<EventDataReferenceAsset>());
+			var hitter = Node(root, "Hitter", typeof(SphereCollider), typeof(AttackHitter)).GetComponent<AttackHitter>();
+			hitter.col = hitter.GetComponent<SphereCollider>();
+			var aim = Node(root, "AimDirection");
+			var arm = Node(aim, "AimArm");
+			var gun = Node(arm, "Gun");
+			var gunPoint = Node(gun, "GunPoint");
+
+			foreach (var t in new[] { typeof(CharacterController), typeof(Rigidbody), typeof(TopDownController3D), typeof(KdCharacter),
+				typeof(KdCharacterMovement), typeof(PlayerDash), typeof(PlayerAim), typeof(PlayerGun), typeof(PlayerMelee),
+				typeof(PlayerInteract), typeof(PlayerRibbon), typeof(SkeletonGhost), typeof(Player) })
+				root.AddComponent(t);
+			var player = Filled(root.GetComponent<Player>());
+			player.skAnim = skAnim;
+			player.floatingTextPos = player.cameraTarget = player.operationTextPos = root.transform;
+			player.mainAttackHitter = hitter;
+			hitter.targetBase = player;
+			player.maxHp = 3;
+			var emotion = Node(root, "Emotion", typeof(SkeletonAnimation), typeof(Emotion));
+			Set(emotion.GetComponent<Emotion>(), "skAnimation", emotion.GetComponent<SkeletonAnimation>());
+			Set(player, "emotion", emotion.GetComponent<Emotion>());
+			Set(root.GetComponent<KdCharacter>(), "characterModel", model);
+			root.GetComponent<KdCharacter>().animParam = model.GetComponent<AnimParam>();
+			Set(root.GetComponent<PlayerRibbon>(), "characterEffect", model.GetComponent<SpineCharacterEffect>());
+			Filled(root.GetComponent<PlayerDash>());
+			Set(root.GetComponent<PlayerDash>(), "ghost", root.GetComponent<SkeletonGhost>());
+			Set(root.GetComponent<PlayerAim>(), "aimDirection", aim.transform);
+			Set(root.GetComponent<PlayerAim>(), "aimArm", arm.transform);
+			Set(root.GetComponent<PlayerAim>(), "gun", gun.transform);
+			root.GetComponent<PlayerGun>().gunPoint = gunPoint.transform;
+			Set(root.GetComponent<PlayerGun>(), "gunModel", gun);
+
+			var area = Resources.CreatePrefab("MeleeArea", typeof(Rigidbody), typeof(PlayerMeleeArea));
+			var meleeArea = Filled(area.GetComponent<PlayerMeleeArea>());
+			var cols = new GameObject[3];
+			for (int i = 0; i < cols.Length; i++) cols[i] = Node(area, "Col" + i, typeof(SphereCollider));
+			Set(meleeArea, "cols", cols);
+			Set(meleeArea, "colOnDuration", 0.15f);
+			Set(meleeArea, "lastWait", new Waiter { time = 0.05f });
+			Set(meleeArea, "dashSlashEffects", new ParticleSystem[3]);
+			Set(root.GetComponent<PlayerMelee>(), "meleeAreaPrefab", meleeArea);
+			return root;
+		}
+
+		static GameObject CameraPrefab()
+		{
+			var root = Resources.CreatePrefab("Camera", typeof(CameraManager));
+			Node(root, "Main", typeof(Camera), typeof(CinemachineBrain));
+			Node(root, "VCam", typeof(CinemachineVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineBasicMultiChannelPerlin));
+			Node(root, "SubVCam", typeof(CinemachineVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineBasicMultiChannelPerlin), typeof(CinemachineConfiner));
+			Node(root, "UICamera", typeof(Camera), typeof(UICamera));
+			return root;
+		}
+
+		static GameObject GuiPrefab()
+		{
+			var root = Resources.CreatePrefab("GUI", typeof(RectTransform), typeof(Canvas), typeof(FloatingObjectSpanwer));
+			var text = Resources.CreatePrefab("FloatingText", typeof(RectTransform), typeof(FloatingText));
+			Child<TMPro.TextMeshProUGUI>(text, "Text");
+			Set(root.GetComponent<FloatingObjectSpanwer>(), "damageTextPrefab", text.GetComponent<FloatingText>());
+			Set(root.GetComponent<FloatingObjectSpanwer>(), "noticeTextPrefab", text.GetComponent<FloatingText>());
+
+			var cell = Resources.CreatePrefab("GunUI", typeof(RectTransform), typeof(CanvasGroup), typeof(GunUI));
+			var gunUI = cell.GetComponent<GunUI>();
+			gunUI.skGraphic = Child<SkeletonGraphic>(cell, "Skeleton");
+			Set(gunUI, "gunNameText", Child<LocalizeTextMeshPro>(cell, "Name"));
+			Set(gunUI, "numSprites", new Sprite[10]);
+			var nums = new GunAmmoNum[3];
+			for (int i = 0; i < 3; i++)
+			{
+				nums[i] = Child<GunAmmoNum>(cell, "Ammo" + i);
+				Set(nums[i], "numImage", Child<UnityEngine.UI.Image>(nums[i].gameObject, "Image"));
+			}
+			Set(gunUI, "gunAmmoNum", nums);
+			Set(gunUI, "upgraded", Child(cell, "Upgraded"));
+			Set(gunUI, "squareLine", Child<UISquareInline>(cell, "Line"));
+
+			var selector = Child(root, "GunSelector");
+			selector.AddComponent<Canvas>();
+			selector.AddComponent<CanvasGroup>();
+			var gunSelector = selector.AddComponent<GunSelector>();
+			Set(gunSelector, "gunUIPrefab", gunUI);
+			Set(gunSelector, "content", Child(selector, "Content").transform);
+			Set(gunSelector, "animDuration", 0.2f);
+			Set(gunSelector, "minVerNum", 99);
+			Set(gunSelector, "explain", Child<LocalizeTextMeshPro>(selector, "Explain"));
+			Set(gunSelector, "explainFrame", Child<UnityEngine.UI.Image>(selector, "Frame"));
+			Set(gunSelector, "explainFrameSprites", new Sprite[5]);
+			return root;
+		}
+
+		static GameObject DropItemSpawnerPrefab()
+		{
+			var money = Resources.CreatePrefab("Money", typeof(Rigidbody), typeof(SphereCollider), typeof(SpriteRenderer), typeof(DropMoney));
+			Filled(money.GetComponent<DropMoney>());
+			Set(money.GetComponent<DropMoney>(), "platformCol", money.GetComponent<SphereCollider>());
+			Set(money.GetComponent<DropMoney>(), "spriteRenderer", money.GetComponent<SpriteRenderer>());
+			money.GetComponent<SpriteRenderer>().sharedMaterial = new Material((Shader)null);
+			var root = Resources.CreatePrefab("DropItemSpawner", typeof(DropItemSpawner));
+			Set(root.GetComponent<DropItemSpawner>(), "moneyPrefab", money.transform);
+			return root;
+		}
+
+		/// <summary>
+		/// A fresh run in slot 0 and a Stage scene with no stage content: PlayingManager makes the
+		/// player, camera, GUI and drop spawner from their assets, as a stage load does.
+		/// </summary>
+		protected Player StartPlay(Action<PlayerStatus> status = null)
+		{
+			SaveManager.Inst.data.games[0] = new GameData();
+			SaveManager.Inst.data.games[0].Validate();
+			SaveManager.Inst.SetSaveIndex(0);
+			RegisterTables();
+			Asset("Player", PlayerPrefab());
+			Asset("Camera", CameraPrefab());
+			Asset("GUI", GuiPrefab());
+			Asset("DropItemSpawner", DropItemSpawnerPrefab());
+			Boot();
+			RunUntil(AssetManager.IsAllLoaded);
+			Tune(GunLoader.GetGun(GunIds.Handgun), g => { g.ammo = 10; g.damage = 10; g.cooldown = 0.5f; g.gunTrigger = handgunTrigger; g.speed = 10; });
+			Tune(GunLoader.GetGun(GunIds.SpeedShotgun), g => g.ammo = 4);
+			Tune(GunLoader.GetGun(GunIds.RocketLauncher), g => { g.ammo = 3; g.gunTrigger = null; });
+			Tune(SkillLoader.GetSkillSetting(SkillIds.Revive), k => { k.fVal1 = 2; k.fVal2 = 1; });
+			Tune(SkillLoader.GetSkillSetting(SkillIds.NormalEnemyDamageUp), k => k.fVal1 = 50);
+			GameManager.Inst.StageType = StageTypes.None;
+			SaveManager.Inst.Game.playerStatus = new PlayerStatus();
+			PlayerStatus.Current.Init();
+			status?.Invoke(PlayerStatus.Current);
+			new GameObject("PlayingManager").AddComponent<PlayingManager>();
+			RunUntil(() => PlayingManager.Inst.Player != null);
+			Step(2);
+			return PlayingManager.Inst.Player;
+		}
+
+		static void Press(string control, int frames = 1)
+		{
+			InputState.Set(control, 1f);
+			Step(frames);
+			InputState.Set(control, 0f);
+			Step();
+		}
+
+		/// <summary>The room the enemies stand in: a stage room 20 x 20 around the origin.</summary>
+		static StageRoom Room()
+		{
+			var go = new GameObject("Room");
+			go.SetActive(false);
+			var room = go.AddComponent<StageRoom>();
+			Set(room, "entrancePoints", new[] { new Vector3(0, 0, 10), new Vector3(10, 0, 0), new Vector3(0, 0, -10), new Vector3(-10, 0, 0) });
+			go.SetActive(true);
+			PlayingManager.Inst.Room = room;
+			return room;
+		}
+
+		static T EnemyPrefab<T>(string name) where T : Enemy
+		{
+			var root = Resources.CreatePrefab(name, typeof(CharacterController), typeof(Rigidbody), typeof(TopDownController3D), typeof(KdCharacter),
+				typeof(KdCharacterMovement), typeof(KdCharacterPathfinder3D), typeof(Sensor), typeof(RobokoSkin));
+			var model = Node(root, "Model", typeof(SkeletonAnimation), typeof(SpineCharacterEffect));
+			var hitter = Node(root, "Hitter", typeof(SphereCollider), typeof(AttackHitter)).GetComponent<AttackHitter>();
+			hitter.col = hitter.GetComponent<SphereCollider>();
+			var enemy = root.AddComponent<T>();
+			enemy.skAnim = model.GetComponent<SkeletonAnimation>();
+			enemy.floatingTextPos = root.transform;
+			enemy.mainAttackHitter = hitter;
+			hitter.targetBase = enemy;
+			Set(root.GetComponent<KdCharacter>(), "characterModel", model);
+			Set(root.GetComponent<RobokoSkin>(), "skAnim", enemy.skAnim);
+			Set(enemy, "speedMultis", new[] { 1f, 1f, 1f });
+			var blown = Resources.CreatePrefab("Blown", typeof(SpriteRenderer), typeof(Rigidbody), typeof(BlownObject));
+			Set(blown.GetComponent<BlownObject>(), "sr", blown.GetComponent<SpriteRenderer>());
+			Set(blown.GetComponent<BlownObject>(), "rb", blown.GetComponent<Rigidbody>());
+			Set(enemy, "blowObjectPrefab", blown.GetComponent<BlownObject>());
+			Set(enemy, "handPoint", root.transform);
+			return enemy;
+		}
+
+		/// <summary>A knife hit from the player's melee area, as its trigger would make it.</summary>
+		static HitInfo KnifeHit(TargetBase target, int damage, int add = 0, float multi = 1f, bool critical = false)
+		{
+			var area = Filled(Resources.CreatePrefab("Knife", typeof(Rigidbody), typeof(PlayerMeleeArea)).GetComponent<PlayerMeleeArea>());
+			area.baseDamage = damage;
+			area.DamageAdd = add;
+			area.DamageMulti = multi;
+			area.IsCritical = critical;
+			area.damageSourceFlag = DamageSourceFlags.Knife;
+			return new HitInfo(target.transform.position, Vector3.back, target.mainAttackHitter, area);
+		}
+
+		class Listener : Alvimex.IObserver<TargetEventData>
+		{
+			public int dead;
+			public void OnTrigger(TargetEventData e) { if (e.eventType == TargetEventTypes.Dead) dead++; }
+		}
+
+		// ---- jobs ----
+
+		[Fact]
+		public void GunChangeMenuEquipsTheSelectedGun()
+		{
+			var player = StartPlay(st => { st.GainGun(GunIds.RocketLauncher); st.ChangeGun(GunIds.Handgun); });
+			var module = UnityEngine.Object.FindObjectOfType<UnityEngine.InputSystem.UI.InputSystemUIInputModule>();
+			// The UI module reads its own copy of the actions, which player-input locks leave alone.
+			var navigate = UnityEngine.InputSystem.InputActionAsset.FromJson(System.IO.File.ReadAllText(InputActionsPath))["Navigate"];
+			module.move = UnityEngine.InputSystem.InputActionReference.Create(navigate);
+			navigate.Enable();
+
+			Press("<Keyboard>/tab");
+			Step(20);
+			Press("<Keyboard>/upArrow");
+			Press("<Keyboard>/tab");
+			Step(20);
+
+			Assert.Equal(GunIds.RocketLauncher, PlayerStatus.Current.EquipedGunId);
+			Assert.False(UnityEngine.Object.FindObjectOfType<GunSelector>().GetComponent<Canvas>().enabled);
+			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		}
+
+		[Fact]
+		public void PlayerMovesDashesShootsAndSwingsTheKnife()
+		{
+			var player = StartPlay();
+			InputState.Set("<Keyboard>/d", 1f);
+			Step(30);
+			float walked = player.transform.position.x;
+			Assert.True(walked > 1f, "walked to " + walked);
+
+			InputState.Set("<Keyboard>/space", 1f);
+			Step();
+			InputState.Set("<Keyboard>/space", 0f);
+			Assert.True(player.Dash.IsDashing() && player.IsInvincible());
+			InputState.Set("<Keyboard>/d", 0f);
+			Step(20);
+			Assert.False(player.Dash.IsDashing() || player.IsInvincible());
+			Assert.True(player.transform.position.x > walked + 2f, "dashed to " + player.transform.position.x);
+
+			Press("<Mouse>/leftButton");
+			Assert.Equal(9, PlayerStatus.Current.EquipedGun.ammo);
+			Assert.Single(Pool.PlayerAttacks.GetComponentsInChildren<PlayerGunBullet>());
+
+			InputState.Set("<Mouse>/rightButton", 1f);
+			Step();
+			InputState.Set("<Mouse>/rightButton", 0f);
+			Assert.True(player.Melee.IsMeleeing(), string.Join("\n", Errors));
+			Assert.NotNull(Pool.PlayerAttacks.GetComponentInChildren<PlayerMeleeArea>());
+			Step(30);
+			Assert.False(player.Melee.IsMeleeing());
+			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		}
+
+	
+		[Fact]
+		public void HitsDamageTheEnemyByTheSourceAndThePlayerByOne()
+		{
+			var player = StartPlay();
+			Room();
+			var enemy = UnityEngine.Object.Instantiate(EnemyPrefab<KnifeRoboko>("KnifeRoboko"), new Vector3(5, 0, 5), Quaternion.identity);
+			Step(2);
+			Assert.Equal(50, enemy.Hp);
+
+			Press("<Mouse>/leftButton");
+			var bullet = Pool.PlayerAttacks.GetComponentInChildren<PlayerGunBullet>();
+			enemy.mainAttackHitter.ProcessHit(new HitInfo(enemy.transform.position, Vector3.back, enemy.mainAttackHitter, bullet));
+			Assert.Equal(40, enemy.Hp);
+			Assert.Equal(10, PlayerStatus.Current.totalGunDamage);
+
+			// The player loses one HP whatever the hit's strength, then hit-stop and invincibility.
+			player.mainAttackHitter.ProcessHit(KnifeHit(player, 30));
+			Assert.Equal(4, PlayerStatus.Current.Hp);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.True(player.IsInvincible());
+			player.ProcessHit(KnifeHit(player, 30));
+			Assert.Equal(4, PlayerStatus.Current.Hp);
+			Step(20);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		}
+
+		[Fact]
+		public void SpawnedEnemyChasesThePlayerAndItsDeathPaysExpCoinsAndTheDeadEvent()
+		{
+			var player = StartPlay();
+			Room();
+			var table = ScriptableObject.CreateInstance<EnemyScriptableObject>();
+			table.spawnInfos = new[] { new EnemySpawnInfo { enemy = EnemyPrefab<KnifeRoboko>("KnifeRoboko"), maxSpawn = 1 } };
+			var spawner = new EnemySpawner(PlayingManager.Inst.NavMeshPath, 2f);
+			var enemy = spawner.Spawn(PlayingManager.Inst.Room.transform, Vector3.zero, table);
+			Assert.True(Vector3.Distance(enemy.transform.position, player.transform.position) >= 5f);
+			Assert.Null(spawner.Spawn(PlayingManager.Inst.Room.transform, Vector3.zero, table));
+
+			float start = Vector3.Distance(enemy.transform.position, player.transform.position);
+			Step(30);
+			Assert.True(Vector3.Distance(enemy.transform.position, player.transform.position) < start - 1f, "the enemy did not close in");
+
+			var listener = new Listener();
+			KdSubject.AddListener<TargetEventData>(listener);
+			int exp = SaveManager.Inst.Game.StockedExp;
+			enemy.ProcessHit(KnifeHit(enemy, 100));
+			KdSubject.RemoveListener<TargetEventData>(listener);
+			Assert.True(enemy.IsDead() && spawner.IsAllDead());
+			Assert.Equal(exp + 1, SaveManager.Inst.Game.StockedExp);
+			Assert.Equal(1, listener.dead);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<DropMoney>());
+			Step(30);
+			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		}
+
+		[Fact]
+		public void EnemyDamageRules()
+		{
+			StartPlay();
+			Room();
+			var enemy = UnityEngine.Object.Instantiate(EnemyPrefab<KnifeRoboko>("KnifeRoboko"), new Vector3(5, 0, 5), Quaternion.identity);
+			Step(2);
+			int Hit(HitInfo hit) { int before = enemy.Hp; enemy.ProcessHit(hit); return before - enemy.Hp; }
+
+			Assert.Equal(4, Hit(KnifeHit(enemy, 4)));
+			// The knife adds before the multiplier and rounds up: (3 + 2) * 1.5 = 7.5 -> 8.
+			Assert.Equal(8, Hit(KnifeHit(enemy, 3, 2, 1.5f)));
+			PlayerStatus.Current.DamagePercent = 150;
+			Assert.Equal(6, Hit(KnifeHit(enemy, 4)));
+			PlayerStatus.Current.DamagePercent = 100;
+			PlayerStatus.Current.enableNormalEnemyDamageUp = true;
+			Assert.Equal(6, Hit(KnifeHit(enemy, 4)));
+			PlayerStatus.Current.enableNormalEnemyDamageUp = false;
+			// A boss-only bonus leaves normal enemies alone; a weak spot doubles.
+			PlayerStatus.Current.enableBossDamageUp = true;
+			Set(enemy, "weakFlag", DamageSourceFlags.Knife);
+			Assert.Equal(4, Hit(KnifeHit(enemy, 2)));
+		}
+	
+		[Fact]
+		public void PlayerHpRulesAndReviveOnce()
+		{
+			var player = StartPlay(st => { st.InstantHp = 2; st.revivableHp = 2; });
+			var room = Room();
+			var st = PlayerStatus.Current;
+			// Instant HP takes damage first, point for point; the rest comes off HP.
+			st.HpDamage(-3);
+			Assert.Equal((0, 4), (st.InstantHp, st.Hp));
+			st.HpRecovery(10);
+			Assert.Equal(5, st.Hp);
+			st.MaxHp = 3;
+			Assert.Equal(3, st.Hp);
+			st.InstantHp = 99;
+			Assert.Equal(Consts.maxInstantHp, st.InstantHp);
+			st.InstantHp = 0;
+
+			// Death with revivable HP revives with it once; the next death is game over.
+			st.Hp = 1;
+			player.ProcessHit(KnifeHit(player, 1));
+			RunUntil(() => player.Hp > 0);
+			Assert.Equal((2, 0), (st.Hp, st.revivableHp));
+			RunUntil(() => !player.IsInvincible() && InputManager.Inst.Fire.enabled);
+			st.Hp = 1;
+			player.ProcessHit(KnifeHit(player, 1));
+			Step(90);
+			Assert.True(player.IsReallyDead());
+			Assert.True(player.Character.animParam.dead && !room.gameObject.activeSelf);
+			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		}
+
+		[Fact]
+		public void OwnedGunAmmoAndUpgradeRules()
+		{
+			var player = StartPlay();
+			var st = PlayerStatus.Current;
+			// Rounded up: 10 at rate 0.25 gives 3; the max-ammo bonus applies on top (3 * 1.25 -> 4).
+			Assert.Equal(3, new OwnedGun(GunIds.Handgun, 0.25f).ammo);
+			st.maxAmmoUpRate = 0.25f;
+			var gun = new OwnedGun(GunIds.Handgun, 0.25f);
+			Assert.Equal((4, 1), (gun.ammo, gun.GetBonusAmmo()));
+			gun.OnShot(9);
+			Assert.True(gun.ammo == 0 && gun.IsEmpty());
+			st.maxAmmoUpRate = 0;
+
+			// An empty gun does not fire.
+			st.EquipedGun.ammo = 0;
+			Press("<Mouse>/leftButton");
+			Assert.Empty(Pool.PlayerAttacks.GetComponentsInChildren<PlayerGunBullet>());
+
+			st.EquipedGun.ammo = 10;
+			st.UpgradeGun(0.5f, 0.2f, 1.5f);
+			st.UpgradeGun(0.5f, 0.2f, 100f);
+			var handgun = st.EquipedGun;
+			Assert.Equal((2f, 0.6f, 999, true), (handgun.damageMulti, (float)Math.Round(handgun.cooldownMulti, 2), handgun.ammo, handgun.isUpgraded));
+			Assert.Single(st.UpgradeGuns);
+			Assert.Equal(0.5f * 0.6f, player.Gun.GetCoolTime(), 3);
+		}
+
+		[Fact]
+		public void GunListRules()
+		{
+			var player = StartPlay();
+			var st = PlayerStatus.Current;
+			st.GainGun(GunIds.SpeedShotgun);
+			st.EquipedGun.ammo = 1;
+			Assert.Equal(1.3f, player.Movement.MovementSpeedMultiplier, 3);
+			// Gaining an owned gun replaces it with a fresh one and equips it once.
+			st.GainGun(GunIds.SpeedShotgun);
+			Assert.Equal((2, 4), (st.OwnGuns.Count, st.EquipedGun.ammo));
+			Assert.Equal(1.3f, player.Movement.MovementSpeedMultiplier, 3);
+			Assert.True(SaveManager.Inst.Game.findGuns[(int)GunIds.SpeedShotgun]);
+
+			// GunChangeR goes to the next gun and wraps around.
+			st.GainGun(GunIds.RocketLauncher);
+			Press("<Keyboard>/e");
+			Assert.Equal(GunIds.Handgun, st.EquipedGunId);
+			Assert.Equal(1f, player.Movement.MovementSpeedMultiplier, 3);
+			Press("<Keyboard>/q");
+			Assert.Equal(GunIds.RocketLauncher, st.EquipedGunId);
+
+			// Removing the equipped gun equips the first one left; the history keeps every gun.
+			st.RemoveGun(GunIds.RocketLauncher);
+			Assert.Equal(GunIds.Handgun, st.EquipedGunId);
+			st.RemoveGun(GunIds.Handgun);
+			st.RemoveGun(GunIds.SpeedShotgun);
+			Assert.True(st.HasNoGun() && st.EquipedGun == null);
+			Assert.Equal(new[] { GunIds.Handgun, GunIds.SpeedShotgun, GunIds.RocketLauncher }, st.GetGunHistory());
+			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+		}
+	}
+}
