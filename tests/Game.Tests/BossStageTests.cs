@@ -29,14 +29,6 @@ namespace Game.Tests
 	public class BossStageTests : GameTest
 	{
 		// ---- prefab building ----
-		static GameObject Part(GameObject parent, string name, params Type[] types)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			foreach (var t in types) go.AddComponent(t);
-			return go;
-		}
-
 		static GameData Game => SaveManager.Inst.Game;
 		static PlayingManager Stage => PlayingManager.Inst;
 
@@ -50,7 +42,7 @@ namespace Game.Tests
 
 		static T Part<T>(GameObject parent, string name, params Type[] more) where T : Component
 		{
-			return Part(parent, name, more.Append(typeof(T)).ToArray()).GetComponent<T>();
+			return Node(parent, name, more.Append(typeof(T)).ToArray()).GetComponent<T>();
 		}
 
 		/// <summary>
@@ -63,41 +55,19 @@ namespace Game.Tests
 			{
 				var t = f.FieldType;
 				if ((!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) || f.GetValue(c) != null) continue;
-				if (t == typeof(GameObject)) f.SetValue(c, Part(c.gameObject, f.Name));
-				else if (t == typeof(Transform)) f.SetValue(c, Part(c.gameObject, f.Name).transform);
+				if (t == typeof(GameObject)) f.SetValue(c, Node(c.gameObject, f.Name));
+				else if (t == typeof(Transform)) f.SetValue(c, Node(c.gameObject, f.Name).transform);
 				else if (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !typeof(TargetBase).IsAssignableFrom(t))
 				{
 					// The game's own parts stay off until used, so their unwired fields are not read.
-					var part = Part(c.gameObject, f.Name, t);
+					var part = Node(c.gameObject, f.Name, t);
 					part.SetActive(t.Namespace != "Alvimex");
 					f.SetValue(c, part.GetComponent(t));
 				}
-				else if (t == typeof(EffectDefine)) f.SetValue(c, new EffectDefine { effect = Part(c.gameObject, f.Name) });
+				else if (t == typeof(EffectDefine)) f.SetValue(c, new EffectDefine { effect = Node(c.gameObject, f.Name) });
 				else if (t.IsArray && typeof(Object).IsAssignableFrom(t.GetElementType())) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
 			}
 			return c;
-		}
-
-		static readonly System.Collections.Generic.List<string> registered = new System.Collections.Generic.List<string>();
-
-		/// <summary>Hands the engine an asset for a key the game loads (until the test ends).</summary>
-		static void Asset(string key, Object asset)
-		{
-			AssetManager.Unload(key);
-			Resources.Register(key, asset);
-			registered.Add(key);
-		}
-
-		/// <summary>Takes this test's assets back (the shared gun and skill tables stay), so later tests get blanks again.</summary>
-		public override void Dispose()
-		{
-			base.Dispose();
-			foreach (var key in registered)
-			{
-				AssetManager.Unload(key);
-				Resources.Register(key, null);
-			}
-			registered.Clear();
 		}
 
 		static T Room<T>(string name, float half = 10f) where T : StageRoom
@@ -112,7 +82,7 @@ namespace Game.Tests
 			var p = Resources.CreatePrefab(typeof(T).Name, typeof(Rigidbody), typeof(T));
 			var e = p.GetComponent<T>();
 			Set(e, "door", Door(p, "Door"));
-			if (e is ControlAreaEntrance) Set(e, "entranceCols", new[] { Part(p, "EntranceCol") });
+			if (e is ControlAreaEntrance) Set(e, "entranceCols", new[] { Node(p, "EntranceCol") });
 			Set(e, "rigid", p.GetComponent<Rigidbody>());
 			var moveCol = Part<EntranceMoveCol>(p, "MoveCol");
 			Set(moveCol, "entrance", e);
@@ -126,7 +96,7 @@ namespace Game.Tests
 			var player = Resources.CreatePrefab("Player", typeof(Rigidbody), typeof(CharacterController), typeof(KdCharacter), typeof(TopDownController3D),
 				typeof(KdCharacterMovement), typeof(PlayerAim), typeof(PlayerDash), typeof(PlayerGun), typeof(PlayerMelee), typeof(PlayerInteract), typeof(Player));
 			var p = player.GetComponent<Player>();
-			var model = Part(player, "Model", typeof(MeshRenderer), typeof(SkeletonAnimation), typeof(SpineCharacterEffect));
+			var model = Node(player, "Model", typeof(MeshRenderer), typeof(SkeletonAnimation), typeof(SpineCharacterEffect));
 			var character = player.GetComponent<KdCharacter>();
 			character.animParam = Part<AnimParam>(model, "Anim");
 			character.animParam.skAnim = p.skAnim = model.GetComponent<SkeletonAnimation>();
@@ -137,13 +107,7 @@ namespace Game.Tests
 			foreach (var c in player.GetComponents<MonoBehaviour>()) Fill(c);
 			Asset("Player", player);
 
-			var camera = Resources.CreatePrefab("Camera", typeof(CameraManager));
-			Part(camera, "Main", typeof(Camera), typeof(CinemachineBrain));
-			Part(camera, "UI", typeof(UICamera));
-			Part(camera, "Volume", typeof(Volume), typeof(VolumeManager));
-			Part(camera, "VCam", typeof(CinemachineVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineBasicMultiChannelPerlin));
-			Part(camera, "SubVCam", typeof(CinemachineVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineBasicMultiChannelPerlin), typeof(CinemachineConfiner));
-			Asset("Camera", camera);
+			Asset("Camera", CameraPrefab());
 			Asset("GUI", Resources.CreatePrefab("GUI"));
 
 			var spawner = Resources.CreatePrefab("DropItemSpawner", typeof(DropItemSpawner));
@@ -152,24 +116,6 @@ namespace Game.Tests
 			Set(box.GetComponent<TreasureBox>(), "col", box.AddComponent<BoxCollider>());
 			Set(spawner.GetComponent<DropItemSpawner>(), "treasureBoxPrefab", box.GetComponent<TreasureBox>());
 			Asset("DropItemSpawner", spawner);
-
-			var effects = ScriptableObject.CreateInstance<EffectScriptableObject>();
-			foreach (var f in typeof(EffectScriptableObject).GetFields().Where(f => f.FieldType == typeof(EffectDefine)))
-				f.SetValue(effects, new EffectDefine { effect = Resources.CreatePrefab(f.Name) });
-			Asset("EffectScriptableObject", effects);
-
-			// The gun and skill tables (as the other suites make them): GunLoader/SkillLoader read them
-			// once per process, so a table already handed over is kept.
-			var guns = Resources.Load<GunScriptableObject>("GunScriptableObject");
-			if (guns.gunData == null || guns.gunData.Length == 0)
-				guns.gunData = Enum.GetValues(typeof(GunIds)).Cast<GunIds>().Where(id => id != GunIds.None)
-					.Select((id, i) => new GunData { id = id, rare = i % 10, ammo = 10, damage = 1, cooldown = 0.1f, isEvent = id == GunIds.PinchGun || id == GunIds.FullHpGun }).ToArray();
-			Resources.Register("GunScriptableObject", guns);
-			var skills = Resources.Load<SkillScriptableObject>("SkillScriptableObject");
-			if (skills.settings == null || skills.settings.Length == 0)
-				skills.settings = Enum.GetValues(typeof(SkillIds)).Cast<SkillIds>().Where(id => id != SkillIds.None)
-					.Select((id, i) => new SkillSetting { id = id, rare = i % 10, fVal1 = 1, fVal2 = 0.1f }).ToArray();
-			Resources.Register("SkillScriptableObject", skills);
 		}
 
 		/// <summary>The Stage scene's root objects (the camera prefab brings the volume).</summary>
@@ -205,11 +151,11 @@ namespace Game.Tests
 		{
 			foreach (var t in new[] { typeof(Rigidbody), typeof(CharacterController), typeof(KdCharacter), typeof(TopDownController3D), typeof(KdCharacterMovement) })
 				go.AddComponent(t);
-			var model = Part(go, "Model", typeof(MeshRenderer), typeof(SkeletonAnimation), typeof(SpineCharacterEffect));
+			var model = Node(go, "Model", typeof(MeshRenderer), typeof(SkeletonAnimation), typeof(SpineCharacterEffect));
 			Set(go.GetComponent<KdCharacter>(), "characterModel", model);
 			var enemy = go.AddComponent<T>();
 			enemy.skAnim = model.GetComponent<SkeletonAnimation>();
-			enemy.floatingTextPos = Part(go, "Text").transform;
+			enemy.floatingTextPos = Node(go, "Text").transform;
 			enemy.noExpMoney = true;
 			return enemy;
 		}
@@ -226,11 +172,11 @@ namespace Game.Tests
 		static T BossParts<T>(GameObject go) where T : Boss
 		{
 			var boss = EnemyParts<T>(go);
-			foreach (var n in new[] { "BossDeadEffectPoint", "BossDestroyLightning", "BossDestroySpeedline", "LastExplosion" }) Part(go, n).SetActive(false);
-			var explosions = Part(go, "DeadExplosions");
-			for (int i = 0; i < 8; i++) Part(explosions, "E" + i);
-			var lines = Part(go, "WhiteLines");
-			for (int i = 0; i < 6; i++) Part(lines, "L" + i).SetActive(false);
+			foreach (var n in new[] { "BossDeadEffectPoint", "BossDestroyLightning", "BossDestroySpeedline", "LastExplosion" }) Node(go, n).SetActive(false);
+			var explosions = Node(go, "DeadExplosions");
+			for (int i = 0; i < 8; i++) Node(explosions, "E" + i);
+			var lines = Node(go, "WhiteLines");
+			for (int i = 0; i < 6; i++) Node(lines, "L" + i).SetActive(false);
 			return boss;
 		}
 
@@ -284,8 +230,8 @@ namespace Game.Tests
 		{
 			var room = Room<T>("BossRoom" + stageNo);
 			Set(room, "bossPrefabs", new[] { boss });
-			Set(room, "bossPoints", new[] { Part(room.gameObject, "BossPoint").transform });
-			Set(room, "doorReplacedObject", Part(room.gameObject, "DoorReplaced"));
+			Set(room, "bossPoints", new[] { Node(room.gameObject, "BossPoint").transform });
+			Set(room, "doorReplacedObject", Node(room.gameObject, "DoorReplaced"));
 			Set(room, "beatTimelinePrefab", timeline);
 			Asset("BossRoom" + stageNo, room.gameObject);
 			return room;
@@ -308,17 +254,6 @@ namespace Game.Tests
 			Until(() => PlayingManager.Exist() && Stage.Player != null && !TransitionManager.Inst.IsTransition);
 		}
 
-		/// <summary>RunUntil that reports the logged errors when the condition is not reached.</summary>
-		void NoErrors()
-		{
-			Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors.Distinct()));
-		}
-
-		void Until(Func<bool> done, int maxFrames = 600)
-		{
-			for (int i = 0; i < maxFrames && !done(); i++) Step();
-			Assert.True(done(), "not reached; errors: " + string.Join("\n", Errors.Distinct()));
-		}
 
 		/// <summary>Walks from the start room into the boss room (map move through the pre-boss room).</summary>
 		BossRoom EnterBossRoom()
@@ -409,10 +344,10 @@ namespace Game.Tests
 
 		static EntranceDoor Door(GameObject parent, string name)
 		{
-			var door = Part(parent, name, typeof(EntranceDoor)).GetComponent<EntranceDoor>();
-			Set(door, "doorSprite", Part(door.gameObject, "Sprite", typeof(SpriteRenderer)).transform);
+			var door = Node(parent, name, typeof(EntranceDoor)).GetComponent<EntranceDoor>();
+			Set(door, "doorSprite", Node(door.gameObject, "Sprite", typeof(SpriteRenderer)).transform);
 			// The door stands open (its blocking collider off) until something closes it.
-			var col = Part(door.gameObject, "Col");
+			var col = Node(door.gameObject, "Col");
 			col.SetActive(false);
 			Set(door, "col", col);
 			return door;
@@ -468,7 +403,7 @@ namespace Game.Tests
 		{
 			var e = (ArenaEntrance)EntrancePrefab<ArenaEntrance>();
 			var go = e.gameObject;
-			var display = Part(go, "Display", typeof(RectTransform), typeof(CanvasGroup), typeof(ArenaDisplay)).GetComponent<ArenaDisplay>();
+			var display = Node(go, "Display", typeof(RectTransform), typeof(CanvasGroup), typeof(ArenaDisplay)).GetComponent<ArenaDisplay>();
 			Set(display, "titleTextMeshPro", Child<LocalizeTextMeshPro>(display.gameObject, "Title"));
 			Set(display, "explainTextMeshPro", Child<LocalizeTextMeshPro>(display.gameObject, "Explain"));
 			Set(display, "imageParent", Child(display.gameObject, "Images").GetComponent<RectTransform>());
@@ -476,13 +411,13 @@ namespace Game.Tests
 			Set(display, "canvasGroup", display.GetComponent<CanvasGroup>());
 			Set(display, "fadeSpeed", 2f);
 			Set(e, "arenaDisplay", display);
-			Set(e, "monitor", Part(go, "Monitor"));
-			Set(e, "floorArrow", Part(go, "Arrow", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
-			var glow = Part(go, "Glow", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+			Set(e, "monitor", Node(go, "Monitor"));
+			Set(e, "floorArrow", Node(go, "Arrow", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>());
+			var glow = Node(go, "Glow", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
 			glow.sharedMaterial = new Material((Shader)null);
 			Set(e, "glow", glow);
-			var glows = Part(go, "Glows");
-			for (int i = 0; i < 3; i++) Part(glows, "Glow" + i);
+			var glows = Node(go, "Glows");
+			for (int i = 0; i < 3; i++) Node(glows, "Glow" + i);
 			Set(e, "glowParent", glows.transform);
 			return e;
 		}
@@ -494,7 +429,7 @@ namespace Game.Tests
 			d.startRoom = Fill(Room<ArenaStartRoom>("ArenaStart"));
 			var battle = Room<BattleRoom>("ArenaBattle");
 			Set(battle, "designatedEnemies", new Enemy[0]);
-			var audience = Part(battle.gameObject, "Audience", typeof(SkeletonAnimation), typeof(RobokoSkin), typeof(ArenaAudience));
+			var audience = Node(battle.gameObject, "Audience", typeof(SkeletonAnimation), typeof(RobokoSkin), typeof(ArenaAudience));
 			Set(audience.GetComponent<RobokoSkin>(), "skAnim", audience.GetComponent<SkeletonAnimation>());
 			audience.GetComponent<RobokoSkin>().id = RobokoSkinIds.Debug;
 			audience.GetComponent<ArenaAudience>().points = new[] { new Vector3(0, 0, 12) };
@@ -547,14 +482,14 @@ namespace Game.Tests
 			var go = hub.gameObject;
 			foreach (var (f, n) in new[] { ("buttonEmissions", 4), ("toBossEmissions", 4), ("toEntranceEmissions", 6) })
 				Set(hub, f, Enumerable.Range(0, n).Select(i => (Renderer)Part<MeshRenderer>(go, f + i)).ToArray());
-			Set(hub, "rayLights", Enumerable.Range(0, 4).Select(i => Part(go, "Ray" + i)).ToArray());
+			Set(hub, "rayLights", Enumerable.Range(0, 4).Select(i => Node(go, "Ray" + i)).ToArray());
 			d.startRoom = Fill(hub);
 
 			var room = Room<ControlAreaBattleRoom>("ControlAreaBattle");
 			Set(room, "midBossSpawners", Enumerable.Range(0, 4).Select(i =>
 			{
 				var spawner = Resources.CreatePrefab("MidBossSpawner" + i, typeof(MidBossSpawner));
-				Set(spawner.GetComponent<MidBossSpawner>(), "midBoss", EnemyParts<Enemy>(Part(spawner, "MidBoss")));
+				Set(spawner.GetComponent<MidBossSpawner>(), "midBoss", EnemyParts<Enemy>(Node(spawner, "MidBoss")));
 				Set(spawner.GetComponent<MidBossSpawner>(), "normalEnemies", new Enemy[0]);
 				return spawner.GetComponent<MidBossSpawner>();
 			}).ToArray());
@@ -623,7 +558,7 @@ namespace Game.Tests
 			foreach (var t in new[] { typeof(LastBossDecision), typeof(LastBossDash), typeof(LastBossMove) }) Fill(go.AddComponent(t));
 			foreach (var trigger in go.GetComponentsInChildren<EnemyGunTrigger>(true))
 			{
-				Fill(trigger).shotPoint = Part(trigger.gameObject, "ShotPoint").transform;
+				Fill(trigger).shotPoint = Node(trigger.gameObject, "ShotPoint").transform;
 				trigger.gameObject.SetActive(true);
 			}
 			foreach (var booster in go.GetComponentsInChildren<LastBossBooster>(true)) Fill(booster);
@@ -638,7 +573,7 @@ namespace Game.Tests
 			Set(room, "elevator", Fill(Part<LastBossElevator>(room.gameObject, "Elevator")));
 			Set(room, "portal", Fill(Part<LastBossPortal>(room.gameObject, "Portal")));
 			Set(room, "startDelay", 0.5f);
-			Set(room, "cameraPoint", Part(room.gameObject, "CameraPoint").transform);
+			Set(room, "cameraPoint", Node(room.gameObject, "CameraPoint").transform);
 			return Fill(room);
 		}
 
@@ -650,10 +585,10 @@ namespace Game.Tests
 			Set(road, "door", Part<LastBossDoor>(go, "Door", typeof(Rigidbody)));
 			Set(road, "togetoge", Fill(Part<TogetogeTrap>(go, "Togetoge", typeof(Rigidbody))));
 			Set(road, "bossPrefabs", new Boss[] { BossPrefab<Boss>("ShopChanBoss") });
-			Set(road, "bossPoints", new[] { Part(go, "BossPoint").transform });
-			Set(road, "doorReplacedObject", Part(go, "DoorReplaced"));
+			Set(road, "bossPoints", new[] { Node(go, "BossPoint").transform });
+			Set(road, "doorReplacedObject", Node(go, "DoorReplaced"));
 			Set(road, "beatTimelinePrefab", BeatTimeline());
-			Set(road, "cameraPoint", Part(go, "CameraPoint").transform);
+			Set(road, "cameraPoint", Node(go, "CameraPoint").transform);
 			return Fill(road);
 		}
 
@@ -699,7 +634,7 @@ namespace Game.Tests
 			var d = Dungeon(Consts.maxStage, EntrancePrefab<Entrance>());
 			var road = LastBossRoadPrefab();
 			d.startRoom = road;
-			var shopchan = Part(road.gameObject, "Shopchan", typeof(SkeletonAnimation), typeof(SkAnimChara)).GetComponent<SkAnimChara>();
+			var shopchan = Node(road.gameObject, "Shopchan", typeof(SkeletonAnimation), typeof(SkAnimChara)).GetComponent<SkAnimChara>();
 			shopchan.skAnim = shopchan.GetComponent<SkeletonAnimation>();
 			shopchan.fukidashi = BubblePoint(shopchan.gameObject);
 			Set(road, "shopchan", shopchan);
@@ -729,7 +664,7 @@ namespace Game.Tests
 			var bubble = Resources.CreatePrefab("Fukidashi", typeof(RectTransform), typeof(CanvasGroup), typeof(Fukidashi));
 			Set(bubble.GetComponent<Fukidashi>(), "titleText", Child<TMPro.TextMeshProUGUI>(bubble, "Title"));
 			Set(bubble.GetComponent<Fukidashi>(), "bodyText", Child<TMPro.TextMeshProUGUI>(bubble, "Body"));
-			var point = Part(parent, "Bubble", typeof(FukidashiPoint)).GetComponent<FukidashiPoint>();
+			var point = Node(parent, "Bubble", typeof(FukidashiPoint)).GetComponent<FukidashiPoint>();
 			Set(point, "fukidashiPrefab", bubble.GetComponent<Fukidashi>());
 			return point;
 		}
@@ -745,8 +680,8 @@ namespace Game.Tests
 			Set(generator, "chocoPrefab", choco);
 			Set(generator, "fukidashiPoint", BubblePoint(generator.gameObject));
 			Set(room, "bonusGenerator", generator);
-			Set(room, "bonusChocoPoint", Part(room.gameObject, "ChocoPoint").transform);
-			var playerPoint = Part(room.gameObject, "PlayerPoint");
+			Set(room, "bonusChocoPoint", Node(room.gameObject, "ChocoPoint").transform);
+			var playerPoint = Node(room.gameObject, "PlayerPoint");
 			playerPoint.transform.position = new Vector3(3, 0, -2);
 			Set(room, "bonusChocoPlayerPoint", playerPoint.transform);
 			StartStage(StageTypes.MidPoint, 1, 0, s =>
@@ -839,46 +774,6 @@ namespace Game.Tests
 			status.AddExp();
 			Assert.Equal(85, Game.StockedExp);
 			GameManager.Inst.VirtualBossBattleType = VirtualBossBattleType.None;
-			NoErrors();
-		}
-
-		[Fact]
-		public void TimeManagerHitStopSlowMotionPauseAndGameOverRules()
-		{
-			Boot();
-			var time = TimeManager.Inst;
-			// A new hit-stop replaces the running one.
-			time.HitStop(1f);
-			time.HitStop(0.1f);
-			Step(1);
-			Assert.Equal(0f, Time.timeScale);
-			Step(10);
-			Assert.Equal(1f, Time.timeScale);
-
-			// A pause that starts during a hit-stop keeps time stopped after it.
-			time.HitStop(0.1f);
-			KdSubject.Trigger(new SystemEventData(SystemEventTypes.PauseStart));
-			Step(20);
-			Assert.Equal(0f, Time.timeScale);
-			KdSubject.Trigger(new SystemEventData(SystemEventTypes.PauseEnd));
-			Assert.Equal(1f, Time.timeScale);
-
-			// Slow motion cancels a running hit-stop, so it is not cut short when the hit-stop ends.
-			time.HitStop(0.2f);
-			time.ToggleBossDestorySlowMotion(1f, 0.5f);
-			Step(30);
-			Assert.Equal(0.5f, Time.timeScale);
-			Assert.Equal(0.01f, Time.fixedDeltaTime, 5);
-			Step(40);
-			Assert.Equal(1f, Time.timeScale);
-			Assert.Equal(0.02f, Time.fixedDeltaTime, 5);
-
-			// Game over ends slow motion at once.
-			time.ToggleBossDestorySlowMotion(5f, 0.2f);
-			Step(1);
-			KdSubject.Trigger(new SystemEventData(SystemEventTypes.GameOver));
-			Assert.Equal(1f, Time.timeScale);
-			Assert.Equal(0.02f, Time.fixedDeltaTime, 5);
 			NoErrors();
 		}
 

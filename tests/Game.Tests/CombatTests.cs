@@ -22,83 +22,13 @@ namespace Game.Tests
 	{
 		// ---- setup ----
 
-		static readonly System.Collections.Generic.List<string> keys = new System.Collections.Generic.List<string>();
-
-		static void Asset(string key, UnityEngine.Object asset)
-		{
-			keys.Add(key);
-			AssetManager.Unload(key);
-			Resources.Register(key, asset);
-		}
-
-		// The loaders read their tables once per process, so every test class hands the same full
-		// tables (all ids); a test tunes the entries it needs and puts them back when it ends.
-		static readonly System.Collections.Generic.List<(object live, object saved)> tuned = new System.Collections.Generic.List<(object, object)>();
-
-		static void Tune<T>(T entry, Action<T> change) where T : class
-		{
-			var copy = typeof(T).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(entry, null);
-			tuned.Add((entry, copy));
-			change(entry);
-		}
-
-		public override void Dispose()
-		{
-			foreach (var (live, saved) in tuned)
-				foreach (var f in live.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) f.SetValue(live, f.GetValue(saved));
-			tuned.Clear();
-			// Later tests load these keys afresh (AssetManager's table is static).
-			keys.ForEach(AssetManager.Unload);
-			keys.Clear();
-			base.Dispose();
-		}
-
-		static readonly GameObject effectPrefab = Resources.CreatePrefab("Effect");
-
-		/// <summary>Fills the EffectDefine and GameObject fields the way the inspector would.</summary>
-		static T Filled<T>(T target) where T : class
-		{
-			foreach (var f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-			{
-				if (f.FieldType == typeof(EffectDefine) && f.GetValue(target) == null) f.SetValue(target, new EffectDefine { effect = effectPrefab });
-				else if (f.FieldType.IsArray && f.GetValue(target) == null) f.SetValue(target, Array.CreateInstance(f.FieldType.GetElementType(), 0));
-				else if (f.FieldType == typeof(HitEffectSet) && f.GetValue(target) == null)
-					f.SetValue(target, new HitEffectSet { normalEffect = new EffectDefine(), platformEffect = new EffectDefine(), brakeEffect = new EffectDefine() });
-				else if (f.FieldType == typeof(GameObject) && f.GetValue(target) == null && target is ScriptableObject) f.SetValue(target, Resources.CreatePrefab(f.Name));
-			}
-			return target;
-		}
-
-		static GameObject Node(GameObject parent, string name, params Type[] components)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			foreach (var t in components) go.AddComponent(t);
-			return go;
-		}
-
-		static SingleGunTrigger handgunTrigger;
-
-		static void RegisterTables()
+		static SingleGunTrigger HandgunTrigger()
 		{
 			var trigger = Resources.CreatePrefab("HandgunTrigger", typeof(SingleGunTrigger));
 			var bullet = Resources.CreatePrefab("HandgunBullet", typeof(Rigidbody), typeof(PlayerGunBullet));
 			Filled(bullet.GetComponent<PlayerGunBullet>()).damageSourceFlag = DamageSourceFlags.Gun;
 			Set(trigger.GetComponent<SingleGunTrigger>(), "gunBulletPrefab", bullet.transform);
-			handgunTrigger = trigger.GetComponent<SingleGunTrigger>();
-
-			var guns = ScriptableObject.CreateInstance<GunScriptableObject>();
-			var gunIds = ((GunIds[])Enum.GetValues(typeof(GunIds))).Where(id => id != GunIds.None).ToArray();
-			guns.gunData = gunIds.Select((id, i) => new GunData { id = id, rare = i % 10, ammo = 10, damage = 1, cooldown = 0.1f, isEvent = id == GunIds.PinchGun || id == GunIds.FullHpGun }).ToArray();
-			Asset("GunScriptableObject", guns);
-			var skills = ScriptableObject.CreateInstance<SkillScriptableObject>();
-			var skillIds = ((SkillIds[])Enum.GetValues(typeof(SkillIds))).Where(id => id != SkillIds.None).ToArray();
-			skills.settings = skillIds.Select((id, i) => new SkillSetting { id = id, rare = i % 10, fVal1 = 1, fVal2 = 0.1f }).ToArray();
-			Asset("SkillScriptableObject", skills);
-			var events = ScriptableObject.CreateInstance<RandomEventScriptableObject>();
-			events.events = new RandomEvent[0];
-			Asset("RandomEventScriptableObject", events);
-			Asset("EffectScriptableObject", Filled(ScriptableObject.CreateInstance<EffectScriptableObject>()));
+			return trigger.GetComponent<SingleGunTrigger>();
 		}
 
 		static GameObject PlayerPrefab()
@@ -151,16 +81,6 @@ namespace Game.Tests
 			Set(meleeArea, "lastWait", new Waiter { time = 0.05f });
 			Set(meleeArea, "dashSlashEffects", new ParticleSystem[3]);
 			Set(root.GetComponent<PlayerMelee>(), "meleeAreaPrefab", meleeArea);
-			return root;
-		}
-
-		static GameObject CameraPrefab()
-		{
-			var root = Resources.CreatePrefab("Camera", typeof(CameraManager));
-			Node(root, "Main", typeof(Camera), typeof(CinemachineBrain));
-			Node(root, "VCam", typeof(CinemachineVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineBasicMultiChannelPerlin));
-			Node(root, "SubVCam", typeof(CinemachineVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineBasicMultiChannelPerlin), typeof(CinemachineConfiner));
-			Node(root, "UICamera", typeof(Camera), typeof(UICamera));
 			return root;
 		}
 
@@ -222,18 +142,18 @@ namespace Game.Tests
 			SaveManager.Inst.data.games[0] = new GameData();
 			SaveManager.Inst.data.games[0].Validate();
 			SaveManager.Inst.SetSaveIndex(0);
-			RegisterTables();
 			Asset("Player", PlayerPrefab());
 			Asset("Camera", CameraPrefab());
 			Asset("GUI", GuiPrefab());
 			Asset("DropItemSpawner", DropItemSpawnerPrefab());
 			Boot();
 			RunUntil(AssetManager.IsAllLoaded);
-			Tune(GunLoader.GetGun(GunIds.Handgun), g => { g.ammo = 10; g.damage = 10; g.cooldown = 0.5f; g.gunTrigger = handgunTrigger; g.speed = 10; });
-			Tune(GunLoader.GetGun(GunIds.SpeedShotgun), g => g.ammo = 4);
-			Tune(GunLoader.GetGun(GunIds.RocketLauncher), g => { g.ammo = 3; g.gunTrigger = null; });
-			Tune(SkillLoader.GetSkillSetting(SkillIds.Revive), k => { k.fVal1 = 2; k.fVal2 = 1; });
-			Tune(SkillLoader.GetSkillSetting(SkillIds.NormalEnemyDamageUp), k => k.fVal1 = 50);
+			var handgun = GunLoader.GetGun(GunIds.Handgun);
+			(handgun.ammo, handgun.damage, handgun.cooldown, handgun.gunTrigger, handgun.speed) = (10, 10, 0.5f, HandgunTrigger(), 10);
+			GunLoader.GetGun(GunIds.SpeedShotgun).ammo = 4;
+			GunLoader.GetGun(GunIds.RocketLauncher).ammo = 3;
+			(SkillLoader.GetSkillSetting(SkillIds.Revive).fVal1, SkillLoader.GetSkillSetting(SkillIds.Revive).fVal2) = (2, 1);
+			SkillLoader.GetSkillSetting(SkillIds.NormalEnemyDamageUp).fVal1 = 50;
 			GameManager.Inst.StageType = StageTypes.None;
 			SaveManager.Inst.Game.playerStatus = new PlayerStatus();
 			PlayerStatus.Current.Init();
@@ -242,14 +162,6 @@ namespace Game.Tests
 			RunUntil(() => PlayingManager.Inst.Player != null);
 			Step(2);
 			return PlayingManager.Inst.Player;
-		}
-
-		static void Press(string control, int frames = 1)
-		{
-			InputState.Set(control, 1f);
-			Step(frames);
-			InputState.Set(control, 0f);
-			Step();
 		}
 
 		/// <summary>The room the enemies stand in: a stage room 20 x 20 around the origin.</summary>
@@ -325,7 +237,7 @@ namespace Game.Tests
 
 			Assert.Equal(GunIds.RocketLauncher, PlayerStatus.Current.EquipedGunId);
 			Assert.False(UnityEngine.Object.FindObjectOfType<GunSelector>().GetComponent<Canvas>().enabled);
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 		[Fact]
@@ -357,7 +269,7 @@ namespace Game.Tests
 			Assert.NotNull(Pool.PlayerAttacks.GetComponentInChildren<PlayerMeleeArea>());
 			Step(30);
 			Assert.False(player.Melee.IsMeleeing());
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 	
@@ -385,7 +297,7 @@ namespace Game.Tests
 			Assert.Equal(4, PlayerStatus.Current.Hp);
 			Step(20);
 			Assert.Equal(1f, Time.timeScale);
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 		[Fact]
@@ -414,7 +326,7 @@ namespace Game.Tests
 			Assert.Equal(1, listener.dead);
 			Assert.Single(UnityEngine.Object.FindObjectsOfType<DropMoney>());
 			Step(30);
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 		[Fact]
@@ -469,7 +381,7 @@ namespace Game.Tests
 			Step(90);
 			Assert.True(player.IsReallyDead());
 			Assert.True(player.Character.animParam.dead && !room.gameObject.activeSelf);
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 		[Fact]
@@ -529,7 +441,7 @@ namespace Game.Tests
 			st.RemoveGun(GunIds.SpeedShotgun);
 			Assert.True(st.HasNoGun() && st.EquipedGun == null);
 			Assert.Equal(new[] { GunIds.Handgun, GunIds.SpeedShotgun, GunIds.RocketLauncher }, st.GetGunHistory());
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 	}
 }

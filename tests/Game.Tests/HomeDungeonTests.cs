@@ -22,37 +22,10 @@ namespace Game.Tests
 	{
 		// ---- shared setup -------------------------------------------------------------------
 
-		readonly List<string> keys = new List<string>();
-
-		void Asset(string key, UnityEngine.Object asset)
-		{
-			AssetManager.Unload(key);
-			Resources.Register(key, asset);
-			keys.Add(key);
-		}
-
-		/// <summary>Later tests load these keys afresh (AssetManager's table is static).</summary>
-		public override void Dispose()
-		{
-			keys.ForEach(AssetManager.Unload);
-			base.Dispose();
-		}
-
-		/// <summary>Content tables, player, camera rig and the Stage scene (PlayingManager only).</summary>
+		/// <summary>Player, home, dungeon, camera rig and the Stage scene (PlayingManager only).</summary>
 		void Prepare(int playCount = 1, StageTypes type = StageTypes.Home)
 		{
-			var guns = ScriptableObject.CreateInstance<GunScriptableObject>();
-			guns.gunData = Enum.GetValues(typeof(GunIds)).Cast<GunIds>().Where(g => g != GunIds.None)
-				.Select(g => new GunData { id = g, ammo = 10, rare = 1 }).ToArray();
-			Asset("GunScriptableObject", guns);
-			var skills = ScriptableObject.CreateInstance<SkillScriptableObject>();
-			skills.settings = Enum.GetValues(typeof(SkillIds)).Cast<SkillIds>()
-				.Select(s => new SkillSetting { id = s, fVal1 = 1, rare = 1 }).ToArray();
-			Asset("SkillScriptableObject", skills);
-			var effects = ScriptableObject.CreateInstance<EffectScriptableObject>();
-			effects.itemEffects = Enumerable.Range(0, 5).Select(i => Resources.CreatePrefab("ItemEffect" + i)).ToArray();
-			Asset("EffectScriptableObject", effects);
-			Asset("Player", PlayerPrefab());
+			Asset("Player", WalkingPlayerPrefab());
 			Asset("Home", HomePrefab());
 			Asset("DungeonScriptableObject0", DungeonAsset());
 			Asset("BossRoom0", Room<BossRoom>("BossRoom0").gameObject);
@@ -69,38 +42,6 @@ namespace Game.Tests
 			Boot();
 			GameManager.Inst.StageType = type;
 			GameManager.Inst.StageNo = 0;
-		}
-
-		static GameObject PlayerPrefab()
-		{
-			var p = Resources.CreatePrefab("Player", typeof(Rigidbody), typeof(CharacterController), typeof(TopDownController3D));
-			var model = new GameObject("Model");
-			model.transform.SetParent(p.transform, false);
-			model.AddComponent<MeshRenderer>();
-			model.AddComponent<SkeletonAnimation>();
-			model.AddComponent<SpineCharacterEffect>();
-			var anim = model.AddComponent<AnimParam>();
-			var camTarget = new GameObject("CameraTarget");
-			camTarget.transform.SetParent(p.transform, false);
-			var chara = p.AddComponent<KdCharacter>();
-			Set(chara, "characterModel", model);
-			chara.animParam = anim;
-			p.AddComponent<KdCharacterMovement>();
-			p.AddComponent<KdCharacterTargetJump>();
-			var dash = p.AddComponent<PlayerDash>();
-			Set(dash, "dashEffect", new EffectDefine());
-			Set(dash, "ghost", model.AddComponent<SkeletonGhost>());
-			var aim = p.AddComponent<PlayerAim>();
-			aim.aimDirection = Child(model, "AimDir").transform;
-			aim.aimArm = Child(model, "AimArm").transform;
-			Set(aim, "gun", Child(model, "Gun").transform);
-			p.AddComponent<PlayerGun>().gunPoint = Child(model, "GunPoint").transform;
-			var player = p.AddComponent<Player>();
-			Set(player, "deadEffect", new EffectDefine());
-			Set(player, "damageEffect", new EffectDefine());
-			player.skAnim = model.GetComponent<SkeletonAnimation>();
-			player.cameraTarget = camTarget.transform;
-			return p;
 		}
 
 		/// <summary>The Home room as its prefab would hold it: points, areas, symbols, practice guns.</summary>
@@ -237,24 +178,6 @@ namespace Game.Tests
 			return gui;
 		}
 
-		static GameObject CameraPrefab()
-		{
-			var rig = Resources.CreatePrefab("Camera", typeof(CameraManager));
-			Child<Camera>(rig, "Main").gameObject.AddComponent<CinemachineBrain>();
-			Child<UICamera>(rig, "UI");
-			Child<UnityEngine.Rendering.Volume>(rig, "Volume").gameObject.AddComponent<VolumeManager>();
-			for (int i = 0; i < 2; i++)
-			{
-				var v = Child<CinemachineVirtualCamera>(rig, "VCam" + i);
-				v.gameObject.AddComponent<CinemachineFramingTransposer>();
-				v.gameObject.AddComponent<CinemachineBasicMultiChannelPerlin>();
-				v.gameObject.AddComponent<CinemachineConfiner>();
-			}
-			return rig;
-		}
-
-		void NoErrors() => Assert.True(Errors.Count == 0, string.Join("\n", Errors));
-
 		// ---- job tests ----------------------------------------------------------------------
 
 		void LoadStage()
@@ -262,14 +185,6 @@ namespace Game.Tests
 			TransitionManager.Inst.LoadLevel("Stage");
 			RunUntil(() => PlayingManager.Exist() && PlayingManager.Inst.Room != null && !TransitionManager.Inst.IsTransition, 900);
 			Step(2);
-		}
-
-		static void Press(string control)
-		{
-			UnityEngine.InputSystem.LowLevel.InputState.Set(control, 1f);
-			Step();
-			UnityEngine.InputSystem.LowLevel.InputState.Set(control, 0f);
-			Step();
 		}
 
 		/// <summary>Home, then the portal into the stage-0 dungeon.</summary>

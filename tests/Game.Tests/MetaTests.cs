@@ -35,63 +35,18 @@ namespace Game.Tests
 			return SaveManager.Inst.Game;
 		}
 
-		static readonly System.Collections.Generic.List<string> registered = new System.Collections.Generic.List<string>();
-
-		/// <summary>Hands the engine a prefab for an asset key the game loads (until the test ends).</summary>
-		static void Asset(string key, UnityEngine.Object asset)
-		{
-			AssetManager.Unload(key);
-			Resources.Register(key, asset);
-			registered.Add(key);
-		}
-
-		/// <summary>Takes this test's prefabs back, so later tests get the engine's blanks again.</summary>
-		public override void Dispose()
-		{
-			base.Dispose();
-			foreach (var key in registered.Where(k => !k.EndsWith("ScriptableObject") || k.StartsWith("Effect")))
-			{
-				AssetManager.Unload(key);
-				Resources.Register(key, null);
-			}
-			registered.Clear();
-		}
-
 		/// <summary>
 		/// The prefabs a stage instantiates (player, camera, drop spawner, GUI), the effect, gun
 		/// and skill tables (the loaders read them once per process) and the Stage scene's roots.
 		/// </summary>
 		static void StagePrefabs()
 		{
-			Asset("Player", PlayerPrefab());
-			var camera = Resources.CreatePrefab("Camera", typeof(CameraManager));
-			Child(camera, "Main").AddComponent<Camera>().gameObject.AddComponent<CinemachineBrain>();
-			Child<UICamera>(camera, "UI");
-			foreach (var name in new[] { "VCam", "SubVCam" })
-			{
-				var vcam = Child<CinemachineVirtualCamera>(camera, name).gameObject;
-				vcam.AddComponent<CinemachineFramingTransposer>();
-				vcam.AddComponent<CinemachineBasicMultiChannelPerlin>();
-				if (name == "SubVCam") vcam.AddComponent<CinemachineConfiner>();
-			}
-			Asset("Camera", camera);
+			Asset("Player", WalkingPlayerPrefab());
+			Asset("Camera", CameraPrefab());
 			Asset("DropItemSpawner", Resources.CreatePrefab("DropItemSpawner", typeof(DropItemSpawner)));
 			Asset("GUI", GuiPrefab());
 			Asset("GameOver", GameOverPrefab());
 			Asset("BlurBackground", Resources.CreatePrefab("BlurBackground", typeof(RectTransform), typeof(CanvasGroup), typeof(BlurBackground)));
-
-			var effects = ScriptableObject.CreateInstance<EffectScriptableObject>();
-			foreach (var f in typeof(EffectScriptableObject).GetFields().Where(f => f.FieldType == typeof(EffectDefine)))
-				f.SetValue(effects, new EffectDefine());
-			Asset("EffectScriptableObject", effects);
-			var guns = Resources.Load<GunScriptableObject>("GunScriptableObject");
-			if (guns.gunData == null)
-				guns.gunData = Enum.GetValues(typeof(GunIds)).Cast<GunIds>().Select(id => new GunData { id = id, ammo = 30 }).ToArray();
-			Asset("GunScriptableObject", guns);
-			var skills = Resources.Load<SkillScriptableObject>("SkillScriptableObject");
-			if (skills.settings == null)
-				skills.settings = Enum.GetValues(typeof(SkillIds)).Cast<SkillIds>().Select(id => new SkillSetting { id = id }).ToArray();
-			Asset("SkillScriptableObject", skills);
 
 			SceneManager.RegisterScene("Stage", () =>
 			{
@@ -115,55 +70,6 @@ namespace Game.Tests
 			GameManager.Inst.StageType = type;
 			TransitionManager.Inst.LoadLevel("Stage");
 			Until(() => PlayingManager.Exist() && PlayingManager.Inst.Player != null && !TransitionManager.Inst.IsTransition);
-		}
-
-		/// <summary>RunUntil that reports the logged errors when the condition is not reached.</summary>
-		void Until(Func<bool> done, int maxFrames = 600)
-		{
-			for (int i = 0; i < maxFrames && !done(); i++) Step();
-			Assert.True(done(), "not reached; errors: " + string.Join("\n", Errors.Distinct()));
-		}
-
-		void Clean()
-		{
-			Assert.True(Errors.Count == 0, string.Join("\n----\n", Errors));
-		}
-
-		static void Press(string control)
-		{
-			InputState.Set(control, 1f);
-			Step();
-			InputState.Set(control, 0f);
-			Step();
-		}
-
-		/// <summary>The player prefab: body, Spine model, movement, dash, aim and gun.</summary>
-		static GameObject PlayerPrefab()
-		{
-			var p = Resources.CreatePrefab("Player", typeof(Rigidbody), typeof(CharacterController), typeof(TopDownController3D));
-			var model = Child(p, "Model");
-			model.AddComponent<MeshRenderer>();
-			model.AddComponent<SkeletonAnimation>();
-			model.AddComponent<SpineCharacterEffect>();
-			var chara = p.AddComponent<KdCharacter>();
-			Set(chara, "characterModel", model);
-			chara.animParam = model.AddComponent<AnimParam>();
-			p.AddComponent<KdCharacterMovement>();
-			p.AddComponent<KdCharacterTargetJump>();
-			var dash = p.AddComponent<PlayerDash>();
-			Set(dash, "dashEffect", new EffectDefine());
-			Set(dash, "ghost", model.AddComponent<SkeletonGhost>());
-			var aim = p.AddComponent<PlayerAim>();
-			aim.aimDirection = Child(model, "AimDir").transform;
-			aim.aimArm = Child(model, "AimArm").transform;
-			Set(aim, "gun", Child(model, "Gun").transform);
-			p.AddComponent<PlayerGun>().gunPoint = Child(model, "GunPoint").transform;
-			var player = p.AddComponent<Player>();
-			Set(player, "deadEffect", new EffectDefine());
-			Set(player, "damageEffect", new EffectDefine());
-			player.skAnim = model.GetComponent<SkeletonAnimation>();
-			player.cameraTarget = Child(p, "CameraTarget").transform;
-			return p;
 		}
 
 		/// <summary>The game-over banner with its scattered-drop prefab.</summary>
@@ -391,7 +297,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { 0, 0, 0 }, game.clearNums);
 			Assert.Equal(new[] { GunIds.Handgun }, PlayerStatus.Current.OwnGuns.Select(g => g.id));
 			Assert.Equal(0, StageStatus.Current.PlayTime);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -428,7 +334,7 @@ namespace Game.Tests
 			Press("<Keyboard>/enter");
 			Until(() => SceneManager.GetActiveScene().name == "Title" && UnityEngine.Object.FindObjectOfType<TitleScene>() != null);
 			Assert.Equal(StageTypes.None, GameManager.Inst.StageType);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -472,7 +378,7 @@ namespace Game.Tests
 			Assert.Equal(StageTypes.VrBoss, GameManager.Inst.StageType);
 			Assert.True(SaveManager.Inst.data.games[0].hasPlayedVRBattle);
 			Assert.True(TransitionManager.Inst.IsTransition);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -509,7 +415,7 @@ namespace Game.Tests
 			Press("<Keyboard>/escape");
 			Until(() => Time.timeScale == 1f);
 			Assert.Equal(Challenges.DashDisabled, SaveManager.Inst.data.games[0].challenge);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -540,7 +446,7 @@ namespace Game.Tests
 			Until(() => PlayingManager.Exist() && PlayingManager.Inst.Type == StageTypes.FinalCut && PlayingManager.Inst.Player != null);
 			Application.Quit();
 			Assert.False(Application.HasQuit);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -561,7 +467,7 @@ namespace Game.Tests
 			Step(60);
 			Assert.Equal(stage1, StageStatus.Current.PlayTime);
 			Assert.Equal(1.0, game.PlayTime - game1, 2);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -577,7 +483,7 @@ namespace Game.Tests
 			Challenge.OnClearGame();
 			Steamworks.SteamUserStats.GetAchievement(nameof(Achievements.ChallengeClear), out var achieved);
 			Assert.False(achieved);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -615,7 +521,7 @@ namespace Game.Tests
 			mixer.GetFloat("SEVolume", out var seDb);
 			Assert.Equal(20 * Mathf.Log10(0.25f), bgmDb, 3);
 			Assert.Equal(-80f, seDb);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -648,7 +554,7 @@ namespace Game.Tests
 			ButtonOf("clearButton").onClick.Invoke();
 			Assert.Equal(0, game.clearNums[2]);
 			Assert.False(game.IsClear());
-			Clean();
+			NoErrors();
 		}
 
 		// ---- rules ----
@@ -685,13 +591,21 @@ namespace Game.Tests
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(0.02f, Time.fixedDeltaTime, 5);
 
+			// Slow motion cancels a running hit-stop, so it is not cut short when the hit-stop ends.
+			time.HitStop(0.2f);
+			time.ToggleBossDestorySlowMotion(1f, 0.5f);
+			Step(30);
+			Assert.Equal(0.5f, Time.timeScale);
+			Step(40);
+			Assert.Equal(1f, Time.timeScale);
+
 			// A game over ends slow motion at once.
 			time.ToggleBossDestorySlowMotion(5f, 0.2f);
 			Step();
 			KdSubject.Trigger(new SystemEventData(SystemEventTypes.GameOver));
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(0.02f, Time.fixedDeltaTime, 5);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -722,7 +636,7 @@ namespace Game.Tests
 			// A game over stops the pooled SEs.
 			KdSubject.Trigger(new SystemEventData(SystemEventTypes.GameOver));
 			Assert.Empty(Volumes());
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -765,7 +679,7 @@ namespace Game.Tests
 			game.challenge = 0;
 			Challenge.OnClearGame();
 			Assert.Single(game.clearChallenges);
-			Clean();
+			NoErrors();
 		}
 
 		[Fact]
@@ -787,7 +701,7 @@ namespace Game.Tests
 			Step(60);
 			Assert.Equal(10, StageStatus.Current.PlayTime);
 			Assert.Equal(11, game.PlayTime, 2);
-			Clean();
+			NoErrors();
 		}
 	}
 }

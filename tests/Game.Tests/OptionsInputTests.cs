@@ -391,14 +391,6 @@ namespace Game.Tests
 			throw new MissingFieldException(name);
 		}
 
-		static void Press(string path)
-		{
-			InputState.Set(path, 1f);
-			Step();
-			InputState.Set(path, 0f);
-			Step();
-		}
-
 		static void Select(GameObject row)
 		{
 			EventSystem.current.SetSelectedGameObject(row);
@@ -439,18 +431,15 @@ namespace Game.Tests
 			fontSet.bMaterials = fontSet.ebMaterials = fontSet.rgMaterials = new Material[0];
 			fontSet.words = ScriptableObject.CreateInstance<WordScriptableObject>();
 			fontSet.words.wordPairs = words.Select(w => new WordPair(w.key, w.word)).ToArray();
-			AssetManager.Unload("FontSet_" + lang);
-			Resources.Register("FontSet_" + lang, fontSet);
+			Asset("FontSet_" + lang, fontSet);
 			return fontSet;
 		}
 
 		/// <summary>Boots the title and opens the options menu there, as GUIManager.ShowOption does.</summary>
 		OptionCanvas OpenOptions()
 		{
-			AssetManager.Unload("OptionCanvas");
-			AssetManager.Unload("Dialog");
-			Resources.Register("OptionCanvas", OptionCanvasPrefab().gameObject);
-			Resources.Register("Dialog", DialogPrefab().gameObject);
+			Asset("OptionCanvas", OptionCanvasPrefab().gameObject);
+			Asset("Dialog", DialogPrefab().gameObject);
 			Boot();
 			var options = Object.Instantiate(AssetManager.Get<GameObject>("OptionCanvas").GetComponent<OptionCanvas>());
 			options.gameObject.SetActive(true);

@@ -19,60 +19,9 @@ namespace Game.Tests
 	/// </summary>
 	public class RoomsItemsTests : GameTest
 	{
-		// ---- content tables (the test's own input) ----
-
-		static GunScriptableObject MakeGuns()
-		{
-			var so = ScriptableObject.CreateInstance<GunScriptableObject>();
-			var ids = ((GunIds[])Enum.GetValues(typeof(GunIds))).Where(id => id != GunIds.None).ToArray();
-			so.gunData = ids.Select((id, i) => new GunData { id = id, rare = i % 10, ammo = 10, damage = 1, cooldown = 0.1f, isEvent = id == GunIds.PinchGun || id == GunIds.FullHpGun }).ToArray();
-			return so;
-		}
-
-		static SkillScriptableObject MakeSkills()
-		{
-			var so = ScriptableObject.CreateInstance<SkillScriptableObject>();
-			var ids = ((SkillIds[])Enum.GetValues(typeof(SkillIds))).Where(id => id != SkillIds.None).ToArray();
-			so.settings = ids.Select((id, i) => new SkillSetting { id = id, rare = i % 10, fVal1 = 1, fVal2 = 0.1f }).ToArray();
-			return so;
-		}
-
-		static RandomEventScriptableObject MakeEvents()
-		{
-			var so = ScriptableObject.CreateInstance<RandomEventScriptableObject>();
-			so.events = ((RandomEventIds[])Enum.GetValues(typeof(RandomEventIds))).Where(id => id != RandomEventIds.None)
-				.Select(id => new RandomEvent { id = id, levelMin = 0, levelMax = 5 }).ToArray();
-			return so;
-		}
-
-		/// <summary>Hands the engine an asset for key unless one with content is already loaded.</summary>
-		static void Provide<T>(string key, Func<T> make, Func<T, bool> hasContent) where T : UnityEngine.Object
-		{
-			var loaded = AssetManager.IsAllLoaded() ? AssetManager.Get<T>(key) : null;
-			if (loaded != null && hasContent(loaded)) return;
-			AssetManager.Unload(key);
-			Resources.Register(key, make());
-			AssetManager.Load<T>(key);
-		}
-
-		static void Replace<T>(string key, T asset) where T : UnityEngine.Object
-		{
-			AssetManager.Unload(key);
-			Resources.Register(key, asset);
-			AssetManager.Load<T>(key);
-		}
-
 		// ---- prefabs the Stage scene would hold ----
 
 		static EffectDefine Fx() => new EffectDefine { effect = Resources.CreatePrefab("Fx") };
-
-		static EffectScriptableObject Effects()
-		{
-			var so = ScriptableObject.CreateInstance<EffectScriptableObject>();
-			foreach (var f in typeof(EffectScriptableObject).GetFields().Where(f => f.FieldType == typeof(EffectDefine))) f.SetValue(so, Fx());
-			so.itemEffects = Enumerable.Range(0, 5).Select(i => Resources.CreatePrefab("ItemFx")).ToArray();
-			return so;
-		}
 
 		static GameObject PlayerPrefab()
 		{
@@ -87,21 +36,6 @@ namespace Game.Tests
 			Set(emotion, "skAnimation", Child<SkeletonAnimation>(emotion.gameObject, "Anim"));
 			Set(player, "emotion", emotion);
 			return p;
-		}
-
-		static GameObject CameraPrefab()
-		{
-			var cam = Resources.CreatePrefab("Camera", typeof(CameraManager));
-			Child<CinemachineBrain>(cam, "Main").gameObject.AddComponent<Camera>();
-			Child<UICamera>(cam, "UI");
-			for (int i = 0; i < 2; i++)
-			{
-				var v = Child<CinemachineVirtualCamera>(cam, "VCam" + i).gameObject;
-				v.AddComponent<CinemachineFramingTransposer>();
-				v.AddComponent<CinemachineBasicMultiChannelPerlin>();
-				v.AddComponent<CinemachineConfiner>();
-			}
-			return cam;
 		}
 
 		static GameObject DropItemSpawnerPrefab()
@@ -191,7 +125,7 @@ namespace Game.Tests
 				Set(item, "hpSprites", new Sprite[3]);
 				Set(item, "effects", new[] { Child(go, "Fx1"), Child(go, "Fx2"), Child(go, "Fx3") });
 				Set(item, "effectHp5", Child(go, "Fx5"));
-				Set(item, "itemEffectPrefab", new GameObject("ItemEffect"));
+				Set(item, "itemEffectPrefab", Resources.CreatePrefab("ItemEffect"));
 			}
 			return item;
 		}
@@ -323,7 +257,6 @@ namespace Game.Tests
 		/// </summary>
 		protected PlayingManager StartRun(Difficulty difficulty = Difficulty.Normal, Challenges challenge = 0)
 		{
-			Boot();
 			SaveManager.Inst.data.games[0] = new GameData();
 			SaveManager.Inst.data.games[0].Validate();
 			SaveManager.Inst.SetSaveIndex(0);
@@ -332,14 +265,10 @@ namespace Game.Tests
 			game.challenge = challenge;
 			game.stageStatus = new StageStatus();
 			game.playerStatus = null;
-
-			Provide("GunScriptableObject", MakeGuns, g => g.gunData != null);
-			Provide("SkillScriptableObject", MakeSkills, s => s.settings != null);
-			Provide("RandomEventScriptableObject", MakeEvents, e => e.events != null);
-			Replace("EffectScriptableObject", Effects());
-			Replace("Player", PlayerPrefab());
-			Replace("Camera", CameraPrefab());
-			Replace("DropItemSpawner", DropItemSpawnerPrefab());
+			Asset("Player", PlayerPrefab());
+			Asset("Camera", CameraPrefab());
+			Asset("DropItemSpawner", DropItemSpawnerPrefab());
+			Boot();
 			RunUntil(AssetManager.IsAllLoaded);
 
 			GameManager.Inst.StageType = StageTypes.None;
@@ -373,7 +302,7 @@ namespace Game.Tests
 			Step(90);
 			Assert.Equal(4, SaveManager.Inst.Game.StockedExp);
 			Assert.False(entrances.entrances[0].IsClosed());
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 
@@ -409,7 +338,7 @@ namespace Game.Tests
 			Step(60);
 			foreach (var coin in UnityEngine.Object.FindObjectsOfType<DropMoney>()) Touch(coin);
 			Assert.Equal(5, status.Money);
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 
@@ -449,7 +378,7 @@ namespace Game.Tests
 			Step(70);
 			gun.Execute();
 			Assert.True(status.HasGun(gun.Id));
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 
@@ -476,7 +405,7 @@ namespace Game.Tests
 			Assert.Equal(2, status.InstantHp);
 			Assert.Equal(10, status.Money);
 			Assert.DoesNotContain(room.GetComponentsInChildren<DropInstantHp>(), i => i.gameObject.activeSelf);
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 		// ---- job 17: gun and skill pools ----
@@ -485,7 +414,7 @@ namespace Game.Tests
 		public void Job17_RunStartDrawsGunAndSkillPoolsWithoutOwnedOrEventItems()
 		{
 			StartRun();
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 
 			var guns = new List<GunIds>();
 			for (var id = GunLoader.GetRandomGunId(); id != GunIds.None; id = GunLoader.GetRandomGunId()) guns.Add(id);
@@ -540,29 +469,19 @@ namespace Game.Tests
 		{
 			StartRun(challenge: Challenges.KnifeOnly);
 			var settings = AssetManager.Get<SkillScriptableObject>("SkillScriptableObject").settings;
-			var eventOnly = settings.First(x => x.id == SkillIds.Bitkun);
-			var gunSkill = settings.First(x => x.id == SkillIds.GunPowerUp);
-			try
-			{
-				eventOnly.eventOnly = true;
-				gunSkill.gunSkill = true;
-				PlayerStatus.Current.OwnSkills.Add(SkillIds.Critical);
-				StageStatus.Current.stageProgress = 2;
-				PlayingManager.Inst.ResetRandoms();
-				var drawn = new List<SkillIds>();
-				for (var id = SkillLoader.GetDropOrRandomEventSkillId(); id != SkillIds.None; id = SkillLoader.GetDropOrRandomEventSkillId()) drawn.Add(id);
-				Assert.Equal(settings.Length - 4, drawn.Count);
-				Assert.DoesNotContain(SkillIds.Critical, drawn);
-				Assert.DoesNotContain(SkillIds.Bitkun, drawn);
-				Assert.DoesNotContain(SkillIds.GunPowerUp, drawn);
-				Assert.DoesNotContain(SkillIds.HpRecoveryBeforeBoss, drawn);
-				Assert.Equal(GunIds.None, GunLoader.GetRandomGunId());
-			}
-			finally
-			{
-				eventOnly.eventOnly = false;
-				gunSkill.gunSkill = false;
-			}
+			settings.First(x => x.id == SkillIds.Bitkun).eventOnly = true;
+			settings.First(x => x.id == SkillIds.GunPowerUp).gunSkill = true;
+			PlayerStatus.Current.OwnSkills.Add(SkillIds.Critical);
+			StageStatus.Current.stageProgress = 2;
+			PlayingManager.Inst.ResetRandoms();
+			var drawn = new List<SkillIds>();
+			for (var id = SkillLoader.GetDropOrRandomEventSkillId(); id != SkillIds.None; id = SkillLoader.GetDropOrRandomEventSkillId()) drawn.Add(id);
+			Assert.Equal(settings.Length - 4, drawn.Count);
+			Assert.DoesNotContain(SkillIds.Critical, drawn);
+			Assert.DoesNotContain(SkillIds.Bitkun, drawn);
+			Assert.DoesNotContain(SkillIds.GunPowerUp, drawn);
+			Assert.DoesNotContain(SkillIds.HpRecoveryBeforeBoss, drawn);
+			Assert.Equal(GunIds.None, GunLoader.GetRandomGunId());
 		}
 
 		[Fact]
@@ -620,7 +539,7 @@ namespace Game.Tests
 			empty.EnterCenter();
 			Step(40);
 			Assert.Empty(empty.GetEnemies(false));
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
+			NoErrors();
 		}
 
 		[Fact]

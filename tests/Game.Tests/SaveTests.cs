@@ -33,14 +33,6 @@ namespace Game.Tests
 			return Object.FindObjectOfType<SaveSlotCanvas>().GetComponentsInChildren<SaveSlot>();
 		}
 
-		static void Press(string key)
-		{
-			InputState.Set(key, 1f);
-			Step();
-			InputState.Set(key, 0f);
-			Step();
-		}
-
 		static void Focus(SaveSlot slot) => EventSystem.current.SetSelectedGameObject(slot.gameObject);
 
 		static Dialog OpenDialog()
@@ -293,13 +285,6 @@ namespace Game.Tests
 		[Fact]
 		public void ExpLevelBonusesAddUpAndHardModeGetsNone()
 		{
-			if (Resources.Load<GunScriptableObject>("GunScriptableObject").gunData == null)
-			{
-				var guns = ScriptableObject.CreateInstance<GunScriptableObject>();
-				guns.gunData = Enum.GetValues(typeof(GunIds)).Cast<GunIds>().Select(g => new GunData { id = g, ammo = 10 }).ToArray();
-				AssetManager.Unload("GunScriptableObject");
-				Resources.Register("GunScriptableObject", guns);
-			}
 			BootTitle();
 			GameManager.Inst.StageType = StageTypes.Dungeon;
 			new GameObject("Stage").AddComponent<PlayingManager>(); // the Stage scene's manager (its Awake reads the stage type)
