@@ -22,12 +22,13 @@ namespace Host
 					frames = n;
 			}
 
+			bool saveExisted = System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "data.save"));
 			Scenes.Register();
 			SceneManager.LoadSceneAsync("Title");
 			for (int i = 0; i < frames && !Application.HasQuit; i++)
 				FrameDriver.Step(1f / 60f);
 
-			Scenes.Report();
+			Scenes.Report(saveExisted);
 			return 0;
 		}
 	}
