@@ -190,6 +190,7 @@ namespace Game.Tests
 			hitter.targetBase = enemy;
 			Set(root.GetComponent<KdCharacter>(), "characterModel", model);
 			Set(root.GetComponent<RobokoSkin>(), "skAnim", enemy.skAnim);
+			if (enemy is Boss) return enemy;
 			Set(enemy, "speedMultis", new[] { 1f, 1f, 1f });
 			var blown = Resources.CreatePrefab("Blown", typeof(SpriteRenderer), typeof(Rigidbody), typeof(BlownObject));
 			Set(blown.GetComponent<BlownObject>(), "sr", blown.GetComponent<SpriteRenderer>());
@@ -329,6 +330,59 @@ namespace Game.Tests
 			NoErrors();
 		}
 
+		/// <summary>
+		/// Job 21, parry and interact. The knife's parry check and the interact reach are physics
+		/// overlap queries, which the stand-in never answers, so the test hands over what they
+		/// would find: the parriable collider of the enemy's swing, and the event in reach. The
+		/// enemy's sensor ray never sees the player either, so the test starts its swing.
+		/// </summary>
+		[Fact]
+		public void KnifeParryStunsTheSwingingEnemyAndInteractRunsTheEventInReach()
+		{
+			var player = StartPlay();
+			Room();
+			var prefab = EnemyPrefab<KnifeRoboko>("KnifeRoboko");
+			prefab.skAnim.skeletonDataAsset = ScriptableObject.CreateInstance<SkeletonDataAsset>();
+			prefab.skAnim.skeletonDataAsset.atlasAssets = new[] { ScriptableObject.CreateInstance<AtlasAssetBase>() };
+			var data = prefab.skAnim.skeletonDataAsset.GetSkeletonData(true);
+			data.AddAnimation("Melee/KnifeSwing", 0.6f);
+			data.AddEvent("Melee/KnifeSwing", 0.1f, "Melee");
+			data.AddAnimation("Melee/Parried", 0.5f);
+			var swing = Resources.CreatePrefab("EnemyKnife", typeof(Rigidbody), typeof(EnemyMeleeArea), typeof(Parriable));
+			var area = Filled(swing.GetComponent<EnemyMeleeArea>());
+			(area.colOnDuration, area.colOffDuration) = (0.1f, 0.3f);
+			var col = Node(swing, "Col", typeof(SphereCollider), typeof(ParriableCol));
+			col.GetComponent<ParriableCol>().parriable = swing.GetComponent<Parriable>();
+			Set(area, "col", col.transform);
+			Set(swing.GetComponent<Parriable>(), "damageArea", area);
+			Set(prefab, "meleePrefab", swing.transform);
+			Set(prefab, "meleeScale", 1f);
+			var enemy = UnityEngine.Object.Instantiate(prefab, player.transform.position + Vector3.right, Quaternion.identity);
+			Step(2);
+			var fsm = (MonsterLove.StateMachine.StateMachine<EnemyStates, Driver>)typeof(Enemy).GetField("fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(enemy);
+			fsm.ChangeState(EnemyStates.Melee);
+			Step(10);
+			InputState.Set("<Mouse>/rightButton", 1f);
+			Step(4);
+			InputState.Set("<Mouse>/rightButton", 0f);
+			var knife = Pool.PlayerAttacks.GetComponentInChildren<PlayerMeleeArea>();
+			var enemySwing = enemy.GetComponentInChildren<EnemyMeleeArea>().GetComponent<Rigidbody>();
+			Assert.True(knife.GetComponent<Rigidbody>().detectCollisions && enemySwing.detectCollisions);
+
+			enemySwing.GetComponentInChildren<ParriableCol>().parriable.OnParry(Vector3.right);
+			Assert.False(enemySwing.detectCollisions);
+			Assert.Equal(EnemyStates.Stun, fsm.State);
+			Assert.Equal("Melee/Parried", enemy.skAnim.AnimationState.GetCurrent(0).Animation.Name);
+			Step(40);
+			Assert.Equal(EnemyStates.Move, fsm.State);
+
+			var ev = new GameObject("Event").AddComponent<PlayerEvent>();
+			Set(player.Interact, "current", ev);
+			Press("<Keyboard>/f");
+			Assert.True(ev.IsExecuting && !InputManager.Inst.Fire.enabled);
+			NoErrors();
+		}
+
 		[Fact]
 		public void EnemyDamageRules()
 		{
@@ -351,6 +405,19 @@ namespace Game.Tests
 			PlayerStatus.Current.enableBossDamageUp = true;
 			Set(enemy, "weakFlag", DamageSourceFlags.Knife);
 			Assert.Equal(4, Hit(KnifeHit(enemy, 2)));
+
+			// A boss takes the boss bonus, not the normal-enemy one; a strong boss (stage 3 on) has
+			// 1.5 times the HP, in easy mode too. (No frame runs: its Start wants a boss room.)
+			var bossPrefab = EnemyPrefab<Boss>("Boss");
+			bossPrefab.maxHp = 100;
+			(SaveManager.Inst.Game.stageStatus.stageProgress, SaveManager.Inst.Game.difficulty) = (3, Difficulty.Easy);
+			SkillLoader.GetSkillSetting(SkillIds.BossDamageUp).fVal1 = 25;
+			PlayerStatus.Current.enableNormalEnemyDamageUp = true;
+			var boss = UnityEngine.Object.Instantiate(bossPrefab);
+			Assert.Equal((true, 150, 150), (boss.IsStrong, boss.maxHp, boss.Hp));
+			boss.ProcessHit(KnifeHit(boss, 4));
+			Assert.Equal(145, boss.Hp);
+			UnityEngine.Object.DestroyImmediate(boss.gameObject);
 		}
 	
 		[Fact]

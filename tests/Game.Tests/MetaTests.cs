@@ -104,18 +104,7 @@ namespace Game.Tests
 				Set(canvas, name, Child<LocalizeTextMeshPro>(result, name));
 			Set(canvas, "resultGroup", result.AddComponent<CanvasGroup>());
 			Set(canvas, "keyControllerGroup", Child<CanvasGroup>(result, "KeyController"));
-			var key = Child<KeyControllerInfo>(result, "KeyControllerInfo");
-			Set(key, "textMesh", Child<LocalizeTextMeshPro>(key.gameObject, "Text"));
-			key.GetComponentInChildren<LocalizeTextMeshPro>().textId = "Next";
-			Set(key, "button", Button(key.gameObject, "Button"));
-			var display = Child<ControllerButtonDisplay>(key.gameObject, "ButtonDisplay");
-			Set(display, "buttonText", Child<TextMeshProUGUI>(display.gameObject, "Text"));
-			Set(key, "buttonDisplay", display);
-			Set(key, "frameRect", Child(key.gameObject, "Frame").GetComponent<RectTransform>());
-			Set(key, "hLayoutGroup", Child<HorizontalLayoutGroup>(key.gameObject, "Layout"));
-			Set(key, "frameImage", Child<Image>(key.gameObject, "FrameImage"));
-			Set(key, "frameSprites", new Sprite[2]);
-			Set(canvas, "keyControllerInfo", key);
+			Set(canvas, "keyControllerInfo", KeyInfo(result, "Next"));
 			Set(canvas, "nextButtonHover", Child(result, "Hover"));
 			Set(canvas, "shopchanIcon", Child(result, "Shopchan"));
 			var gun = Resources.CreatePrefab("ResultGun", typeof(RectTransform), typeof(ResultGun));
@@ -175,6 +164,23 @@ namespace Game.Tests
 			var button = Child<KdButton>(parent, name);
 			Set(button, "texts", new LocalizeTextMeshPro[0]);
 			return button;
+		}
+
+		/// <summary>A key guide (text, button, glyph and frame) showing the given text id.</summary>
+		static KeyControllerInfo KeyInfo(GameObject parent, string textId)
+		{
+			var key = Child<KeyControllerInfo>(parent, "KeyControllerInfo");
+			Set(key, "textMesh", Child<LocalizeTextMeshPro>(key.gameObject, "Text"));
+			key.GetComponentInChildren<LocalizeTextMeshPro>().textId = textId;
+			Set(key, "button", Button(key.gameObject, "Button"));
+			var display = Child<ControllerButtonDisplay>(key.gameObject, "ButtonDisplay");
+			Set(display, "buttonText", Child<TextMeshProUGUI>(display.gameObject, "Text"));
+			Set(key, "buttonDisplay", display);
+			Set(key, "frameRect", Child(key.gameObject, "Frame").GetComponent<RectTransform>());
+			Set(key, "hLayoutGroup", Child<HorizontalLayoutGroup>(key.gameObject, "Layout"));
+			Set(key, "frameImage", Child<Image>(key.gameObject, "FrameImage"));
+			Set(key, "frameSprites", new Sprite[2]);
+			return key;
 		}
 
 		static T Menu<T>(GameObject parent, string name) where T : SelectableMenu
@@ -338,26 +344,41 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job32_VrRematchGameOverGoesStraightHomeAndTheSymbolStartsTheRematch()
+		public void Job32_VrLoadoutChosenAtHomeArmsTheRematchAndItsGameOverGoesStraightHome()
 		{
-			var game = NewGame(stockedExp: 40);
-			game.useVRGuns[(int)GunIds.Magnum] = true;
+			NewGame(stockedExp: 40);
 			Play(StageTypes.MidPoint);
-
-			// The VR boss room hands the player the loadout checked in the VR menu.
-			PlayerStatus.Current.GetVirtualBossBattleItems();
-			Assert.True(PlayerStatus.Current.HasGun(GunIds.Magnum));
 			// A game over in a rematch skips the banner and level-up and returns home.
 			GameManager.Inst.VirtualBossBattleType = VirtualBossBattleType.Normal;
 			var room = new GameObject("Room");
 			room.SetActive(false);
 			PlayingManager.Inst.Room = room.AddComponent<MidPointRoom>();
 			KdSubject.Trigger(new SystemEventData(SystemEventTypes.GameOver));
-			Until(() => PlayingManager.Exist() && PlayingManager.Inst.Type == StageTypes.Home && PlayingManager.Inst.Player != null);
+			Until(() => PlayingManager.Exist() && PlayingManager.Inst.Type == StageTypes.Home && !TransitionManager.Inst.IsTransition);
 			Assert.Equal(40, SaveManager.Inst.Game.StockedExp);
 			Assert.Null(UnityEngine.Object.FindObjectOfType<LevelUpCanvas>());
 
-			// At home, a strong boss 2 symbol starts the VR stage for that boss.
+			// At home the gun changer opens the loadout: the first two rows are found guns, the
+			// second already taken. Enter takes the first, down and enter drops the second.
+			var game = SaveManager.Inst.Game;
+			var rows = GunLoader.GetGunListIdsOrderByRare().Where(id => id != GunIds.Handgun).Take(2).ToArray();
+			game.findGuns[(int)rows[0]] = game.findGuns[(int)rows[1]] = true;
+			game.useVRGuns[(int)rows[1]] = true;
+			var changer = new GameObject("VRUseItemChanger").AddComponent<VRUseItemChanger>();
+			Set(changer, "vrUseItemCanvasPrefab", LoadoutCanvasPrefab());
+			changer.Execute();
+			var list = changer.GetComponentInChildren<SkillGunListCanvas>();
+			Until(() => list.GetComponent<CanvasGroup>().interactable);
+			Press("<Keyboard>/enter");
+			Press("<Keyboard>/downArrow");
+			Press("<Keyboard>/enter");
+			Press("<Keyboard>/escape");
+			Until(() => !changer.IsExecuting);
+			Assert.True(list == null && game.hasCheckVRUse);
+			Assert.True(game.useVRGuns[(int)rows[0]]);
+			Assert.False(game.useVRGuns[(int)rows[1]]);
+
+			// A strong boss 2 symbol starts the VR stage for that boss.
 			var go = new GameObject("BossBattleSymbol");
 			go.SetActive(false);
 			var symbol = go.AddComponent<BossBattleSymbol>();
@@ -372,13 +393,64 @@ namespace Game.Tests
 			symbol.fukidashiPoint = Bubble(go);
 			go.SetActive(true);
 			symbol.Init(2, true, true);
+			VrBossRoomPrefabs(2);
 			symbol.Execute();
 			Assert.Equal(VirtualBossBattleType.Strong, GameManager.Inst.VirtualBossBattleType);
 			Assert.Equal(2, GameManager.Inst.StageNo);
 			Assert.Equal(StageTypes.VrBoss, GameManager.Inst.StageType);
 			Assert.True(SaveManager.Inst.data.games[0].hasPlayedVRBattle);
 			Assert.True(TransitionManager.Inst.IsTransition);
+
+			// That boss's room loads and hands the player the loadout as chosen (checked before
+			// the boss staging, as the room holds no boss).
+			Assert.False(PlayerStatus.Current.HasGun(rows[0]));
+			Until(() => PlayingManager.Exist() && PlayingManager.Inst.Room is BossRoom && PlayerStatus.Current.HasGun(rows[0]));
+			Assert.Equal("BossRoom2(Clone)", PlayingManager.Inst.Room.name);
+			Assert.False(PlayerStatus.Current.HasGun(rows[1]));
 			NoErrors();
+		}
+
+		/// <summary>The VR stage's assets: the entrance table (a bare door) and an empty boss room "BossRoom{stageNo}".</summary>
+		static void VrBossRoomPrefabs(int stageNo)
+		{
+			var entrance = Resources.CreatePrefab("Entrance", typeof(Rigidbody), typeof(Entrance)).GetComponent<Entrance>();
+			var door = Child<EntranceDoor>(entrance.gameObject, "Door");
+			Set(door, "doorSprite", Child<SpriteRenderer>(door.gameObject, "Sprite").transform);
+			Set(door, "col", Child(door.gameObject, "Col"));
+			Set(entrance, "door", door);
+			foreach (var name in new[] { "onObject", "offObject" }) Set(entrance, name, Child(entrance.gameObject, name));
+			Set(entrance, "moveCol", Child<EntranceMoveCol>(entrance.gameObject, "MoveCol"));
+			Set(entrance, "rigid", entrance.GetComponent<Rigidbody>());
+			var vr = ScriptableObject.CreateInstance<VRBattleScriptableObject>();
+			vr.entranceLab = entrance;
+			Asset("VRBattleScriptableObject", vr);
+			var bossRoom = Resources.CreatePrefab("BossRoom" + stageNo, typeof(BossRoom)).GetComponent<BossRoom>();
+			bossRoom.entrancePoints = new[] { Vector3.forward, Vector3.right, Vector3.back, Vector3.left };
+			Filled(bossRoom);
+			Set(bossRoom, "volumeProfile", ScriptableObject.CreateInstance<VolumeProfile>());
+			Set(bossRoom, "doorReplacedObject", Child(bossRoom.gameObject, "DoorReplaced"));
+			Asset("BossRoom" + stageNo, bossRoom.gameObject);
+		}
+
+		/// <summary>The VR loadout list prefab with its row prefab (check mark, rarity, name, Spine icons).</summary>
+		static SkillGunListCanvas LoadoutCanvasPrefab()
+		{
+			var item = Resources.CreatePrefab("SkillGunListItem", typeof(RectTransform), typeof(SkillGunListItem)).GetComponent<SkillGunListItem>();
+			Set(item, "content", Child(item.gameObject, "Content").GetComponent<RectTransform>());
+			foreach (var name in new[] { "checkSection", "iconInlineDisable" }) Set(item, name, Child(item.gameObject, name));
+			foreach (var name in new[] { "checkImg", "rareImg" }) Set(item, name, Child<Image>(item.gameObject, name));
+			foreach (var name in new[] { "title", "explain" }) Set(item, name, Child<LocalizeTextMeshPro>(item.gameObject, name));
+			foreach (var name in new[] { "gunSkGraphic", "skillSkGraphic" }) Set(item, name, Child<SkeletonGraphic>(item.gameObject, name));
+			Set(item, "rareSprites", new Sprite[10]);
+			Set(item, "emissionImages", new GameObject[0]);
+			var go = Resources.CreatePrefab("SkillGunListCanvas", typeof(RectTransform), typeof(Canvas), typeof(CanvasGroup), typeof(GraphicRaycaster), typeof(SkillGunListCanvas));
+			var canvas = go.GetComponent<SkillGunListCanvas>();
+			Set(canvas, "menuContent", Child(go, "Content").transform);
+			Set(canvas, "itemPrefab", item);
+			Set(canvas, "bottomLine", Child(go, "BottomLine"));
+			Set(canvas, "titleText", Child<LocalizeTextMeshPro>(go, "Title"));
+			Set(canvas, "allSelect", KeyInfo(go, "AllSelect"));
+			return canvas;
 		}
 
 		[Fact]
