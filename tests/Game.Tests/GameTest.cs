@@ -37,7 +37,6 @@ namespace Game.Tests
 		{
 			Directory.CreateDirectory(DataPath);
 			Application.persistentDataPath = DataPath;
-			Host.Scenes.Register();
 			// The save is made once per process, when SaveManager is first reached; the platform
 			// check in its path needs an AchievementManager in the scene.
 			new GameObject("Achievements").AddComponent<AchievementManager>();
