@@ -13,6 +13,9 @@ namespace Alvimex
         UpgradeGun,
         Init,
         Lightning,
-        Dash
+        Dash,
+        BarrierBreak,
+        ShieldBreak,
+        SpawnGimmick
     }
 }

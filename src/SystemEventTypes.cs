@@ -60,5 +60,7 @@ namespace Alvimex
         ChallengeEnd = 38,
 
         RefeshEnemyMark = 39,
+
+        ChangeLanguage = 40,
     }
 }

@@ -7,5 +7,6 @@ namespace Alvimex
     {
         Dead,
         MissileDead,
+        ObjectDestroyEnd,
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Steamworks.NET (namespace Steamworks): a Steam client that is not running; nothing initialises and no achievement is stored.
 using System;
+using System.Collections.Generic;
 
 namespace Steamworks
 {
@@ -69,14 +70,14 @@ namespace Steamworks
 			return false;
 		}
 
-		public static bool GetAchievement(string pchName, out bool pbAchieved)
-		{
-			pbAchieved = false;
-			return false;
-		}
+		/// <summary>
+		/// The names SetAchievement was asked for, in order; the platform still stores none of them.
+		/// </summary>
+		public static readonly List<string> AskedAchievements = new List<string>();
 
 		public static bool SetAchievement(string pchName)
 		{
+			AskedAchievements.Add(pchName);
 			return false;
 		}
 

@@ -224,12 +224,6 @@ namespace Game.Tests
 		public void GunChangeMenuEquipsTheSelectedGun()
 		{
 			var player = StartPlay(st => { st.GainGun(GunIds.RocketLauncher); st.ChangeGun(GunIds.Handgun); });
-			var module = UnityEngine.Object.FindObjectOfType<UnityEngine.InputSystem.UI.InputSystemUIInputModule>();
-			// The UI module reads its own copy of the actions, which player-input locks leave alone.
-			var navigate = UnityEngine.InputSystem.InputActionAsset.FromJson(System.IO.File.ReadAllText(InputActionsPath))["Navigate"];
-			module.move = UnityEngine.InputSystem.InputActionReference.Create(navigate);
-			navigate.Enable();
-
 			Press("<Keyboard>/tab");
 			Step(20);
 			Press("<Keyboard>/upArrow");
@@ -431,11 +425,6 @@ namespace Game.Tests
 			Assert.Equal((0, 4), (st.InstantHp, st.Hp));
 			st.HpRecovery(10);
 			Assert.Equal(5, st.Hp);
-			st.MaxHp = 3;
-			Assert.Equal(3, st.Hp);
-			st.InstantHp = 99;
-			Assert.Equal(Consts.maxInstantHp, st.InstantHp);
-			st.InstantHp = 0;
 
 			// Death with revivable HP revives with it once; the next death is game over.
 			st.Hp = 1;

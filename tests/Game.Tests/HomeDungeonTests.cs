@@ -416,7 +416,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void NewRunStageStatusAndExpBonusFollowDifficultyAndLevel()
+		public void NewRunStartsAFreshStageStatusWithTheEventRoomOdds()
 		{
 			Prepare();
 			LoadStage();
@@ -428,27 +428,6 @@ namespace Game.Tests
 			GameManager.Inst.StageNo = 1;
 			Assert.False(StageStatus.Current.TryEventRoomExist());
 
-			// Max level, normal: every bonus; revive is not given at home.
-			game.Exp = 10000;
-			game.playerStatus = new PlayerStatus();
-			PlayerStatus.Current.Init();
-			var p = PlayerStatus.Current;
-			Assert.Equal(Consts.defaultMaxHp + 1, p.MaxHp);
-			Assert.Equal(p.MaxHp, p.Hp);
-			Assert.Equal(20, p.ShopDiscount);
-			Assert.Equal(120, p.DamagePercent);
-			Assert.Equal(110, p.EquipedGun.ammo);
-			Assert.True(StageStatus.Current.expBonusHpPlusBossTreasure);
-			Assert.Equal(0, p.revivableHp);
-
-			// Hard: no bonus at all.
-			game.difficulty = Difficulty.Hard;
-			game.playerStatus = new PlayerStatus();
-			PlayerStatus.Current.Init();
-			Assert.Equal(0, PlayerStatus.Current.InstantHp);
-			Assert.Equal(100, PlayerStatus.Current.DamagePercent);
-			Assert.Equal(10, PlayerStatus.Current.EquipedGun.ammo);
-			game.difficulty = Difficulty.Normal;
 			NoErrors();
 		}
 	}

@@ -317,6 +317,7 @@ namespace Game.Tests
 			game.playerStatus.AddGetHp(2);
 			StaffRollScene();
 			Boot();
+			PlatformRunning();
 
 			// FinalCut.Finish loads the StaffRoll scene; the results show first.
 			TransitionManager.Inst.LoadLevel("StaffRoll");
@@ -329,6 +330,8 @@ namespace Game.Tests
 			Assert.Equal(100000, saved.clearTimes[(int)Difficulty.Hard]);
 			Assert.Equal((int)Difficulty.Hard, saved.clearChallenges[(int)Challenges.NoChoco]);
 			Assert.Null(saved.stageStatus);
+			// A Hard clear unlocks every difficulty's clear achievement.
+			Assert.Equal(new[] { "ClearEasy", "ClearNormal", "ClearHard" }, Steamworks.SteamUserStats.AskedAchievements);
 
 			// Next (the key info button) fades the results out and starts the credits.
 			Step(60);
@@ -549,13 +552,28 @@ namespace Game.Tests
 			game.clearChallenges[1] = game.clearChallenges[2] = game.clearChallenges[4] = 1;
 			game.challenge = Challenges.BossStrong;
 			Boot();
+			var asked = Steamworks.SteamUserStats.AskedAchievements;
+			asked.Clear();
 			// Steam is not running: the manager stays off, and the challenge-clear unlock that the
-			// fourth challenge clear asks for stores nothing.
+			// fourth challenge clear asks for asks the platform for nothing.
 			Assert.False(AchievementManager.Inst.IsInited());
 			Challenge.OnClearGame();
-			Steamworks.SteamUserStats.GetAchievement(nameof(Achievements.ChallengeClear), out var achieved);
-			Assert.False(achieved);
+			Assert.Empty(asked);
+
+			// With a running platform the same unlock reaches it.
+			PlatformRunning();
+			Challenge.OnClearGame();
+			Assert.Equal(new[] { nameof(Achievements.ChallengeClear) }, asked);
 			NoErrors();
+		}
+
+		/// <summary>
+		/// Stands for a platform that started (SteamAPI.Init answers false here), with nothing asked yet.
+		/// </summary>
+		static void PlatformRunning()
+		{
+			typeof(AchievementManager).GetField("isInited", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(AchievementManager.Inst, true);
+			Steamworks.SteamUserStats.AskedAchievements.Clear();
 		}
 
 		[Fact]
