@@ -38,11 +38,23 @@ namespace Alvimex {
 			if (!IsActive()) {
 				return;
 			}
-			Submit();
+			SubmitIfInteractable();
 		}
 
 		public virtual void OnPointerClick(PointerEventData eventData) {
 			if (eventData.button != PointerEventData.InputButton.Left) {
+				return;
+			}
+			SubmitIfInteractable();
+		}
+
+		/// <summary>
+		/// A disabled item (or one in a non-interactable canvas group, e.g. the key config page
+		/// right after a rebind) only plays the disabled sound; the press is not handled again.
+		/// </summary>
+		private void SubmitIfInteractable() {
+			if (!IsInteractable()) {
+				UISE.DisableSubmit();
 				return;
 			}
 			Submit();

@@ -39,11 +39,15 @@ namespace Alvimex {
 
 		/// <summary>
 		/// InputManager keeps the Pause action enabled during the pause, so it closes the menu as
-		/// well; not in the frame whose press opened it.
+		/// well. Escape is both Pause and Cancel, so nothing is read in the frame whose press
+		/// opened the menu.
 		/// </summary>
 		protected override void Update() {
+			if (Time.frameCount == activatedFrame) {
+				return;
+			}
 			base.Update();
-			if (Time.frameCount != activatedFrame && InputManager.Inst.IsGroupInteractable(canvasGroup)
+			if (InputManager.Inst.IsGroupInteractable(canvasGroup)
 				&& InputManager.Inst.Pause.WasPressedThisFrameAndEnabled()) {
 				PlayCancelSE();
 				Deactivate();

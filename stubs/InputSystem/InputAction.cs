@@ -19,6 +19,9 @@ namespace UnityEngine.InputSystem {
 		internal InputActionMap m_ActionMap;
 		internal readonly List<InputBinding> m_Bindings = new List<InputBinding>();
 		private bool m_Enabled;
+		// The frame the action was last switched on: the input of that frame was read before, so it
+		// reports no press, release or perform in it.
+		private int m_EnabledFrame = int.MinValue;
 
 		public InputAction(string name = null, InputActionType type = default, string binding = null, string interactions = null, string processors = null, string expectedControlType = null) {
 			m_Name = name;
@@ -99,6 +102,9 @@ namespace UnityEngine.InputSystem {
 		}
 
 		public void Enable() {
+			if (!m_Enabled) {
+				m_EnabledFrame = Time.frameCount;
+			}
 			m_Enabled = true;
 		}
 
@@ -288,19 +294,19 @@ namespace UnityEngine.InputSystem {
 
 		public bool WasPressedThisFrame() {
 			PressStates(out bool now, out bool start);
-			return now && !start;
+			return now && !start && m_EnabledFrame != Time.frameCount;
 		}
 
 		public bool WasReleasedThisFrame() {
 			PressStates(out bool now, out bool start);
-			return !now && start;
+			return !now && start && m_EnabledFrame != Time.frameCount;
 		}
 
 		public bool WasPerformedThisFrame() {
 			if (m_Type == InputActionType.Button) {
 				return WasPressedThisFrame();
 			}
-			if (!m_Enabled) {
+			if (!m_Enabled || m_EnabledFrame == Time.frameCount) {
 				return false;
 			}
 			foreach (var s in CollectSources()) {

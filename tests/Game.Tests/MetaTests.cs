@@ -514,6 +514,12 @@ namespace Game.Tests
 			Until(() => Time.timeScale == 1f);
 			Assert.False(menu.gameObject.activeSelf);
 			Assert.True(InputManager.Inst.MoveAction.enabled);
+			// Opened again: the Escape that opens it (also Cancel) does not close it.
+			Step(10);
+			Press("<Keyboard>/escape");
+			Step(10);
+			Assert.True(menu.gameObject.activeSelf);
+			Assert.Equal(0f, Time.timeScale);
 
 			// Quit guard: the game may not close during the final cut (GameManager.CanToTitle).
 			GameManager.Inst.StageType = StageTypes.FinalCut;
