@@ -175,17 +175,8 @@ namespace Game.Tests
 			return p;
 		}
 
-		/// <summary>The camera rig prefab: main camera and brain, UI camera, volume, main and sub virtual cameras.</summary>
-		protected static GameObject CameraPrefab()
-		{
-			var rig = Resources.CreatePrefab("Camera", typeof(CameraManager));
-			Node(rig, "Main", typeof(Camera), typeof(CinemachineBrain));
-			Node(rig, "UI", typeof(Camera), typeof(UICamera));
-			Node(rig, "Volume", typeof(Volume), typeof(VolumeManager));
-			foreach (var name in new[] { "VCam", "SubVCam" })
-				Node(rig, name, typeof(CinemachineVirtualCamera), typeof(CinemachineFramingTransposer), typeof(CinemachineBasicMultiChannelPerlin), typeof(CinemachineConfiner));
-			return rig;
-		}
+		/// <summary>The camera rig prefab, as the title holds the rig.</summary>
+		protected static GameObject CameraPrefab() => CameraRig(Resources.CreatePrefab("Camera"));
 
 		// ---- running ----
 
@@ -229,15 +220,6 @@ namespace Game.Tests
 			Step(frames);
 			InputState.Set(control, 0f);
 			Step();
-		}
-
-		/// <summary>A child object under parent with the given components.</summary>
-		protected static GameObject Node(GameObject parent, string name, params Type[] components)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			foreach (var t in components) go.AddComponent(t);
-			return go;
 		}
 	}
 }

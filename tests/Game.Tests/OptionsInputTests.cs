@@ -17,8 +17,8 @@ using Object = UnityEngine.Object;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Jobs 5-8: options, key config, input scheme and key texts, localized text. The option and
-	/// key-config prefabs are not written, so they are built here as the prefabs would hold them.
+	/// Jobs 5-8: options (opened from the title menu), key config, input scheme and key texts,
+	/// localized text.
 	/// </summary>
 	public class OptionsInputTests : GameTest
 	{
@@ -28,11 +28,6 @@ namespace Game.Tests
 		{
 			base.Dispose();
 			probes.ForEach(p => p.Dispose());
-			// Put back the start's blank font sets and dialog for the tests that follow.
-			foreach (Languages lang in Enum.GetValues(typeof(Languages))) AssetManager.Unload("FontSet_" + lang);
-			AssetManager.Unload("OptionCanvas");
-			AssetManager.Unload("Dialog");
-			Scenes.RegisterAssets();
 			var g = SaveManager.Inst.Global;
 			g.lang = Languages.En;
 			g.keyConfigJson = null;
@@ -62,6 +57,8 @@ namespace Game.Tests
 			Assert.Equal(100, SaveManager.Inst.Global.volume.bgm);
 			Assert.Equal(-6.02f, bgmDb, 2);
 			Assert.True(seDb <= -80f);
+			sliders[2].value = 40;                      // Shake: the title's camera takes it at once
+			Assert.Equal(0.4f, (float)Field(CameraManager.Inst, "shakeGain"), 3);
 
 			// Screen mode: Window, then the resolution dialog picks the first size.
 			Move(choices[0].gameObject, "<Keyboard>/rightArrow");
@@ -93,6 +90,15 @@ namespace Game.Tests
 			Assert.True(ended);
 			Assert.False(options.gameObject.activeSelf);
 			Assert.Empty(Errors);
+
+			// A restart reads the file back and applies it.
+			SaveManager.Inst.data = new PcSaveManager().data;
+			FrameDriver.Reset();
+			Boot();
+			Mixer.GetFloat("BGMVolume", out bgmDb);
+			Assert.Equal(-6.02f, bgmDb, 2);
+			Assert.Equal(0.4f, (float)Field(CameraManager.Inst, "shakeGain"), 3);
+			Assert.Empty(Errors);
 		}
 
 		[Fact]
@@ -111,6 +117,7 @@ namespace Game.Tests
 			Assert.Equal("タイトル", LangManager.Inst.GetWord("Title"));
 			Assert.False(InputManager.Inst.IsUIInputEnabled());
 			RunUntil(() => Object.FindObjectOfType<SaveSlotCanvas>() != null && Object.FindObjectOfType<OptionCanvas>() == null);
+			Assert.Equal(Languages.Ja, new PcSaveManager().Global.lang);
 			Assert.Empty(Errors);
 		}
 
@@ -348,6 +355,11 @@ namespace Game.Tests
 			Assert.Equal("<Gamepad>/leftTrigger", im.Dash.bindings[1].effectivePath);
 			Rebind(page, "Dash", "<Gamepad>/start");
 			Assert.Equal("<Gamepad>/leftTrigger", im.Dash.bindings[1].effectivePath);
+			// The south button (also Select) ends a rebind without starting another.
+			Rebind(page, "Dash", "<Gamepad>/buttonSouth");
+			Assert.Equal("<Gamepad>/buttonSouth", im.Dash.bindings[1].effectivePath);
+			Assert.False(IsBinding(Item(page, "Dash")));
+			Assert.True(InputManager.Inst.IsUIInputEnabled());
 
 			// Sensitivity 12 (default 2) gives x2.0: half the stick counts as full; dead zones gate.
 			sliders[0].value = 12;
@@ -435,16 +447,19 @@ namespace Game.Tests
 			return fontSet;
 		}
 
-		/// <summary>Boots the title and opens the options menu there, as GUIManager.ShowOption does.</summary>
+		/// <summary>
+		/// Boots the title, closes the save slot menu (Escape) and opens the options with the title
+		/// menu's option button, as a player does.
+		/// </summary>
 		OptionCanvas OpenOptions()
 		{
-			Asset("OptionCanvas", OptionCanvasPrefab().gameObject);
-			Asset("Dialog", DialogPrefab().gameObject);
 			Boot();
-			var options = Object.Instantiate(AssetManager.Get<GameObject>("OptionCanvas").GetComponent<OptionCanvas>());
-			options.gameObject.SetActive(true);
-			options.Activate();
-			Step();
+			RunUntil(() => Object.FindObjectOfType<SaveSlotCanvas>()?.GetComponent<CanvasGroup>().interactable == true);
+			Press("<Keyboard>/escape");
+			Press("<Keyboard>/downArrow");
+			Press("<Keyboard>/enter");
+			var options = Object.FindObjectOfType<OptionCanvas>();
+			RunUntil(() => options.GetComponent<CanvasGroup>().interactable);
 			return options;
 		}
 
@@ -463,134 +478,6 @@ namespace Game.Tests
 			public EventProbe(SystemEventTypes type, Action action) { this.type = type; this.action = action; KdSubject.AddListener<SystemEventData>(this); }
 			public void OnTrigger(SystemEventData e) { if (e.eventType == type) action(); }
 			public void Dispose() => KdSubject.RemoveListener<SystemEventData>(this);
-		}
-
-		// ---- the prefabs, as the option and key-config prefabs hold them ----
-
-		static GameObject Prefab(string name, params Type[] types) =>
-			Resources.CreatePrefab(name, new[] { typeof(RectTransform) }.Concat(types).ToArray());
-
-		static LocalizeTextMeshPro Label(GameObject parent, string name) => Scenes.Child<LocalizeTextMeshPro>(parent, name);
-
-		static ControllerButtonDisplay ButtonDisplay(GameObject parent, string name)
-		{
-			var go = Scenes.Child(parent, name);
-			var display = go.AddComponent<ControllerButtonDisplay>();
-			Scenes.Set(display, "buttonText", Scenes.Child<TextMeshProUGUI>(go, "Text"));
-			return display;
-		}
-
-		static KdButton Button(string name, int texts, Type type = null)
-		{
-			var go = Prefab(name, type ?? typeof(KdButton));
-			var button = go.GetComponent<KdButton>();
-			Scenes.Set(button, "texts", Enumerable.Range(0, texts).Select(i => Label(go, "Text" + i)).ToArray());
-			return button;
-		}
-
-		static KdButton ChildButton(GameObject parent, string name)
-		{
-			var go = Scenes.Child(parent, name);
-			var button = go.AddComponent<KdButton>();
-			Scenes.Set(button, "texts", new[] { Label(go, "Text") });
-			return button;
-		}
-
-		static KdSlider Slider()
-		{
-			var go = Prefab("KdSlider", typeof(KdSlider));
-			var slider = go.GetComponent<KdSlider>();
-			Scenes.Set(slider, "title", Label(go, "Title"));
-			Scenes.Set(slider, "valueText", Label(go, "Value"));
-			Scenes.Set(slider, "sliderRect", Scenes.Child(go, "Bar").GetComponent<RectTransform>());
-			return slider;
-		}
-
-		static T Choice<T>(string name) where T : ChoiceSetting
-		{
-			var go = Prefab(name, typeof(T));
-			var choice = go.GetComponent<T>();
-			Scenes.Set(choice, "title", Label(go, "Title"));
-			var value = Label(go, "Value");
-			Scenes.Set(choice, "value", value);
-			Scenes.Set(choice, "valueRect", value.GetComponent<RectTransform>());
-			var arrows = Scenes.Child<ChoiceArrows>(go, "Arrows");
-			arrows.leftArrow = Scenes.Child(arrows.gameObject, "L").GetComponent<RectTransform>();
-			arrows.rightArrow = Scenes.Child(arrows.gameObject, "R").GetComponent<RectTransform>();
-			Scenes.Set(choice, "choiceArrows", arrows);
-			return choice;
-		}
-
-		static GameObject Header()
-		{
-			var go = Prefab("Header");
-			Label(go, "Text");
-			return go;
-		}
-
-		static GameObject Menu<T>(string name) where T : SelectableMenu
-		{
-			var go = Prefab(name, typeof(Canvas), typeof(CanvasGroup), typeof(T));
-			// A menu opened over another keeps its own interactable state.
-			go.GetComponent<CanvasGroup>().ignoreParentGroups = true;
-			Scenes.Set(go.GetComponent<T>(), "menuContent", Scenes.Child(go, "Content").transform);
-			return go;
-		}
-
-		static KeyConfigCanvas KeyConfigPrefab()
-		{
-			var page = Menu<KeyConfigCanvas>("KeyConfigCanvas").GetComponent<KeyConfigCanvas>();
-			var item = Prefab("BindingItem", typeof(BindingItem));
-			var binding = item.GetComponent<BindingItem>();
-			Scenes.Set(binding, "title", Label(item, "Title"));
-			Scenes.Set(binding, "value", Label(item, "Value"));
-			Scenes.Set(binding, "contollerButtonDisplay", ButtonDisplay(item, "Button"));
-			Scenes.Set(page, "bindingItemPrefab", binding);
-
-			var selectCancel = Choice<SelectCancelChoice>("SelectCancel");
-			Scenes.Set(selectCancel, "left", ButtonDisplay(selectCancel.gameObject, "Left"));
-			Scenes.Set(selectCancel, "right", ButtonDisplay(selectCancel.gameObject, "Right"));
-			Scenes.Set(page, "selectCancelChoiceSettingPrefab", selectCancel);
-
-			var backDefault = Prefab("BackAndDefault", typeof(BackAndDefaultButton)).GetComponent<BackAndDefaultButton>();
-			backDefault.backButton = ChildButton(backDefault.gameObject, "Back");
-			backDefault.defaultButton = ChildButton(backDefault.gameObject, "Default");
-			Scenes.Set(backDefault, "defaultButtonRect", backDefault.defaultButton.GetComponent<RectTransform>());
-			Scenes.Set(backDefault, "defaultText", backDefault.defaultButton.GetComponentInChildren<TextMeshProUGUI>());
-			Scenes.Set(page, "backAndDefaultButtonPrefab", backDefault);
-
-			Scenes.Set(page, "choiceSettingPrefab", Choice<ChoiceSetting>("ChoiceSetting"));
-			Scenes.Set(page, "kdSliderPrefab", Slider());
-			Scenes.Set(page, "headerPrefab", Header());
-			Scenes.Set(page, "spacePrefab", Prefab("Space").GetComponent<RectTransform>());
-			Scenes.Set(page, "scaleController", 1f);
-			Scenes.Set(page, "scaleKeyboard", 1f);
-			return page;
-		}
-
-		static OptionCanvas OptionCanvasPrefab()
-		{
-			var go = Menu<OptionCanvas>("OptionCanvas");
-			var options = go.GetComponent<OptionCanvas>();
-			Scenes.Set(options, "verText", Label(go, "Ver"));
-			Scenes.Set(options, "keyConfigPrefab", KeyConfigPrefab());
-			Scenes.Set(options, "kdSliderPrefab", Slider());
-			Scenes.Set(options, "choiceSettingPrefab", Choice<ChoiceSetting>("ChoiceSetting"));
-			Scenes.Set(options, "keyConfigOpenButtonPrefab", Button("KeyConfigOpen", 1));
-			Scenes.Set(options, "dialogOpenButtonPrefab", Button("DialogOpen", 2));
-			Scenes.Set(options, "backButtonPrefab", (OptionBackButton)Button("Back", 1, typeof(OptionBackButton)));
-			Scenes.Set(options, "headerPrefab", Header());
-			Scenes.Set(options, "spacePrefab", Prefab("Space").GetComponent<RectTransform>());
-			return options;
-		}
-
-		static Dialog DialogPrefab()
-		{
-			var go = Menu<Dialog>("Dialog");
-			var dialog = go.GetComponent<Dialog>();
-			Scenes.Set(dialog, "explainText", Label(go, "Explain"));
-			Scenes.Set(dialog, "buttonPrefab", Button("DialogButton", 1));
-			return dialog;
 		}
 	}
 }

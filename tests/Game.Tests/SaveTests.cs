@@ -49,6 +49,13 @@ namespace Game.Tests
 			SaveManager.Inst.data.games[1] = Slot(created: false);
 			var slots = BootTitle();
 			File.Delete(SaveFile);
+			// Escape closes the slot menu onto the title menu; Enter on its start button reopens it.
+			var canvas = Object.FindObjectOfType<SaveSlotCanvas>();
+			Press("<Keyboard>/escape");
+			Assert.False(canvas.gameObject.activeSelf);
+			Assert.Equal("Start", EventSystem.current.currentSelectedGameObject.name);
+			Press("<Keyboard>/enter");
+			RunUntil(() => canvas.GetComponent<CanvasGroup>().interactable);
 
 			Focus(slots[1]);
 			Press("<Keyboard>/enter");
