@@ -262,6 +262,10 @@ namespace Alvimex
                     if (!isDamaged) spawner.DropTreasureBox(pos, TreasureType.Money).SetMoney(30);
                     break;
             }
+            // The low arenas' second image: an HP chocolate chest, which DropTreasureBox hides
+            // under the NoChoco challenge.
+            if (currentId == ArenaIds.SkillLow || currentId == ArenaIds.GunLow)
+                spawner.DropTreasureBox(pos, TreasureType.Hp1);
         }
 
         public void OnTrigger(SystemEventData eventData)

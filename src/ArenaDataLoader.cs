@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Alvimex
 {
@@ -48,9 +49,12 @@ namespace Alvimex
                 case ArenaIds.Normal:
                 case ArenaIds.Shop:
                 case ArenaIds.RandomEvent:
+                    data.needTitle = true;
+                    break;
                 case ArenaIds.Skill:
                 case ArenaIds.Gun:
                     data.needTitle = true;
+                    data.sprites = Images(id);
                     break;
                 case ArenaIds.Hp1:
                 case ArenaIds.Hp2:
@@ -58,9 +62,14 @@ namespace Alvimex
                 case ArenaIds.Money20:
                 case ArenaIds.Money30:
                 case ArenaIds.SkillHigh:
-                case ArenaIds.SkillLow:
                 case ArenaIds.GunHigh:
+                    data.sprites = Images(id);
+                    break;
+                case ArenaIds.SkillLow:
                 case ArenaIds.GunLow:
+                    // The item, then the HP chocolate that comes with it (Hp1's image), which
+                    // ArenaDisplay leaves off under the NoChoco challenge.
+                    data.sprites = Images(id, ArenaIds.Hp1);
                     break;
                 case ArenaIds.GunUp:
                 case ArenaIds.KnifeUp:
@@ -83,6 +92,23 @@ namespace Alvimex
             }
 
             return data;
+        }
+
+        /// <summary>
+        /// The arenas' images are art, loaded by key ("ArenaImage_" + name) through AssetManager;
+        /// reading a load's asset before it is done waits for it.
+        /// </summary>
+        private static Sprite[] Images(params ArenaIds[] ids)
+        {
+            var sprites = new Sprite[ids.Length];
+            for (int i = 0; i < ids.Length; i++)
+            {
+                string key = "ArenaImage_" + ToString(ids[i]);
+                AssetManager.Load<Sprite>(key);
+                sprites[i] = AssetManager.Get<Sprite>(key);
+            }
+
+            return sprites;
         }
     }
 }

@@ -406,8 +406,9 @@ namespace Game.Tests
 			var display = Node(go, "Display", typeof(RectTransform), typeof(CanvasGroup), typeof(ArenaDisplay)).GetComponent<ArenaDisplay>();
 			Set(display, "titleTextMeshPro", Child<LocalizeTextMeshPro>(display.gameObject, "Title"));
 			Set(display, "explainTextMeshPro", Child<LocalizeTextMeshPro>(display.gameObject, "Explain"));
-			Set(display, "imageParent", Child(display.gameObject, "Images").GetComponent<RectTransform>());
-			Set(display, "images", new[] { Child<Image>(display.gameObject, "Image") });
+			var images = Child(display.gameObject, "Images");
+			Set(display, "imageParent", images.GetComponent<RectTransform>());
+			Set(display, "images", new[] { Child<Image>(images, "Image0"), Child<Image>(images, "Image1") });
 			Set(display, "canvasGroup", display.GetComponent<CanvasGroup>());
 			Set(display, "fadeSpeed", 2f);
 			Set(e, "arenaDisplay", display);
@@ -422,13 +423,18 @@ namespace Game.Tests
 			return e;
 		}
 
-		[Fact]
-		public void ArenaInitShowsFirstSlotOnDoorsAndDoorsLeadOnToTheBoss()
+		/// <summary>
+		/// The arena stage (progress 2) under the challenge: start room, a battle room with its
+		/// audience (and, if asked, an enemy the battle waits for), doors with monitors, the boss.
+		/// </summary>
+		void StartArena(Challenges challenge, bool withEnemy = false)
 		{
 			var d = Dungeon(2, ArenaEntrancePrefab());
 			d.startRoom = Fill(Room<ArenaStartRoom>("ArenaStart"));
 			var battle = Room<BattleRoom>("ArenaBattle");
-			Set(battle, "designatedEnemies", new Enemy[0]);
+			var enemies = withEnemy ? new[] { EnemyParts<Enemy>(Node(battle.gameObject, "Enemy")) } : new Enemy[0];
+			Array.ForEach(enemies, e => e.maxHp = 100);
+			Set(battle, "designatedEnemies", enemies);
 			var audience = Node(battle.gameObject, "Audience", typeof(SkeletonAnimation), typeof(RobokoSkin), typeof(ArenaAudience));
 			Set(audience.GetComponent<RobokoSkin>(), "skAnim", audience.GetComponent<SkeletonAnimation>());
 			audience.GetComponent<RobokoSkin>().id = RobokoSkinIds.Debug;
@@ -437,7 +443,19 @@ namespace Game.Tests
 			d.extraAsset = Resources.CreatePrefab("Arena", typeof(ArenaController));
 			BossRoomPrefab<BossRoom>(2, BossPrefab<Boss>("Boss2"), BeatTimeline());
 			// The monitors colour their explanations with the font set's materials.
-			StartStage(StageTypes.Dungeon, 2, 2, _ => LangManager.Inst.FontSet.bMaterials = Enumerable.Range(0, 5).Select(i => new Material((Shader)null)).ToArray());
+			StartStage(StageTypes.Dungeon, 2, 2, _ =>
+			{
+				Game.challenge = challenge;
+				LangManager.Inst.FontSet.bMaterials = Enumerable.Range(0, 5).Select(i => new Material((Shader)null)).ToArray();
+			});
+		}
+
+		[Theory]
+		[InlineData((Challenges)0)]
+		[InlineData(Challenges.NoChoco)]
+		public void ArenaInitShowsFirstSlotOnDoorsAndDoorsLeadOnToTheBoss(Challenges challenge)
+		{
+			StartArena(challenge);
 			var arena = ArenaController.Inst;
 			Assert.IsType<ArenaStartRoom>(Stage.Room);
 			var sets = Get<ArenaIds[][]>(arena, "setList");
@@ -451,12 +469,18 @@ namespace Game.Tests
 			for (int i = 0; i < 3; i++)
 				Assert.Equal(sets[0][i] != ArenaIds.None && sets[0][i] != ArenaIds.Boss, doors[indexes[i]].GetComponentInChildren<ArenaDisplay>(true).gameObject.activeSelf);
 
-			// Walking through a door with an arena each step reaches the boss room after the last slot.
+			// Walking through a door with an arena each step (GunLow's where offered) reaches the boss
+			// room after the last slot.
+			bool noChoco = challenge == Challenges.NoChoco;
 			for (int step = 0; step < sets.Length; step++)
 			{
-				int i = Array.FindIndex(sets[step], id => id != ArenaIds.None);
+				int i = Array.IndexOf(sets[step], ArenaIds.GunLow);
+				if (i < 0) i = Array.FindIndex(sets[step], id => id != ArenaIds.None);
 				var before = Stage.Room;
 				Step(150);
+				// GunLow's monitor shows the gun and the HP chocolate; NoChoco leaves the chocolate off.
+				if (sets[step][i] == ArenaIds.GunLow)
+					Assert.Equal(noChoco ? 1 : 2, doors[indexes[i]].GetComponentInChildren<ArenaDisplay>().GetComponentsInChildren<Image>().Length);
 				doors[indexes[i]].OnTriggerMoveCol();
 				Until(() => before != Stage.Room, 60);
 				if (Stage.Room is BattleRoom room)
@@ -468,6 +492,10 @@ namespace Game.Tests
 					Assert.Equal("Arena/ChangeFace", state.GetCurrent(1).Animation.Name);
 					if (sets[step][i] >= ArenaIds.Skill && sets[step][i] <= ArenaIds.Money30)
 						Assert.NotNull(room.GetComponentInChildren<TreasureBox>());
+					// GunLow's reward is the gun and, without NoChoco, an HP chocolate chest.
+					var types = room.GetComponentsInChildren<TreasureBox>().Select(b => Get<TreasureType>(b, "type")).ToList();
+					if (sets[step][i] == ArenaIds.GunLow)
+						Assert.Equal((true, noChoco ? 0 : 1), (types.Contains(TreasureType.Gun), types.Count(t => t == TreasureType.Hp1)));
 				}
 			}
 			Until(() => Stage.Room is BossRoom boss && boss.Enemies.Count > 0);
