@@ -18,6 +18,17 @@ namespace Alvimex
         [SerializeField] private int speedBonusMoneyTime = 30;
 
         /// <summary>
+        /// The changes of the stat and penalty arenas, for their battle.
+        /// </summary>
+        [SerializeField] private float gunUpCooldownMulti = 0.5f;
+        [SerializeField] private int knifeUpDamageAdd = 10;
+        [SerializeField] private float moveUpSpeedMulti = 1.5f;
+        [SerializeField] private int dashUpCount = 1;
+        [SerializeField] private int damageHalfPercent = 50;
+        [SerializeField] private float gunDownCooldownMulti = 2f;
+        [SerializeField] private int knifeDownDamageAdd = -10;
+
+        /// <summary>
         /// Time limit in seconds of the speed bonus arenas, indexed by the ArenaIds value.
         /// </summary>
         public int[] speedTimes;
@@ -268,11 +279,51 @@ namespace Alvimex
                 spawner.DropTreasureBox(pos, TreasureType.Hp1);
         }
 
+        /// <summary>
+        /// The change the arena's name says, on top of the skill passives for its battle;
+        /// Player.ResetAbility puts it back when the battle ends. The other arenas change nothing.
+        /// </summary>
+        private void ApplyChange()
+        {
+            var player = PlayingManager.Inst.Player;
+            switch (currentId)
+            {
+                case ArenaIds.GunUp:
+                    player.Gun.CooldownMulti *= gunUpCooldownMulti;
+                    break;
+                case ArenaIds.KnifeUp:
+                    player.Melee.DamageAdd += knifeUpDamageAdd;
+                    break;
+                case ArenaIds.MoveUp:
+                    player.Movement.MovementSpeedMultiplier *= moveUpSpeedMulti;
+                    break;
+                case ArenaIds.DashUp:
+                    player.Dash.maxSequenceDash += dashUpCount;
+                    break;
+                case ArenaIds.DamageHalf:
+                    player.ExtraDamagePercent = damageHalfPercent;
+                    break;
+                case ArenaIds.GunDown:
+                    player.Gun.CooldownMulti *= gunDownCooldownMulti;
+                    break;
+                case ArenaIds.KnifeDown:
+                    player.Melee.DamageAdd += knifeDownDamageAdd;
+                    break;
+            }
+        }
+
         public void OnTrigger(SystemEventData eventData)
         {
+            if (eventData.eventType == SystemEventTypes.BattleRoomStart && PlayingManager.Inst.Room is BattleRoom)
+            {
+                ApplyChange();
+            }
             if (eventData.eventType == SystemEventTypes.BattleRoomEnd && PlayingManager.Inst.Room is BattleRoom)
             {
                 GiveReward();
+                // Only the seven arenas of ApplyChange (500-503, 601-603) changed the player.
+                if (ArenaIds.GunUp <= currentId && currentId <= ArenaIds.DashUp || ArenaIds.DamageHalf <= currentId && currentId <= ArenaIds.KnifeDown)
+                    PlayingManager.Inst.Player.ResetAbility();
             }
         }
 

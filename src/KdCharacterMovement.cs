@@ -121,12 +121,14 @@ namespace Alvimex
 			}
 		}
 
+		/// <summary>
+		/// Back to the default speed; a scripted walk under way (ScriptDrivenInput) is left to end.
+		/// </summary>
 		public override void ResetAbility()
 		{
 			base.ResetAbility();
 			MovementSpeed = defaultWalkSpeed;
 			MovementSpeedMultiplier = 1f;
-			ScriptDrivenInput = false;
 		}
 
 		protected override void OnDisable()

@@ -502,6 +502,34 @@ namespace Game.Tests
 			NoErrors();
 		}
 
+		[Fact]
+		public void ArenaStatAndPenaltyChangesLastForTheirBattleOnly()
+		{
+			StartArena(0, withEnemy: true);
+			// The GUI's damage numbers, which a hit on an enemy shows.
+			var text = Resources.CreatePrefab("FloatingText", typeof(RectTransform), typeof(FloatingText));
+			Child<TMPro.TextMeshProUGUI>(text, "Text");
+			Set(new GameObject("Floating").AddComponent<FloatingObjectSpanwer>(), "damageTextPrefab", text.GetComponent<FloatingText>());
+			var player = Stage.Player;
+			float speed = player.Movement.GetMaxSpeed();
+			Enemy Enter(ArenaIds id) { ArenaController.Inst.Move(id); Step(60); return Stage.Room.GetComponentInChildren<Enemy>(); }
+			int Hit(Enemy enemy) { int before = enemy.Hp; enemy.ProcessHit(KnifeHit(enemy, 10)); return before - enemy.Hp; }
+
+			// DamageHalf: the player's hits do half damage in its battle.
+			var enemy = Enter(ArenaIds.DamageHalf);
+			Assert.Equal(5, Hit(enemy));
+			enemy.Kill();
+			Step(60);
+			// MoveUp: full damage again, and 1.5 times the speed until its battle ends.
+			enemy = Enter(ArenaIds.MoveUp);
+			Assert.Equal(10, Hit(enemy));
+			Assert.Equal(speed * 1.5f, player.Movement.GetMaxSpeed(), 3);
+			enemy.Kill();
+			Step(60);
+			Assert.Equal(speed, player.Movement.GetMaxSpeed(), 3);
+			NoErrors();
+		}
+
 		/// <summary>The control area's hub (six doors, boss door locked) and its mid-boss room.</summary>
 		static void ControlAreaPrefabs(DungeonScriptableObject d)
 		{

@@ -200,18 +200,6 @@ namespace Game.Tests
 			return enemy;
 		}
 
-		/// <summary>A knife hit from the player's melee area, as its trigger would make it.</summary>
-		static HitInfo KnifeHit(TargetBase target, int damage, int add = 0, float multi = 1f, bool critical = false)
-		{
-			var area = Filled(Resources.CreatePrefab("Knife", typeof(Rigidbody), typeof(PlayerMeleeArea)).GetComponent<PlayerMeleeArea>());
-			area.baseDamage = damage;
-			area.DamageAdd = add;
-			area.DamageMulti = multi;
-			area.IsCritical = critical;
-			area.damageSourceFlag = DamageSourceFlags.Knife;
-			return new HitInfo(target.transform.position, Vector3.back, target.mainAttackHitter, area);
-		}
-
 		class Listener : Alvimex.IObserver<TargetEventData>
 		{
 			public int dead;

@@ -146,6 +146,18 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A knife hit from the player's melee area, as its trigger would make it.</summary>
+		protected static HitInfo KnifeHit(TargetBase target, int damage, int add = 0, float multi = 1f, bool critical = false)
+		{
+			var area = Filled(Resources.CreatePrefab("Knife", typeof(Rigidbody), typeof(PlayerMeleeArea)).GetComponent<PlayerMeleeArea>());
+			area.baseDamage = damage;
+			area.DamageAdd = add;
+			area.DamageMulti = multi;
+			area.IsCritical = critical;
+			area.damageSourceFlag = DamageSourceFlags.Knife;
+			return new HitInfo(target.transform.position, Vector3.back, target.mainAttackHitter, area);
+		}
+
 		/// <summary>The player prefab: body, Spine model, movement, dash, aim and gun.</summary>
 		protected static GameObject WalkingPlayerPrefab()
 		{
