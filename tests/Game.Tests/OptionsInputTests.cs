@@ -117,7 +117,11 @@ namespace Game.Tests
 			Assert.Equal("タイトル", LangManager.Inst.GetWord("Title"));
 			Assert.False(InputManager.Inst.IsUIInputEnabled());
 			RunUntil(() => Object.FindObjectOfType<SaveSlotCanvas>() != null && Object.FindObjectOfType<OptionCanvas>() == null);
-			Assert.Equal(Languages.Ja, new PcSaveManager().Global.lang);
+			// Saved: a restart reads it back and starts in Japanese.
+			SaveManager.Inst.data = new PcSaveManager().data;
+			FrameDriver.Reset();
+			Boot();
+			Assert.Equal(Languages.Ja, LangManager.Inst.FontSet.id);
 			Assert.Empty(Errors);
 		}
 
