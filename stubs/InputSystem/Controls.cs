@@ -91,10 +91,6 @@ namespace UnityEngine.InputSystem {
 		public InputDevice device { get; internal set; }
 		public InputControl parent { get; internal set; }
 
-		public ReadOnlyArray<InputControl> children {
-			get { return new ReadOnlyArray<InputControl>(m_Children); }
-		}
-
 		public string path {
 			get { return parent == null ? "/" + name : parent.path + "/" + name; }
 		}
@@ -114,16 +110,6 @@ namespace UnityEngine.InputSystem {
 				}
 				string parentPath = parent.localPath;
 				return parentPath.Length == 0 ? name : parentPath + "/" + name;
-			}
-		}
-
-		public InputControl this[string path] {
-			get {
-				var control = TryGetChildControl(path);
-				if (control == null) {
-					throw new KeyNotFoundException("Cannot find control '" + path + "' as child of '" + this + "'");
-				}
-				return control;
 			}
 		}
 
@@ -161,21 +147,10 @@ namespace UnityEngine.InputSystem {
 
 		internal virtual void OnAdded() { }
 
-		public abstract object ReadValueAsObject();
-
 		// How far the control is actuated: 0 at rest, 1 fully.
 		public abstract float EvaluateMagnitude();
 
 		internal abstract float EvaluateMagnitudeAtFrameStart();
-
-		internal abstract float EvaluateLatestMagnitude();
-
-		public bool IsPressed(float buttonPressPoint = 0) {
-			if (Mathf.Approximately(buttonPressPoint, 0)) {
-				buttonPressPoint = ButtonControl.s_DefaultPressPoint;
-			}
-			return EvaluateMagnitude() >= buttonPressPoint;
-		}
 
 		internal IEnumerable<InputControl> SelfAndDescendants() {
 			yield return this;
@@ -183,12 +158,6 @@ namespace UnityEngine.InputSystem {
 				foreach (var c in child.SelfAndDescendants()) {
 					yield return c;
 				}
-			}
-		}
-
-		internal virtual void ClearState() {
-			foreach (var child in m_Children) {
-				child.ClearState();
 			}
 		}
 
@@ -202,10 +171,6 @@ namespace UnityEngine.InputSystem {
 
 		public TValue value {
 			get { return ReadValue(); }
-		}
-
-		public override object ReadValueAsObject() {
-			return ReadValue();
 		}
 	}
 
@@ -228,17 +193,8 @@ namespace UnityEngine.InputSystem {
 			return Mathf.Abs(state.ReadAtFrameStart());
 		}
 
-		internal override float EvaluateLatestMagnitude() {
-			return Mathf.Abs(state.Latest());
-		}
-
 		internal virtual void SetValue(float v) {
 			state.Set(v);
-		}
-
-		internal override void ClearState() {
-			state.Clear();
-			base.ClearState();
 		}
 	}
 
@@ -251,21 +207,10 @@ namespace UnityEngine.InputSystem {
 			get { return pressPoint > 0 ? pressPoint : s_DefaultPressPoint; }
 		}
 
-		public bool isPressed {
-			get { return ReadValue() >= pressPointOrDefault; }
-		}
-
 		public bool wasPressedThisFrame {
 			get {
 				state.Sync();
 				return state.changedFrame == Time.frameCount && ReadValueAtFrameStart() < pressPointOrDefault && ReadValue() >= pressPointOrDefault;
-			}
-		}
-
-		public bool wasReleasedThisFrame {
-			get {
-				state.Sync();
-				return state.changedFrame == Time.frameCount && ReadValueAtFrameStart() >= pressPointOrDefault && ReadValue() < pressPointOrDefault;
 			}
 		}
 
@@ -276,7 +221,6 @@ namespace UnityEngine.InputSystem {
 
 	public class KeyControl : ButtonControl {
 		public Key keyCode { get; internal set; }
-		public int scanCode { get; internal set; }
 	}
 
 	public class AnyKeyControl : ButtonControl { }
@@ -308,10 +252,6 @@ namespace UnityEngine.InputSystem {
 
 		internal override float EvaluateMagnitudeAtFrameStart() {
 			return ReadValueAtFrameStart().magnitude;
-		}
-
-		internal override float EvaluateLatestMagnitude() {
-			return ReadLatest().magnitude;
 		}
 
 		internal virtual void SetValue(Vector2 v) {

@@ -12,7 +12,6 @@ namespace UnityEngine.InputSystem {
 
 		public int deviceId { get; internal set; }
 		public bool added { get; internal set; }
-		public bool enabled { get; internal set; } = true;
 		public double lastUpdateTime { get; internal set; }
 
 		public override string layout {
@@ -30,18 +29,6 @@ namespace UnityEngine.InputSystem {
 			}
 		}
 
-		public ReadOnlyArray<InputControl> allControls {
-			get {
-				var list = new List<InputControl>();
-				foreach (var c in SelfAndDescendants()) {
-					if (c != this) {
-						list.Add(c);
-					}
-				}
-				return new ReadOnlyArray<InputControl>(list);
-			}
-		}
-
 		public InputDevice() {
 			device = this;
 			deviceId = s_NextDeviceId++;
@@ -50,19 +37,11 @@ namespace UnityEngine.InputSystem {
 			shortDisplayName = layout;
 		}
 
-		public override object ReadValueAsObject() {
-			return null;
-		}
-
 		public override float EvaluateMagnitude() {
 			return 0;
 		}
 
 		internal override float EvaluateMagnitudeAtFrameStart() {
-			return 0;
-		}
-
-		internal override float EvaluateLatestMagnitude() {
 			return 0;
 		}
 
@@ -141,56 +120,24 @@ namespace UnityEngine.InputSystem {
 			return sb.ToString();
 		}
 
-		public KeyControl this[Key key] {
-			get { return m_Keys[key]; }
-		}
-
-		public ReadOnlyArray<KeyControl> allKeys {
-			get { return new ReadOnlyArray<KeyControl>(new List<KeyControl>(m_Keys.Values)); }
-		}
-
 		public KeyControl spaceKey { get { return m_Keys[Key.Space]; } }
 		public KeyControl enterKey { get { return m_Keys[Key.Enter]; } }
 		public KeyControl tabKey { get { return m_Keys[Key.Tab]; } }
 		public KeyControl escapeKey { get { return m_Keys[Key.Escape]; } }
-		public KeyControl backspaceKey { get { return m_Keys[Key.Backspace]; } }
 		public KeyControl deleteKey { get { return m_Keys[Key.Delete]; } }
-		public KeyControl leftShiftKey { get { return m_Keys[Key.LeftShift]; } }
-		public KeyControl rightShiftKey { get { return m_Keys[Key.RightShift]; } }
-		public KeyControl leftCtrlKey { get { return m_Keys[Key.LeftCtrl]; } }
-		public KeyControl rightCtrlKey { get { return m_Keys[Key.RightCtrl]; } }
-		public KeyControl leftAltKey { get { return m_Keys[Key.LeftAlt]; } }
-		public KeyControl rightAltKey { get { return m_Keys[Key.RightAlt]; } }
 		public KeyControl upArrowKey { get { return m_Keys[Key.UpArrow]; } }
 		public KeyControl downArrowKey { get { return m_Keys[Key.DownArrow]; } }
 		public KeyControl leftArrowKey { get { return m_Keys[Key.LeftArrow]; } }
 		public KeyControl rightArrowKey { get { return m_Keys[Key.RightArrow]; } }
 		public KeyControl aKey { get { return m_Keys[Key.A]; } }
-		public KeyControl bKey { get { return m_Keys[Key.B]; } }
-		public KeyControl cKey { get { return m_Keys[Key.C]; } }
 		public KeyControl dKey { get { return m_Keys[Key.D]; } }
-		public KeyControl eKey { get { return m_Keys[Key.E]; } }
 		public KeyControl fKey { get { return m_Keys[Key.F]; } }
-		public KeyControl gKey { get { return m_Keys[Key.G]; } }
-		public KeyControl hKey { get { return m_Keys[Key.H]; } }
 		public KeyControl iKey { get { return m_Keys[Key.I]; } }
-		public KeyControl jKey { get { return m_Keys[Key.J]; } }
-		public KeyControl kKey { get { return m_Keys[Key.K]; } }
-		public KeyControl lKey { get { return m_Keys[Key.L]; } }
-		public KeyControl mKey { get { return m_Keys[Key.M]; } }
-		public KeyControl nKey { get { return m_Keys[Key.N]; } }
 		public KeyControl oKey { get { return m_Keys[Key.O]; } }
 		public KeyControl pKey { get { return m_Keys[Key.P]; } }
-		public KeyControl qKey { get { return m_Keys[Key.Q]; } }
-		public KeyControl rKey { get { return m_Keys[Key.R]; } }
 		public KeyControl sKey { get { return m_Keys[Key.S]; } }
-		public KeyControl tKey { get { return m_Keys[Key.T]; } }
 		public KeyControl uKey { get { return m_Keys[Key.U]; } }
-		public KeyControl vKey { get { return m_Keys[Key.V]; } }
 		public KeyControl wKey { get { return m_Keys[Key.W]; } }
-		public KeyControl xKey { get { return m_Keys[Key.X]; } }
-		public KeyControl yKey { get { return m_Keys[Key.Y]; } }
-		public KeyControl zKey { get { return m_Keys[Key.Z]; } }
 
 		public override void MakeCurrent() {
 			current = this;
@@ -286,11 +233,6 @@ namespace UnityEngine.InputSystem {
 		public StickControl rightStick { get; private set; }
 		public DpadControl dpad { get; private set; }
 
-		public ButtonControl aButton { get { return buttonSouth; } }
-		public ButtonControl bButton { get { return buttonEast; } }
-		public ButtonControl xButton { get { return buttonWest; } }
-		public ButtonControl yButton { get { return buttonNorth; } }
-
 		public Gamepad() {
 			dpad = AddChild(new DpadControl(), "dpad", "D-Pad");
 			buttonSouth = Button("buttonSouth", "A");
@@ -309,30 +251,6 @@ namespace UnityEngine.InputSystem {
 			rightTrigger = Button("rightTrigger", "RT");
 		}
 
-		public ButtonControl this[GamepadButton button] {
-			get {
-				switch (button) {
-					case GamepadButton.DpadUp: return dpad.up;
-					case GamepadButton.DpadDown: return dpad.down;
-					case GamepadButton.DpadLeft: return dpad.left;
-					case GamepadButton.DpadRight: return dpad.right;
-					case GamepadButton.North: return buttonNorth;
-					case GamepadButton.East: return buttonEast;
-					case GamepadButton.South: return buttonSouth;
-					case GamepadButton.West: return buttonWest;
-					case GamepadButton.LeftStick: return leftStickButton;
-					case GamepadButton.RightStick: return rightStickButton;
-					case GamepadButton.LeftShoulder: return leftShoulder;
-					case GamepadButton.RightShoulder: return rightShoulder;
-					case GamepadButton.Start: return startButton;
-					case GamepadButton.Select: return selectButton;
-					case GamepadButton.LeftTrigger: return leftTrigger;
-					case GamepadButton.RightTrigger: return rightTrigger;
-				}
-				throw new InvalidOperationException("Invalid gamepad button " + button);
-			}
-		}
-
 		public override void MakeCurrent() {
 			current = this;
 		}
@@ -349,12 +267,6 @@ namespace UnityEngine.InputSystem {
 				current = s_Gamepads.Count > 0 ? s_Gamepads[s_Gamepads.Count - 1] : null;
 			}
 		}
-	}
-
-	public enum GamepadButton {
-		DpadUp = 0, DpadDown = 1, DpadLeft = 2, DpadRight = 3, North = 4, East = 5, South = 6, West = 7,
-		LeftStick = 8, RightStick = 9, LeftShoulder = 10, RightShoulder = 11, Start = 12, Select = 13,
-		LeftTrigger = 32, RightTrigger = 33
 	}
 }
 

@@ -71,33 +71,6 @@ namespace UnityEngine.InputSystem {
 			get { return new ReadOnlyArray<InputBinding>(m_Bindings); }
 		}
 
-		public ReadOnlyArray<InputControl> controls {
-			get {
-				var list = new List<InputControl>();
-				foreach (var s in CollectSources()) {
-					if (s.control != null && !list.Contains(s.control)) {
-						list.Add(s.control);
-					}
-				}
-				return new ReadOnlyArray<InputControl>(list);
-			}
-		}
-
-		// The bound control actuated the most, or null when none is.
-		public InputControl activeControl {
-			get {
-				if (!m_Enabled) {
-					return null;
-				}
-				var best = Best(CollectSources(), false);
-				return best.HasValue && best.Value.now.magnitude > 0 ? best.Value.control : null;
-			}
-		}
-
-		public bool triggered {
-			get { return WasPerformedThisFrame(); }
-		}
-
 		public void Enable() {
 			m_Enabled = true;
 		}
@@ -242,25 +215,6 @@ namespace UnityEngine.InputSystem {
 			return (TValue)result;
 		}
 
-		public object ReadValueAsObject() {
-			if (!m_Enabled) {
-				return null;
-			}
-			var best = Best(CollectSources(), false);
-			if (!best.HasValue) {
-				return null;
-			}
-			return best.Value.isVector ? (object)best.Value.now : best.Value.now.x;
-		}
-
-		public float GetControlMagnitude() {
-			if (!m_Enabled) {
-				return 0;
-			}
-			var best = Best(CollectSources(), false);
-			return best.HasValue ? best.Value.now.magnitude : 0;
-		}
-
 		private void PressStates(out bool now, out bool start) {
 			now = false;
 			start = false;
@@ -282,10 +236,6 @@ namespace UnityEngine.InputSystem {
 			return now;
 		}
 
-		public bool IsInProgress() {
-			return GetControlMagnitude() > 0;
-		}
-
 		public bool WasPressedThisFrame() {
 			PressStates(out bool now, out bool start);
 			return now && !start;
@@ -294,21 +244,6 @@ namespace UnityEngine.InputSystem {
 		public bool WasReleasedThisFrame() {
 			PressStates(out bool now, out bool start);
 			return !now && start;
-		}
-
-		public bool WasPerformedThisFrame() {
-			if (m_Type == InputActionType.Button) {
-				return WasPressedThisFrame();
-			}
-			if (!m_Enabled) {
-				return false;
-			}
-			foreach (var s in CollectSources()) {
-				if (s.now != s.start && s.now.magnitude > 0) {
-					return true;
-				}
-			}
-			return false;
 		}
 
 		public override string ToString() {

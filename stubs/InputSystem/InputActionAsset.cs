@@ -12,10 +12,6 @@ namespace UnityEngine.InputSystem {
 			public string controlPath { get; set; }
 			public bool isOptional { get; set; }
 			public bool isOR { get; set; }
-
-			public bool isAND {
-				get { return !isOR; }
-			}
 		}
 
 		private readonly DeviceRequirement[] m_DeviceRequirements;
@@ -32,38 +28,15 @@ namespace UnityEngine.InputSystem {
 		public ReadOnlyArray<DeviceRequirement> deviceRequirements {
 			get { return new ReadOnlyArray<DeviceRequirement>(m_DeviceRequirements ?? new DeviceRequirement[0]); }
 		}
-
-		public bool SupportsDevice(InputDevice device) {
-			foreach (var r in deviceRequirements) {
-				var results = new List<InputControl>();
-				InputControlPath.CollectMatches(r.controlPath, device, results);
-				if (results.Contains(device)) {
-					return true;
-				}
-			}
-			return false;
-		}
 	}
 
 	public class InputActionAsset : ScriptableObject, IEnumerable<InputAction> {
-		public const string Extension = "inputactions";
-
 		internal readonly List<InputActionMap> m_ActionMaps = new List<InputActionMap>();
 		internal readonly List<InputControlScheme> m_ControlSchemes = new List<InputControlScheme>();
-
-		public ReadOnlyArray<InputActionMap> actionMaps {
-			get { return new ReadOnlyArray<InputActionMap>(m_ActionMaps); }
-		}
 
 		public ReadOnlyArray<InputControlScheme> controlSchemes {
 			get { return new ReadOnlyArray<InputControlScheme>(m_ControlSchemes); }
 		}
-
-		public bool enabled {
-			get { return m_ActionMaps.Exists(m => m.enabled); }
-		}
-
-		public InputBinding? bindingMask { get; set; }
 
 		public ReadOnlyArray<InputDevice>? devices { get; set; }
 
@@ -123,36 +96,6 @@ namespace UnityEngine.InputSystem {
 				throw new ArgumentException("Cannot find action map '" + nameOrId + "' in '" + this + "'", nameof(nameOrId));
 			}
 			return null;
-		}
-
-		public InputControlScheme? FindControlScheme(string name) {
-			int index = FindControlSchemeIndex(name);
-			return index < 0 ? (InputControlScheme?)null : m_ControlSchemes[index];
-		}
-
-		public int FindControlSchemeIndex(string name) {
-			for (int i = 0; i < m_ControlSchemes.Count; i++) {
-				if (string.Equals(m_ControlSchemes[i].name, name, StringComparison.OrdinalIgnoreCase)) {
-					return i;
-				}
-			}
-			return -1;
-		}
-
-		public bool Contains(InputAction action) {
-			return action != null && action.actionMap != null && action.actionMap.asset == this;
-		}
-
-		public void Enable() {
-			foreach (var map in m_ActionMaps) {
-				map.Enable();
-			}
-		}
-
-		public void Disable() {
-			foreach (var map in m_ActionMaps) {
-				map.Disable();
-			}
 		}
 
 		public IEnumerator<InputAction> GetEnumerator() {

@@ -12,9 +12,7 @@ namespace UnityEngine.InputSystem {
 	public static class InputActionRebindingExtensions {
 		[Flags]
 		public enum DisplayStringOptions {
-			DontUseShortDisplayNames = 1 << 0,
 			DontOmitDevice = 1 << 1,
-			DontIncludeInteractions = 1 << 2,
 			IgnoreBindingOverrides = 1 << 3,
 		}
 
@@ -33,41 +31,7 @@ namespace UnityEngine.InputSystem {
 			return action.GetBindingIndex(new InputBinding { groups = group, path = path });
 		}
 
-		public static int GetBindingIndexForControl(this InputAction action, InputControl control) {
-			for (int i = 0; i < action.m_Bindings.Count; i++) {
-				foreach (var c in InputSystem.FindControls(action.m_Bindings[i].effectivePath)) {
-					if (c == control) {
-						return i;
-					}
-				}
-			}
-			return -1;
-		}
-
 		// ---- display strings ----
-
-		public static string GetBindingDisplayString(this InputAction action, DisplayStringOptions options = default, string group = null) {
-			var parts = new List<string>();
-			for (int i = 0; i < action.m_Bindings.Count; i++) {
-				var b = action.m_Bindings[i];
-				if (b.isPartOfComposite) {
-					continue;
-				}
-				if (group != null && !new InputBinding { groups = group }.Matches(b)) {
-					continue;
-				}
-				string s = action.GetBindingDisplayString(i, options);
-				if (!string.IsNullOrEmpty(s)) {
-					parts.Add(s);
-				}
-			}
-			return string.Join(" | ", parts);
-		}
-
-		public static string GetBindingDisplayString(this InputAction action, InputBinding bindingMask, DisplayStringOptions options = default) {
-			int index = action.GetBindingIndex(bindingMask);
-			return index < 0 ? string.Empty : action.GetBindingDisplayString(index, options);
-		}
 
 		public static string GetBindingDisplayString(this InputAction action, int bindingIndex, DisplayStringOptions options = default) {
 			return action.GetBindingDisplayString(bindingIndex, out _, out _, options);
@@ -116,32 +80,6 @@ namespace UnityEngine.InputSystem {
 			action.m_Bindings[bindingIndex] = b;
 		}
 
-		public static void ApplyBindingOverride(this InputAction action, int bindingIndex, InputBinding bindingOverride) {
-			if (bindingIndex < 0 || bindingIndex >= action.m_Bindings.Count) {
-				throw new ArgumentOutOfRangeException(nameof(bindingIndex));
-			}
-			var b = action.m_Bindings[bindingIndex];
-			b.overridePath = bindingOverride.overridePath;
-			b.overrideInteractions = bindingOverride.overrideInteractions;
-			b.overrideProcessors = bindingOverride.overrideProcessors;
-			action.m_Bindings[bindingIndex] = b;
-		}
-
-		public static void ApplyBindingOverride(this InputAction action, string newPath, string group = null, string path = null) {
-			action.ApplyBindingOverride(new InputBinding { overridePath = newPath, groups = group, path = path });
-		}
-
-		// The override's path, groups and id pick the bindings (like a mask); its override fields are applied to them.
-		public static void ApplyBindingOverride(this InputAction action, InputBinding bindingOverride) {
-			var mask = new InputBinding { path = bindingOverride.path, groups = bindingOverride.groups, name = bindingOverride.name };
-			mask.m_IdString = bindingOverride.m_IdString;
-			for (int i = 0; i < action.m_Bindings.Count; i++) {
-				if (mask.Matches(action.m_Bindings[i])) {
-					action.ApplyBindingOverride(i, bindingOverride);
-				}
-			}
-		}
-
 		public static void RemoveBindingOverride(this InputAction action, int bindingIndex) {
 			if (bindingIndex < 0 || bindingIndex >= action.m_Bindings.Count) {
 				throw new ArgumentOutOfRangeException(nameof(bindingIndex));
@@ -151,29 +89,9 @@ namespace UnityEngine.InputSystem {
 			action.m_Bindings[bindingIndex] = b;
 		}
 
-		public static void RemoveBindingOverride(this InputAction action, InputBinding bindingMask) {
-			for (int i = 0; i < action.m_Bindings.Count; i++) {
-				if (bindingMask.Matches(action.m_Bindings[i])) {
-					action.RemoveBindingOverride(i);
-				}
-			}
-		}
-
 		public static void RemoveAllBindingOverrides(this InputAction action) {
 			for (int i = 0; i < action.m_Bindings.Count; i++) {
 				action.RemoveBindingOverride(i);
-			}
-		}
-
-		public static void RemoveAllBindingOverrides(this InputActionAsset actions) {
-			foreach (var action in actions) {
-				action.RemoveAllBindingOverrides();
-			}
-		}
-
-		public static void RemoveAllBindingOverrides(this InputActionMap actions) {
-			foreach (var action in actions) {
-				action.RemoveAllBindingOverrides();
 			}
 		}
 
@@ -266,24 +184,8 @@ namespace UnityEngine.InputSystem {
 			return SaveOverrides(actions);
 		}
 
-		public static string SaveBindingOverridesAsJson(this InputActionMap actions) {
-			return SaveOverrides(actions);
-		}
-
-		public static string SaveBindingOverridesAsJson(this InputAction action) {
-			return SaveOverrides(new[] { action });
-		}
-
 		public static void LoadBindingOverridesFromJson(this InputActionAsset actions, string json, bool removeExisting = true) {
 			LoadOverrides(actions, json, removeExisting);
-		}
-
-		public static void LoadBindingOverridesFromJson(this InputActionMap actions, string json, bool removeExisting = true) {
-			LoadOverrides(actions, json, removeExisting);
-		}
-
-		public static void LoadBindingOverridesFromJson(this InputAction action, string json, bool removeExisting = true) {
-			LoadOverrides(new[] { action }, json, removeExisting);
 		}
 
 		// ---- interactive rebinding ----
@@ -321,7 +223,6 @@ namespace UnityEngine.InputSystem {
 			private readonly List<string> m_ExcludePaths = new List<string>();
 			private readonly List<string> m_IncludePaths = new List<string>();
 			private readonly List<string> m_CancelPaths = new List<string>();
-			private float m_WaitSecondsAfterMatch;
 			private float m_Timeout;
 			private bool m_GeneralizePath = true;
 			private Action<RebindingOperation> m_OnComplete;
@@ -336,12 +237,7 @@ namespace UnityEngine.InputSystem {
 			public bool completed { get; private set; }
 			public bool canceled { get; private set; }
 			public double startTime { get; private set; }
-			public float timeout { get { return m_Timeout; } }
 			public string expectedControlType { get { return m_ExpectedControlType; } }
-
-			public ReadOnlyArray<InputControl> candidates {
-				get { return new ReadOnlyArray<InputControl>(m_Candidates.ToArray()); }
-			}
 
 			public RebindingOperation WithAction(InputAction action) {
 				m_Action = action;
@@ -350,16 +246,6 @@ namespace UnityEngine.InputSystem {
 
 			public RebindingOperation WithTargetBinding(int bindingIndex) {
 				m_TargetBindingIndex = bindingIndex;
-				return this;
-			}
-
-			public RebindingOperation WithBindingGroup(string group) {
-				m_BindingGroup = group;
-				return this;
-			}
-
-			public RebindingOperation WithExpectedControlType(string layoutName) {
-				m_ExpectedControlType = layoutName;
 				return this;
 			}
 
@@ -384,25 +270,6 @@ namespace UnityEngine.InputSystem {
 				return this;
 			}
 
-			public RebindingOperation WithCancelingThrough(InputControl control) {
-				return WithCancelingThrough(control.path);
-			}
-
-			public RebindingOperation WithoutGeneralizingPathOfSelectedControl() {
-				m_GeneralizePath = false;
-				return this;
-			}
-
-			public RebindingOperation WithTimeout(float timeInSeconds) {
-				m_Timeout = timeInSeconds;
-				return this;
-			}
-
-			public RebindingOperation OnMatchWaitForAnother(float seconds) {
-				m_WaitSecondsAfterMatch = seconds;
-				return this;
-			}
-
 			public RebindingOperation OnComplete(Action<RebindingOperation> callback) {
 				m_OnComplete = callback;
 				return this;
@@ -410,16 +277,6 @@ namespace UnityEngine.InputSystem {
 
 			public RebindingOperation OnCancel(Action<RebindingOperation> callback) {
 				m_OnCancel = callback;
-				return this;
-			}
-
-			public RebindingOperation OnPotentialMatch(Action<RebindingOperation> callback) {
-				m_OnPotentialMatch = callback;
-				return this;
-			}
-
-			public RebindingOperation OnApplyBinding(Action<RebindingOperation, string> callback) {
-				m_OnApplyBinding = callback;
 				return this;
 			}
 
@@ -467,24 +324,6 @@ namespace UnityEngine.InputSystem {
 				completed = true;
 				s_Active.Remove(this);
 				m_OnComplete?.Invoke(this);
-			}
-
-			public RebindingOperation Reset() {
-				s_Active.Remove(this);
-				started = completed = canceled = false;
-				selectedControl = null;
-				m_Candidates.Clear();
-				m_Action = null;
-				m_TargetBindingIndex = -1;
-				m_BindingGroup = null;
-				m_ExpectedControlType = null;
-				m_ExcludePaths.Clear();
-				m_IncludePaths.Clear();
-				m_CancelPaths.Clear();
-				m_OnComplete = m_OnCancel = m_OnPotentialMatch = null;
-				m_OnApplyBinding = null;
-				m_GeneralizePath = true;
-				return this;
 			}
 
 			public void Dispose() {

@@ -70,14 +70,6 @@ namespace UnityEngine.InputSystem {
 			get { return m_OverridePath != null || m_OverrideInteractions != null || m_OverrideProcessors != null; }
 		}
 
-		public static InputBinding MaskByGroup(string group) {
-			return new InputBinding { groups = group };
-		}
-
-		public static InputBinding MaskByGroups(params string[] groups) {
-			return new InputBinding { groups = string.Join(Separator.ToString(), groups) };
-		}
-
 		public void RemoveOverrides() {
 			m_OverridePath = null;
 			m_OverrideInteractions = null;
@@ -116,10 +108,6 @@ namespace UnityEngine.InputSystem {
 				}
 			}
 			return true;
-		}
-
-		public string ToDisplayString() {
-			return InputControlPath.ToHumanReadableString(effectivePath);
 		}
 
 		public bool Equals(InputBinding other) {

@@ -20,10 +20,6 @@ namespace UnityEngine.InputSystem {
 
 		public static event Action<InputDevice, InputDeviceChange> onDeviceChange;
 
-		public static string version {
-			get { return "1.7.0"; }
-		}
-
 		static InputSystem() {
 			AddDefaultDevices();
 		}
@@ -43,10 +39,6 @@ namespace UnityEngine.InputSystem {
 			var device = new TDevice();
 			AddDevice(device, name);
 			return device;
-		}
-
-		public static void AddDevice(InputDevice device) {
-			AddDevice(device, null);
 		}
 
 		private static void AddDevice(InputDevice device, string name) {
@@ -79,16 +71,6 @@ namespace UnityEngine.InputSystem {
 			device.OnRemoved();
 			s_PathCache.Clear();
 			onDeviceChange?.Invoke(device, InputDeviceChange.Removed);
-		}
-
-		public static TDevice GetDevice<TDevice>() where TDevice : InputDevice {
-			TDevice result = null;
-			foreach (var d in s_Devices) {
-				if (d is TDevice t) {
-					result = t;
-				}
-			}
-			return result;
 		}
 
 		public static InputDevice GetDevice(string nameOrLayout) {
@@ -158,8 +140,6 @@ namespace UnityEngine.InputSystem {
 	}
 
 	public static class InputControlPath {
-		public const char Separator = '/';
-
 		internal static bool DeviceHasLayout(InputDevice device, string layout) {
 			Type t = device.GetType();
 			while (t != null && t != typeof(InputControl)) {

@@ -13,7 +13,6 @@ namespace UnityEngine.InputSystem.UI {
 		[SerializeField] private InputActionReference m_PointAction;
 		[SerializeField] private InputActionReference m_LeftClickAction;
 		[SerializeField] private InputActionReference m_ScrollWheelAction;
-		[SerializeField] private bool m_DeselectOnBackgroundClick = true;
 
 		private MoveDirection m_LastMoveDirection = MoveDirection.None;
 		private int m_ConsecutiveMoveCount;
@@ -21,7 +20,6 @@ namespace UnityEngine.InputSystem.UI {
 
 		public float moveRepeatDelay { get { return m_MoveRepeatDelay; } set { m_MoveRepeatDelay = value; } }
 		public float moveRepeatRate { get { return m_MoveRepeatRate; } set { m_MoveRepeatRate = value; } }
-		public bool deselectOnBackgroundClick { get { return m_DeselectOnBackgroundClick; } set { m_DeselectOnBackgroundClick = value; } }
 
 		public InputActionAsset actionsAsset {
 			get { return m_ActionsAsset; }

@@ -5,15 +5,11 @@ using UnityEngine.InputSystem.UI;
 using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem {
-	public enum PlayerNotifications { SendMessages, BroadcastMessages, InvokeUnityEvents, InvokeCSharpEvents }
-
 	public class PlayerInput : MonoBehaviour {
 		[SerializeField] internal InputActionAsset m_Actions;
 		[SerializeField] internal string m_DefaultControlScheme;
 		[SerializeField] internal string m_DefaultActionMap;
-		[SerializeField] internal bool m_NeverAutoSwitchControlSchemes;
 		[SerializeField] internal InputSystemUIInputModule m_UIInputModule;
-		[SerializeField] internal PlayerNotifications m_NotificationBehavior;
 
 		[NonSerialized] private string m_CurrentControlScheme;
 		[NonSerialized] private InputActionMap m_CurrentActionMap;
@@ -40,64 +36,8 @@ namespace UnityEngine.InputSystem {
 			get { return m_CurrentControlScheme; }
 		}
 
-		public string defaultControlScheme {
-			get { return m_DefaultControlScheme; }
-			set { m_DefaultControlScheme = value; }
-		}
-
-		public string defaultActionMap {
-			get { return m_DefaultActionMap; }
-			set { m_DefaultActionMap = value; }
-		}
-
-		public bool neverAutoSwitchControlSchemes {
-			get { return m_NeverAutoSwitchControlSchemes; }
-			set { m_NeverAutoSwitchControlSchemes = value; }
-		}
-
-		public PlayerNotifications notificationBehavior {
-			get { return m_NotificationBehavior; }
-			set { m_NotificationBehavior = value; }
-		}
-
-		public InputSystemUIInputModule uiInputModule {
-			get { return m_UIInputModule; }
-			set {
-				m_UIInputModule = value;
-				if (value != null && m_Actions != null) {
-					value.actionsAsset = m_Actions;
-				}
-			}
-		}
-
-		public InputActionMap currentActionMap {
-			get { return m_CurrentActionMap; }
-			set {
-				if (m_CurrentActionMap == value) {
-					return;
-				}
-				m_CurrentActionMap?.Disable();
-				m_CurrentActionMap = value;
-				if (m_InputActive) {
-					m_CurrentActionMap?.Enable();
-				}
-			}
-		}
-
 		public ReadOnlyArray<InputDevice> devices {
 			get { return new ReadOnlyArray<InputDevice>(m_PairedDevices.ToArray()); }
-		}
-
-		public int playerIndex {
-			get { return 0; }
-		}
-
-		public bool inputIsActive {
-			get { return m_InputActive; }
-		}
-
-		public bool hasMissingRequiredDevices {
-			get { return false; }
 		}
 
 		public void ActivateInput() {
@@ -111,10 +51,6 @@ namespace UnityEngine.InputSystem {
 		public void DeactivateInput() {
 			m_CurrentActionMap?.Disable();
 			m_InputActive = false;
-		}
-
-		public void SwitchCurrentActionMap(string mapNameOrId) {
-			currentActionMap = m_Actions != null ? m_Actions.FindActionMap(mapNameOrId) : null;
 		}
 
 		public void SwitchCurrentControlScheme(string controlScheme, params InputDevice[] devices) {
@@ -191,10 +127,6 @@ namespace UnityEngine.InputSystem {
 		[SerializeField] internal InputActionAsset m_Asset;
 		[NonSerialized] private InputAction m_Action;
 
-		public InputActionAsset asset {
-			get { return m_Asset; }
-		}
-
 		public InputAction action {
 			get { return m_Action; }
 		}
@@ -204,15 +136,6 @@ namespace UnityEngine.InputSystem {
 			m_Asset = action?.actionMap?.asset;
 		}
 
-		public void Set(InputActionAsset asset, string mapName, string actionName) {
-			m_Asset = asset;
-			m_Action = asset.FindActionMap(mapName, true).FindAction(actionName, true);
-		}
-
-		public InputAction ToInputAction() {
-			return action;
-		}
-
 		public static InputActionReference Create(InputAction action) {
 			if (action == null) {
 				return null;
@@ -220,10 +143,6 @@ namespace UnityEngine.InputSystem {
 			var reference = CreateInstance<InputActionReference>();
 			reference.Set(action);
 			return reference;
-		}
-
-		public static implicit operator InputAction(InputActionReference reference) {
-			return reference?.action;
 		}
 	}
 }

@@ -23,18 +23,6 @@ namespace UnityEngine.InputSystem.Utilities {
 			}
 		}
 
-		public TValue[] ToArray() {
-			var result = new TValue[Count];
-			for (int i = 0; i < Count; i++) {
-				result[i] = m_Array[i];
-			}
-			return result;
-		}
-
-		public int IndexOf(TValue value) {
-			return m_Array == null ? -1 : m_Array.IndexOf(value);
-		}
-
 		public IEnumerator<TValue> GetEnumerator() {
 			for (int i = 0; i < Count; i++) {
 				yield return m_Array[i];
@@ -43,10 +31,6 @@ namespace UnityEngine.InputSystem.Utilities {
 
 		IEnumerator IEnumerable.GetEnumerator() {
 			return GetEnumerator();
-		}
-
-		public static implicit operator ReadOnlyArray<TValue>(TValue[] array) {
-			return new ReadOnlyArray<TValue>(array);
 		}
 	}
 }
