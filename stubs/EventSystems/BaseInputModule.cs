@@ -11,28 +11,6 @@ namespace UnityEngine.EventSystems {
 
 		public abstract void Process();
 
-		public virtual bool IsModuleSupported() {
-			return true;
-		}
-
-		public virtual bool ShouldActivateModule() {
-			return enabled && gameObject.activeInHierarchy;
-		}
-
-		public virtual void ActivateModule() { }
-
-		public virtual void DeactivateModule() { }
-
-		public virtual void UpdateModule() { }
-
-		public virtual bool IsPointerOverGameObject(int pointerId) {
-			return false;
-		}
-
-		protected static MoveDirection DetermineMoveDirection(float x, float y) {
-			return DetermineMoveDirection(x, y, 0.6f);
-		}
-
 		protected static MoveDirection DetermineMoveDirection(float x, float y, float deadZone) {
 			if (new Vector2(x, y).sqrMagnitude < deadZone * deadZone) {
 				return MoveDirection.None;

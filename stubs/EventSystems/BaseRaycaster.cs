@@ -3,8 +3,5 @@ using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems {
 	public abstract class BaseRaycaster : UIBehaviour {
-		public abstract Camera eventCamera { get; }
-
-		public virtual void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList) { }
 	}
 }

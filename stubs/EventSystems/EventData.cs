@@ -10,14 +10,6 @@ namespace UnityEngine.EventSystems {
 		public virtual void Reset() {
 			m_Used = false;
 		}
-
-		public virtual void Use() {
-			m_Used = true;
-		}
-
-		public virtual bool used {
-			get { return m_Used; }
-		}
 	}
 
 	public class BaseEventData : AbstractEventData {
@@ -25,10 +17,6 @@ namespace UnityEngine.EventSystems {
 
 		public BaseEventData(EventSystem eventSystem) {
 			m_EventSystem = eventSystem;
-		}
-
-		public BaseInputModule currentInputModule {
-			get { return m_EventSystem != null ? m_EventSystem.currentInputModule : null; }
 		}
 
 		public GameObject selectedObject {
@@ -50,56 +38,19 @@ namespace UnityEngine.EventSystems {
 		}
 	}
 
-	public struct RaycastResult {
-		public GameObject gameObject;
-		public float distance;
-		public int index;
-		public Vector3 worldPosition;
-		public Vector3 worldNormal;
-		public Vector2 screenPosition;
-		public bool isValid {
-			get { return gameObject != null; }
-		}
-	}
-
 	public class PointerEventData : BaseEventData {
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
-		public enum FramePressState { Pressed, Released, PressedAndReleased, NotChanged }
+		public enum InputButton { Left = 0, Right = 1 }
 
-		public GameObject pointerEnter { get; set; }
-		public GameObject lastPress { get; private set; }
-		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
-		public GameObject pointerClick { get; set; }
-		public GameObject pointerPress { get; set; }
-		public RaycastResult pointerCurrentRaycast { get; set; }
-		public RaycastResult pointerPressRaycast { get; set; }
-		public List<GameObject> hovered = new List<GameObject>();
-		public bool eligibleForClick { get; set; }
-		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public float clickTime { get; set; }
-		public int clickCount { get; set; }
 		public Vector2 scrollDelta { get; set; }
-		public bool useDragThreshold { get; set; }
-		public bool dragging { get; set; }
 		public InputButton button { get; set; }
 
 		public Camera enterEventCamera {
 			get { return null; }
 		}
 
-		public Camera pressEventCamera {
-			get { return null; }
-		}
-
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) {
-			eligibleForClick = false;
-			pointerId = -1;
-			clickCount = 0;
-			useDragThreshold = true;
 		}
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine.EventSystems {
 
 		[SerializeField] private GameObject m_FirstSelected;
 		[SerializeField] private bool m_sendNavigationEvents = true;
-		[SerializeField] private int m_DragThreshold = 10;
 
 		private GameObject m_CurrentSelected;
 		private BaseEventData m_DummyData;
@@ -29,26 +28,12 @@ namespace UnityEngine.EventSystems {
 			set { m_sendNavigationEvents = value; }
 		}
 
-		public int pixelDragThreshold {
-			get { return m_DragThreshold; }
-			set { m_DragThreshold = value; }
-		}
-
-		public GameObject firstSelectedGameObject {
-			get { return m_FirstSelected; }
-			set { m_FirstSelected = value; }
-		}
-
 		public GameObject currentSelectedGameObject {
 			get { return m_CurrentSelected; }
 		}
 
 		public bool alreadySelecting {
 			get { return m_SelectionGuard; }
-		}
-
-		public bool isFocused {
-			get { return true; }
 		}
 
 		public BaseInputModule currentInputModule {
@@ -89,19 +74,6 @@ namespace UnityEngine.EventSystems {
 
 		public void SetSelectedGameObject(GameObject selected) {
 			SetSelectedGameObject(selected, baseEventDataCache);
-		}
-
-		public bool IsPointerOverGameObject() {
-			return false;
-		}
-
-		public bool IsPointerOverGameObject(int pointerId) {
-			return false;
-		}
-
-		// Nothing is drawn, so a raycast finds nothing.
-		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults) {
-			raycastResults.Clear();
 		}
 
 		protected override void OnEnable() {

@@ -9,16 +9,6 @@ namespace UnityEngine.EventSystems {
 			return data as T;
 		}
 
-		public static EventFunction<IPointerEnterHandler> pointerEnterHandler { get; } = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IBeginDragHandler> beginDragHandler { get; } = (h, d) => h.OnBeginDrag(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IDragHandler> dragHandler { get; } = (h, d) => h.OnDrag(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IEndDragHandler> endDragHandler { get; } = (h, d) => h.OnEndDrag(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
-		public static EventFunction<IUpdateSelectedHandler> updateSelectedHandler { get; } = (h, d) => h.OnUpdateSelected(d);
 		public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
 		public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
 		public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
@@ -56,34 +46,6 @@ namespace UnityEngine.EventSystems {
 				}
 			}
 			return handlers.Exists(h => h is T);
-		}
-
-		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler {
-			var handlers = new List<IEventSystemHandler>();
-			GetEventList(go, handlers);
-			return handlers.Exists(h => h is T);
-		}
-
-		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler {
-			if (root == null) {
-				return null;
-			}
-			Transform t = root.transform;
-			while (t != null) {
-				if (CanHandleEvent<T>(t.gameObject)) {
-					return t.gameObject;
-				}
-				t = t.parent;
-			}
-			return null;
-		}
-
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler {
-			var handler = GetEventHandler<T>(root);
-			if (handler != null) {
-				Execute(handler, eventData, callbackFunction);
-			}
-			return handler;
 		}
 	}
 }

@@ -15,9 +15,5 @@ namespace UnityEngine.EventSystems {
 		public virtual bool IsActive() {
 			return isActiveAndEnabled;
 		}
-
-		public bool IsDestroyed() {
-			return this == null;
-		}
 	}
 }

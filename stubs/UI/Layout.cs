@@ -162,9 +162,5 @@ namespace UnityEngine.UI {
 
 		public bool ignoreReversedGraphics { get { return m_IgnoreReversedGraphics; } set { m_IgnoreReversedGraphics = value; } }
 		public BlockingObjects blockingObjects { get { return m_BlockingObjects; } set { m_BlockingObjects = value; } }
-
-		public override Camera eventCamera {
-			get { return null; }
-		}
 	}
 }

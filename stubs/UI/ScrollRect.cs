@@ -4,7 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
-	public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler {
+	public class ScrollRect : UIBehaviour {
 		public enum MovementType { Unrestricted, Elastic, Clamped }
 		public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
-	public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler {
+	public class Selectable : UIBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler {
 		public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
 		protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
