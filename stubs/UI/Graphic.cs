@@ -9,7 +9,6 @@ namespace UnityEngine.UI {
 
 		[SerializeField] protected Material m_Material;
 		[SerializeField] private Color m_Color = Color.white;
-		[SerializeField] private bool m_RaycastTarget = true;
 
 		[System.NonSerialized] private bool m_VertsDirty;
 		[System.NonSerialized] private bool m_MaterialDirty;
@@ -35,11 +34,6 @@ namespace UnityEngine.UI {
 			}
 		}
 
-		public virtual bool raycastTarget {
-			get { return m_RaycastTarget; }
-			set { m_RaycastTarget = value; }
-		}
-
 		public virtual Material defaultMaterial {
 			get { return defaultGraphicMaterial; }
 		}
@@ -55,36 +49,12 @@ namespace UnityEngine.UI {
 			}
 		}
 
-		public virtual Material materialForRendering {
-			get { return material; }
-		}
-
-		public virtual Texture mainTexture {
-			get { return null; }
-		}
-
 		public RectTransform rectTransform {
 			get { return transform as RectTransform; }
 		}
 
 		public Canvas canvas {
 			get { return GetComponentInParent<Canvas>(); }
-		}
-
-		public CanvasRenderer canvasRenderer {
-			get { return GetComponent<CanvasRenderer>(); }
-		}
-
-		public int depth {
-			get { return -1; }
-		}
-
-		public bool isVerticesDirty {
-			get { return m_VertsDirty; }
-		}
-
-		public bool isMaterialDirty {
-			get { return m_MaterialDirty; }
 		}
 
 		public virtual void SetAllDirty() {
@@ -107,16 +77,6 @@ namespace UnityEngine.UI {
 
 		public virtual void SetNativeSize() { }
 
-		// Builds the mesh the way a canvas rebuild would; the stand-in only calls it on request.
-		public virtual void Rebuild() {
-			using (var vh = new VertexHelper()) {
-				OnPopulateMesh(vh);
-			}
-			m_VertsDirty = false;
-			m_MaterialDirty = false;
-			m_LayoutDirty = false;
-		}
-
 		protected virtual void OnPopulateMesh(VertexHelper vh) {
 			vh.Clear();
 		}
@@ -132,32 +92,10 @@ namespace UnityEngine.UI {
 				SetVerticesDirty();
 			}
 		}
-
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) {
-			CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
-		}
-
-		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB) {
-		}
-
-		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) {
-			var renderer = canvasRenderer;
-			if (renderer != null) {
-				renderer.SetAlpha(alpha);
-			}
-		}
-
-		public virtual bool Raycast(Vector2 sp, Camera eventCamera) {
-			return false;
-		}
 	}
 
 	public abstract class MaskableGraphic : Graphic {
-		[System.Serializable]
-		public class CullStateChangedEvent : UnityEvent<bool> { }
-
 		[SerializeField] private bool m_Maskable = true;
-		[SerializeField] private CullStateChangedEvent m_OnCullStateChanged = new CullStateChangedEvent();
 
 		public bool maskable {
 			get { return m_Maskable; }
@@ -169,24 +107,5 @@ namespace UnityEngine.UI {
 				SetMaterialDirty();
 			}
 		}
-
-		public CullStateChangedEvent onCullStateChanged {
-			get { return m_OnCullStateChanged; }
-			set { m_OnCullStateChanged = value; }
-		}
-
-		public virtual Material GetModifiedMaterial(Material baseMaterial) {
-			return baseMaterial;
-		}
-
-		public virtual void RecalculateClipping() { }
-
-		public virtual void RecalculateMasking() {
-			SetMaterialDirty();
-		}
-
-		public virtual void Cull(Rect clipRect, bool validRect) { }
-
-		public virtual void SetClipRect(Rect clipRect, bool validRect) { }
 	}
 }

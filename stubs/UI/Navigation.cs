@@ -21,7 +21,6 @@ namespace UnityEngine.UI {
 		[SerializeField] private Selectable m_SelectOnRight;
 
 		public Mode mode { get { return m_Mode; } set { m_Mode = value; } }
-		public bool wrapAround { get { return m_WrapAround; } set { m_WrapAround = value; } }
 		public Selectable selectOnUp { get { return m_SelectOnUp; } set { m_SelectOnUp = value; } }
 		public Selectable selectOnDown { get { return m_SelectOnDown; } set { m_SelectOnDown = value; } }
 		public Selectable selectOnLeft { get { return m_SelectOnLeft; } set { m_SelectOnLeft = value; } }

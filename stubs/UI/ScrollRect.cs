@@ -6,7 +6,6 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI {
 	public class ScrollRect : UIBehaviour {
 		public enum MovementType { Unrestricted, Elastic, Clamped }
-		public enum ScrollbarVisibility { Permanent, AutoHide, AutoHideAndExpandViewport }
 
 		[Serializable]
 		public class ScrollRectEvent : UnityEvent<Vector2> { }
@@ -15,9 +14,6 @@ namespace UnityEngine.UI {
 		[SerializeField] private bool m_Horizontal = true;
 		[SerializeField] private bool m_Vertical = true;
 		[SerializeField] private MovementType m_MovementType = MovementType.Elastic;
-		[SerializeField] private float m_Elasticity = 0.1f;
-		[SerializeField] private bool m_Inertia = true;
-		[SerializeField] private float m_DecelerationRate = 0.135f;
 		[SerializeField] private float m_ScrollSensitivity = 1.0f;
 		[SerializeField] private RectTransform m_Viewport;
 		[SerializeField] private ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
@@ -25,16 +21,6 @@ namespace UnityEngine.UI {
 		private Vector2 m_Velocity;
 
 		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-		public bool horizontal { get { return m_Horizontal; } set { m_Horizontal = value; } }
-		public bool vertical { get { return m_Vertical; } set { m_Vertical = value; } }
-		public MovementType movementType { get { return m_MovementType; } set { m_MovementType = value; } }
-		public float elasticity { get { return m_Elasticity; } set { m_Elasticity = value; } }
-		public bool inertia { get { return m_Inertia; } set { m_Inertia = value; } }
-		public float decelerationRate { get { return m_DecelerationRate; } set { m_DecelerationRate = value; } }
-		public float scrollSensitivity { get { return m_ScrollSensitivity; } set { m_ScrollSensitivity = value; } }
-		public RectTransform viewport { get { return m_Viewport; } set { m_Viewport = value; } }
-		public ScrollRectEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-		public Vector2 velocity { get { return m_Velocity; } set { m_Velocity = value; } }
 
 		protected RectTransform viewRect {
 			get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; }
@@ -115,10 +101,6 @@ namespace UnityEngine.UI {
 				m_Content.anchoredPosition = position;
 				m_OnValueChanged.Invoke(normalizedPosition);
 			}
-		}
-
-		public virtual void StopMovement() {
-			m_Velocity = Vector2.zero;
 		}
 
 		public virtual void OnScroll(PointerEventData data) {

@@ -4,14 +4,11 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
 	public class Selectable : UIBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler {
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
 		protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
 
 		private static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
 		[SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
-		[SerializeField] private Transition m_Transition = Transition.ColorTint;
 		[SerializeField] private bool m_Interactable = true;
 		[SerializeField] private Graphic m_TargetGraphic;
 
@@ -19,27 +16,9 @@ namespace UnityEngine.UI {
 		private bool isPointerDown { get; set; }
 		private bool hasSelection { get; set; }
 
-		public static Selectable[] allSelectablesArray {
-			get { return s_Selectables.ToArray(); }
-		}
-
-		public static int allSelectableCount {
-			get { return s_Selectables.Count; }
-		}
-
 		public Navigation navigation {
 			get { return m_Navigation; }
 			set { m_Navigation = value; }
-		}
-
-		public Transition transition {
-			get { return m_Transition; }
-			set { m_Transition = value; }
-		}
-
-		public Graphic targetGraphic {
-			get { return m_TargetGraphic; }
-			set { m_TargetGraphic = value; }
 		}
 
 		public Image image {
@@ -128,14 +107,6 @@ namespace UnityEngine.UI {
 
 		protected virtual void DoStateTransition(SelectionState state, bool instant) { }
 
-		protected bool IsHighlighted() {
-			return IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-		}
-
-		protected bool IsPressed() {
-			return IsActive() && IsInteractable() && isPointerDown;
-		}
-
 		public Selectable FindSelectable(Vector3 dir) {
 			dir = dir.normalized;
 			Vector3 pos = transform.position;
@@ -223,25 +194,6 @@ namespace UnityEngine.UI {
 					Navigate(eventData, FindSelectableOnDown());
 					break;
 			}
-		}
-
-		public virtual void OnPointerDown(PointerEventData eventData) {
-			if (eventData.button != PointerEventData.InputButton.Left) {
-				return;
-			}
-			if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null) {
-				EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-			}
-			isPointerDown = true;
-			OnSetProperty();
-		}
-
-		public virtual void OnPointerUp(PointerEventData eventData) {
-			if (eventData.button != PointerEventData.InputButton.Left) {
-				return;
-			}
-			isPointerDown = false;
-			OnSetProperty();
 		}
 
 		public virtual void OnPointerEnter(PointerEventData eventData) {

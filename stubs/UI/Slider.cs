@@ -10,18 +10,12 @@ namespace UnityEngine.UI {
 		[Serializable]
 		public class SliderEvent : UnityEvent<float> { }
 
-		[SerializeField] private RectTransform m_FillRect;
-		[SerializeField] private RectTransform m_HandleRect;
 		[SerializeField] private Direction m_Direction = Direction.LeftToRight;
 		[SerializeField] private float m_MinValue = 0;
 		[SerializeField] private float m_MaxValue = 1;
 		[SerializeField] private bool m_WholeNumbers = false;
 		[SerializeField] protected float m_Value;
 		[SerializeField] private SliderEvent m_OnValueChanged = new SliderEvent();
-
-		public RectTransform fillRect { get { return m_FillRect; } set { m_FillRect = value; } }
-		public RectTransform handleRect { get { return m_HandleRect; } set { m_HandleRect = value; } }
-		public Direction direction { get { return m_Direction; } set { m_Direction = value; } }
 
 		public float minValue {
 			get { return m_MinValue; }
@@ -43,16 +37,6 @@ namespace UnityEngine.UI {
 			set { Set(value, true); }
 		}
 
-		public float normalizedValue {
-			get {
-				if (Mathf.Approximately(minValue, maxValue)) {
-					return 0;
-				}
-				return Mathf.InverseLerp(minValue, maxValue, value);
-			}
-			set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-		}
-
 		public SliderEvent onValueChanged {
 			get { return m_OnValueChanged; }
 			set { m_OnValueChanged = value; }
@@ -60,10 +44,6 @@ namespace UnityEngine.UI {
 
 		private float stepSize {
 			get { return wholeNumbers ? 1 : (maxValue - minValue) * 0.1f; }
-		}
-
-		public virtual void SetValueWithoutNotify(float input) {
-			Set(input, false);
 		}
 
 		private float ClampValue(float input) {
