@@ -3,21 +3,6 @@ using System;
 
 namespace Steamworks
 {
-	public struct AppId_t
-	{
-		public uint m_AppId;
-
-		public AppId_t(uint value)
-		{
-			m_AppId = value;
-		}
-
-		public override string ToString()
-		{
-			return m_AppId.ToString();
-		}
-	}
-
 	public struct CSteamID
 	{
 		public ulong m_SteamID;
@@ -39,19 +24,6 @@ namespace Steamworks
 		{
 			return false;
 		}
-
-		public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
-		{
-			return false;
-		}
-
-		public static void RunCallbacks()
-		{
-		}
-
-		public static void Shutdown()
-		{
-		}
 	}
 
 	public static class SteamUser
@@ -64,11 +36,6 @@ namespace Steamworks
 
 	public static class SteamUserStats
 	{
-		public static bool RequestCurrentStats()
-		{
-			return false;
-		}
-
 		public static bool GetAchievement(string pchName, out bool pbAchieved)
 		{
 			pbAchieved = false;
