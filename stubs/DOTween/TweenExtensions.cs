@@ -70,12 +70,6 @@ namespace DG.Tweening
 			return t;
 		}
 
-		public static T Play<T>(this T t) where T : Tween
-		{
-			if (t != null && t.active && !t.isComplete) t.isPlaying = true;
-			return t;
-		}
-
 		public static void Restart(this Tween t)
 		{
 			if (t != null) t.DoRestart();
@@ -84,21 +78,6 @@ namespace DG.Tweening
 		public static void Kill(this Tween t, bool complete = false)
 		{
 			if (t != null) t.DoKill(complete);
-		}
-
-		public static void Complete(this Tween t)
-		{
-			if (t != null) t.DoComplete();
-		}
-
-		public static bool IsActive(this Tween t)
-		{
-			return t != null && t.active;
-		}
-
-		public static bool IsPlaying(this Tween t)
-		{
-			return t != null && t.active && t.isPlaying && !t.isComplete;
 		}
 
 		public static CustomYieldInstruction WaitForCompletion(this Tween t)
