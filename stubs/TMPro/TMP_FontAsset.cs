@@ -3,11 +3,8 @@ using UnityEngine;
 
 namespace TMPro {
 	public abstract class TMP_Asset : ScriptableObject {
-		public int hashCode;
 		public Material material;
 	}
 
 	public class TMP_FontAsset : TMP_Asset { }
-
-	public class TMP_SpriteAsset : TMP_Asset { }
 }

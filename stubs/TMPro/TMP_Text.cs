@@ -14,17 +14,10 @@ namespace TMPro {
 		[SerializeField] protected TMP_FontAsset m_fontAsset;
 		[SerializeField] protected Material m_sharedMaterial;
 		[SerializeField] protected float m_fontSize = 36;
-		[SerializeField] protected float m_fontSizeMin = 18;
-		[SerializeField] protected float m_fontSizeMax = 72;
-		[SerializeField] protected bool m_enableAutoSizing;
 		[SerializeField] protected TextAlignmentOptions m_textAlignment = TextAlignmentOptions.TopLeft;
-		[SerializeField] protected FontStyles m_fontStyle = FontStyles.Normal;
 		[SerializeField] protected bool m_isRichText = true;
 		[SerializeField] protected bool m_enableWordWrapping = true;
 		[SerializeField] protected int m_maxVisibleCharacters = 99999;
-		[SerializeField] protected int m_maxVisibleLines = 99999;
-		[SerializeField] protected float m_characterSpacing;
-		[SerializeField] protected float m_lineSpacing;
 
 		[NonSerialized] private Material m_fontMaterialInstance;
 		[NonSerialized] protected TMP_TextInfo m_textInfo;
@@ -39,11 +32,6 @@ namespace TMPro {
 				m_text = value ?? string.Empty;
 				MarkChanged();
 			}
-		}
-
-		public bool havePropertiesChanged {
-			get { return m_havePropertiesChanged; }
-			set { m_havePropertiesChanged = value; if (value) { SetVerticesDirty(); } }
 		}
 
 		public TMP_FontAsset font {
@@ -61,17 +49,6 @@ namespace TMPro {
 			set { m_sharedMaterial = value; m_fontMaterialInstance = null; SetMaterialDirty(); }
 		}
 
-		// Like TMP, the first read makes an instance of the shared material for this text only.
-		public virtual Material fontMaterial {
-			get {
-				if (m_fontMaterialInstance == null && fontSharedMaterial != null) {
-					m_fontMaterialInstance = new Material(fontSharedMaterial);
-				}
-				return m_fontMaterialInstance;
-			}
-			set { m_fontMaterialInstance = value; SetMaterialDirty(); }
-		}
-
 		public override Material material {
 			get { return fontSharedMaterial != null ? fontSharedMaterial : base.material; }
 			set { fontSharedMaterial = value; }
@@ -87,17 +64,8 @@ namespace TMPro {
 		}
 
 		public float fontSize { get { return m_fontSize; } set { m_fontSize = value; MarkChanged(); } }
-		public float fontSizeMin { get { return m_fontSizeMin; } set { m_fontSizeMin = value; MarkChanged(); } }
-		public float fontSizeMax { get { return m_fontSizeMax; } set { m_fontSizeMax = value; MarkChanged(); } }
-		public bool enableAutoSizing { get { return m_enableAutoSizing; } set { m_enableAutoSizing = value; MarkChanged(); } }
 		public TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; MarkChanged(); } }
-		public FontStyles fontStyle { get { return m_fontStyle; } set { m_fontStyle = value; MarkChanged(); } }
-		public bool richText { get { return m_isRichText; } set { m_isRichText = value; MarkChanged(); } }
-		public bool enableWordWrapping { get { return m_enableWordWrapping; } set { m_enableWordWrapping = value; MarkChanged(); } }
 		public int maxVisibleCharacters { get { return m_maxVisibleCharacters; } set { m_maxVisibleCharacters = value; MarkChanged(); } }
-		public int maxVisibleLines { get { return m_maxVisibleLines; } set { m_maxVisibleLines = value; MarkChanged(); } }
-		public float characterSpacing { get { return m_characterSpacing; } set { m_characterSpacing = value; MarkChanged(); } }
-		public float lineSpacing { get { return m_lineSpacing; } set { m_lineSpacing = value; MarkChanged(); } }
 
 		public TMP_TextInfo textInfo {
 			get {
@@ -124,14 +92,6 @@ namespace TMPro {
 
 		// ---- text setting ----
 
-		public void SetText(string sourceText) {
-			text = sourceText;
-		}
-
-		public void SetText(string sourceText, bool syncTextInputBox) {
-			text = sourceText;
-		}
-
 		public void SetText(string sourceText, float arg0) {
 			text = FormatText(sourceText, arg0);
 		}
@@ -142,14 +102,6 @@ namespace TMPro {
 
 		public void SetText(string sourceText, float arg0, float arg1, float arg2) {
 			text = FormatText(sourceText, arg0, arg1, arg2);
-		}
-
-		public void SetText(string sourceText, float arg0, float arg1, float arg2, float arg3) {
-			text = FormatText(sourceText, arg0, arg1, arg2, arg3);
-		}
-
-		public void SetText(StringBuilder sourceText) {
-			text = sourceText == null ? string.Empty : sourceText.ToString();
 		}
 
 		// TMP's numeric placeholders: {i} gives the value without decimals, {i:N} or {i.00} gives N decimals.
@@ -253,14 +205,6 @@ namespace TMPro {
 			return rt != null ? rt.rect.width : 0;
 		}
 
-		public Vector2 GetPreferredValues() {
-			return GetPreferredValues(m_text, 0, 0);
-		}
-
-		public Vector2 GetPreferredValues(float width, float height) {
-			return GetPreferredValues(m_text, width, height);
-		}
-
 		public Vector2 GetPreferredValues(string text) {
 			return GetPreferredValues(text, 0, 0);
 		}
@@ -327,14 +271,6 @@ namespace TMPro {
 
 		protected override void OnDisable() {
 			base.OnDisable();
-		}
-	}
-
-	public class TextMeshPro : TMP_Text {
-		public int sortingOrder { get; set; }
-
-		protected override void Awake() {
-			base.Awake();
 		}
 	}
 }

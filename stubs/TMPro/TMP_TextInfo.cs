@@ -10,10 +10,8 @@ namespace TMPro {
 	public class TMP_TextInfo {
 		public TMP_Text textComponent;
 		public int characterCount;
-		public int spriteCount;
 		public int spaceCount;
 		public int wordCount;
-		public int linkCount;
 		public int lineCount;
 		public int pageCount;
 		public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
