@@ -72,8 +72,6 @@ namespace Spine
 		public EventData Data { get; }
 		public float Time { get; }
 		public int Int { get; set; }
-		public float Float { get; set; }
-		public string String { get; set; }
 
 		public override string ToString()
 		{
@@ -150,16 +148,6 @@ namespace Spine
 
 		public string Name { get; set; }
 
-		public IEnumerable<Animation> Animations
-		{
-			get { return animations.Values; }
-		}
-
-		public IEnumerable<Skin> Skins
-		{
-			get { return skins.Values; }
-		}
-
 		public Animation FindAnimation(string animationName)
 		{
 			if (animationName == null) throw new ArgumentNullException(nameof(animationName));
@@ -223,7 +211,6 @@ namespace Spine
 		public SkeletonData Data { get; }
 		public Skin Skin { get; set; }
 		public float ScaleX { get; set; } = 1f;
-		public float ScaleY { get; set; } = 1f;
 
 		public Slot FindSlot(string slotName)
 		{
@@ -250,11 +237,6 @@ namespace Spine
 		public void SetSkin(Skin newSkin)
 		{
 			Skin = newSkin;
-		}
-
-		public void SetSkin(string skinName)
-		{
-			Skin = Data.FindSkin(skinName);
 		}
 
 		public void SetSlotsToSetupPose()

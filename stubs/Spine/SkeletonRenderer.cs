@@ -125,8 +125,6 @@ namespace Spine.Unity
 	public class SkeletonAnimation : SkeletonRenderer
 	{
 		public float timeScale = 1f;
-		public bool loop;
-		[SerializeField] protected string _animationName;
 
 		public AnimationState AnimationState
 		{
@@ -136,21 +134,6 @@ namespace Spine.Unity
 		public AnimationState state
 		{
 			get { return Runtime.State; }
-		}
-
-		public string AnimationName
-		{
-			get
-			{
-				var entry = AnimationState.GetCurrent(0);
-				return entry == null || entry.Animation == null ? null : entry.Animation.Name;
-			}
-			set
-			{
-				_animationName = value;
-				if (string.IsNullOrEmpty(value)) AnimationState.ClearTrack(0);
-				else AnimationState.SetAnimation(0, value, loop);
-			}
 		}
 
 		public override void ClearState()
