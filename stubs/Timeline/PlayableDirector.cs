@@ -34,11 +34,6 @@ namespace UnityEngine.Playables
 			get { return playableAsset == null ? 0.0 : playableAsset.duration; }
 		}
 
-		public void SetGenericBinding(Object key, Object value)
-		{
-			if (key != null) bindings[key] = value;
-		}
-
 		public Object GetGenericBinding(Object key)
 		{
 			return key != null && bindings.TryGetValue(key, out var v) ? v : null;
@@ -82,11 +77,6 @@ namespace UnityEngine.Playables
 			state = PlayState.Paused;
 			run.PauseActive();
 			paused?.Invoke(this);
-		}
-
-		public void Resume()
-		{
-			Play();
 		}
 
 		public void Stop()

@@ -94,11 +94,6 @@ namespace UnityEngine.Playables
 			return new PlayableGraph { data = new GraphData() };
 		}
 
-		public bool IsValid()
-		{
-			return data != null && !data.destroyed;
-		}
-
 		public void Destroy()
 		{
 			if (data == null) return;
@@ -135,11 +130,6 @@ namespace UnityEngine.Playables
 			return new Playable(graph.NewNode(null, inputCount));
 		}
 
-		public bool IsValid()
-		{
-			return node != null && !node.destroyed;
-		}
-
 		public double GetDuration()
 		{
 			return node == null ? 0.0 : node.duration;
@@ -150,11 +140,6 @@ namespace UnityEngine.Playables
 			if (node != null) node.duration = value;
 		}
 
-		public double GetTime()
-		{
-			return node == null ? 0.0 : node.time;
-		}
-
 		public void SetTime(double value)
 		{
 			if (node != null) node.time = value;
@@ -163,11 +148,6 @@ namespace UnityEngine.Playables
 		public int GetInputCount()
 		{
 			return node == null ? 0 : node.inputs.Count;
-		}
-
-		public void SetInputCount(int value)
-		{
-			if (node != null) node.SetInputCount(value);
 		}
 
 		public Playable GetInput(int inputIndex)
@@ -187,11 +167,6 @@ namespace UnityEngine.Playables
 			if (node == null) return;
 			node.SetInputCount(inputIndex + 1);
 			node.weights[inputIndex] = weight;
-		}
-
-		public PlayableGraph GetGraph()
-		{
-			return new PlayableGraph { data = node == null ? null : node.graph };
 		}
 
 		internal void ConnectInput(int inputIndex, Playable input, float weight)
@@ -217,30 +192,9 @@ namespace UnityEngine.Playables
 			return new ScriptPlayable<T>(graph.NewNode(new T(), inputCount));
 		}
 
-		public static ScriptPlayable<T> Create(PlayableGraph graph, T template, int inputCount = 0)
-		{
-			T behaviour = template == null ? new T() : (template is ICloneable c ? (T)c.Clone() : template);
-			return new ScriptPlayable<T>(graph.NewNode(behaviour, inputCount));
-		}
-
 		public T GetBehaviour()
 		{
 			return node == null ? null : node.behaviour as T;
-		}
-
-		public bool IsValid()
-		{
-			return node != null && !node.destroyed;
-		}
-
-		public double GetDuration()
-		{
-			return ((Playable)this).GetDuration();
-		}
-
-		public int GetInputCount()
-		{
-			return ((Playable)this).GetInputCount();
 		}
 
 		public static implicit operator Playable(ScriptPlayable<T> playable)

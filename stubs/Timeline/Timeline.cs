@@ -44,11 +44,6 @@ namespace UnityEngine.Timeline
 	{
 		readonly List<TimelineClip> clips = new List<TimelineClip>();
 
-		public IEnumerable<TimelineClip> GetClips()
-		{
-			return clips.ToArray();
-		}
-
 		internal List<TimelineClip> ClipList
 		{
 			get { return clips; }
