@@ -6,11 +6,8 @@ namespace UnityEngine.Events {
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	public abstract class UnityEventBase {
-		public abstract void RemoveAllListeners();
-		public abstract int GetPersistentEventCount();
 	}
 
 	public abstract class UnityEventBase<TDelegate> : UnityEventBase where TDelegate : Delegate {
@@ -18,18 +15,6 @@ namespace UnityEngine.Events {
 
 		public void AddListener(TDelegate call) {
 			listeners.Add(call);
-		}
-
-		public void RemoveListener(TDelegate call) {
-			listeners.Remove(call);
-		}
-
-		public override void RemoveAllListeners() {
-			listeners.Clear();
-		}
-
-		public override int GetPersistentEventCount() {
-			return 0;
 		}
 
 		// A copy is iterated, so listeners may add or remove listeners while being called.
@@ -52,15 +37,6 @@ namespace UnityEngine.Events {
 		public void Invoke(T0 arg0) {
 			foreach (var l in Snapshot()) {
 				l(arg0);
-			}
-		}
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase<UnityAction<T0, T1>> {
-		public void Invoke(T0 arg0, T1 arg1) {
-			foreach (var l in Snapshot()) {
-				l(arg0, arg1);
 			}
 		}
 	}
