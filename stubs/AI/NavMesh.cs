@@ -32,12 +32,6 @@ namespace UnityEngine.AI
 		{
 			m_Corners = value;
 		}
-
-		public void ClearCorners()
-		{
-			m_Corners = new Vector3[0];
-			status = NavMeshPathStatus.PathInvalid;
-		}
 	}
 
 	public static class NavMesh
@@ -62,8 +56,5 @@ namespace UnityEngine.AI
 
 	public class NavMeshObstacle : Behaviour
 	{
-		public bool carving { get; set; }
-		public Vector3 size { get; set; } = Vector3.one;
-		public Vector3 center { get; set; }
 	}
 }
