@@ -15,24 +15,6 @@ namespace PathologicalGames
 	{
 		readonly Dictionary<string, SpawnPool> pools = new Dictionary<string, SpawnPool>();
 
-		public SpawnPool this[string key]
-		{
-			get
-			{
-				Prune();
-				if (!pools.TryGetValue(key, out var pool))
-				{
-					throw new KeyNotFoundException("A SpawnPool with the name '" + key + "' not found.");
-				}
-				return pool;
-			}
-		}
-
-		public int Count
-		{
-			get { Prune(); return pools.Count; }
-		}
-
 		// Stand-in only: makes a pool named `poolName` on a new GameObject that is kept across scene loads.
 		public SpawnPool Create(string poolName)
 		{

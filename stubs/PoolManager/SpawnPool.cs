@@ -69,34 +69,14 @@ namespace PathologicalGames
 			return inst;
 		}
 
-		public GameObject Spawn(GameObject prefab)
-		{
-			return Spawn(prefab.transform).gameObject;
-		}
-
 		public GameObject Spawn(GameObject prefab, Vector3 pos, Quaternion rot)
 		{
 			return Spawn(prefab.transform, pos, rot, null).gameObject;
 		}
 
-		public GameObject Spawn(GameObject prefab, Vector3 pos, Quaternion rot, Transform parent)
-		{
-			return Spawn(prefab.transform, pos, rot, parent).gameObject;
-		}
-
-		public T Spawn<T>(T prefab) where T : Component
-		{
-			return Spawn(prefab.transform).GetComponent<T>();
-		}
-
 		public T Spawn<T>(T prefab, Vector3 pos, Quaternion rot) where T : Component
 		{
 			return Spawn(prefab.transform, pos, rot, null).GetComponent<T>();
-		}
-
-		public T Spawn<T>(T prefab, Vector3 pos, Quaternion rot, Transform parent) where T : Component
-		{
-			return Spawn(prefab.transform, pos, rot, parent).GetComponent<T>();
 		}
 
 		public void Despawn(Transform instance)
@@ -148,11 +128,6 @@ namespace PathologicalGames
 				if (inst != null) Despawn(inst);
 			}
 			spawned.RemoveAll(t => t == null);
-		}
-
-		public bool IsSpawned(Transform instance)
-		{
-			return instance != null && spawned.Contains(instance);
 		}
 
 		Transform TakeDespawned(Transform prefab)
