@@ -5,9 +5,7 @@ namespace UnityEngine.Rendering.Universal
 {
 	public sealed class Vignette : VolumeComponent
 	{
-		public ColorParameter color = new ColorParameter(Color.black, false);
 		public ClampedFloatParameter intensity = new ClampedFloatParameter(0f, 0f, 1f);
-		public ClampedFloatParameter smoothness = new ClampedFloatParameter(0.2f, 0.01f, 1f);
 	}
 
 	public static class CameraExtensions

@@ -28,13 +28,6 @@ namespace UnityEngine.Rendering
 		}
 	}
 
-	public class ColorParameter : VolumeParameter<Color>
-	{
-		public ColorParameter(Color value, bool overrideState = false) : base(value, overrideState)
-		{
-		}
-	}
-
 	public class VolumeComponent : ScriptableObject
 	{
 	}
@@ -68,7 +61,6 @@ namespace UnityEngine.Rendering
 
 	public class Volume : MonoBehaviour
 	{
-		public float weight = 1f;
 		public VolumeProfile sharedProfile;
 		VolumeProfile internalProfile;
 
