@@ -22,11 +22,6 @@ namespace MonsterLove.StateMachine
 			if (listener != null) listeners.Add(listener);
 		}
 
-		public void RemoveListener(Action listener)
-		{
-			listeners.Remove(listener);
-		}
-
 		public void Invoke()
 		{
 			var snapshot = listeners.ToArray();
