@@ -1,11 +1,8 @@
-// Stand-in for TMPro (TextAlignmentOptions, FontStyles).
+// Stand-in for TMPro (TextAlignmentOptions).
 namespace TMPro {
 	public enum TextAlignmentOptions {
 		TopLeft = 257,
 		Left = 513, Center = 514, Right = 516,
-
-
-		Midline = 4098, MidlineRight = 4100,
-
+		Midline = 4098, MidlineRight = 4100
 	}
 }
