@@ -8,11 +8,6 @@ namespace UnityEngine
 	{
 		public float time;
 		public float value;
-		public float inTangent;
-		public float outTangent;
-
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
 	[Serializable]
@@ -21,7 +16,6 @@ namespace UnityEngine
 		Keyframe[] m_Keys;
 
 		public AnimationCurve() { m_Keys = new Keyframe[0]; }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		public Keyframe[] keys
 		{
@@ -33,19 +27,6 @@ namespace UnityEngine
 			}
 		}
 		public int length { get { return m_Keys.Length; } }
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
-		public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-		public int AddKey(Keyframe key)
-		{
-			var list = new System.Collections.Generic.List<Keyframe>(m_Keys);
-			int index = 0;
-			while (index < list.Count && list[index].time < key.time) index++;
-			if (index < list.Count && list[index].time == key.time) return -1;
-			list.Insert(index, key);
-			m_Keys = list.ToArray();
-			return index;
-		}
 
 		public float Evaluate(float time)
 		{
@@ -65,19 +46,6 @@ namespace UnityEngine
 				}
 			}
 			return last.value;
-		}
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
 		}
 	}
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public abstract class PropertyAttribute : Attribute
 	{
-		public int order { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = true)]
@@ -30,8 +29,6 @@ namespace UnityEngine
 		public readonly float height;
 
 		public SpaceAttribute() { height = 8f; }
-
-		public SpaceAttribute(float height) { this.height = height; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
@@ -47,46 +44,11 @@ namespace UnityEngine
 		}
 	}
 
-	[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, Inherited = true, AllowMultiple = false)]
-	public class TooltipAttribute : PropertyAttribute
-	{
-		public readonly string tooltip;
-
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public sealed class TextAreaAttribute : PropertyAttribute
-	{
-		public readonly int minLines;
-		public readonly int maxLines;
-
-		public TextAreaAttribute() : this(3, 3) { }
-
-		public TextAreaAttribute(int minLines, int maxLines)
-		{
-			this.minLines = minLines;
-			this.maxLines = maxLines;
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-	public sealed class MultilineAttribute : PropertyAttribute
-	{
-		public readonly int lines;
-
-		public MultilineAttribute() { lines = 3; }
-
-		public MultilineAttribute(int lines) { this.lines = lines; }
-	}
-
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public sealed class ColorUsageAttribute : PropertyAttribute
 	{
 		public readonly bool showAlpha;
 		public readonly bool hdr;
-
-		public ColorUsageAttribute(bool showAlpha) { this.showAlpha = showAlpha; }
 
 		public ColorUsageAttribute(bool showAlpha, bool hdr)
 		{
@@ -103,32 +65,10 @@ namespace UnityEngine
 		public Type m_Type2;
 
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
-		}
 	}
-
-	[AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = false)]
-	public sealed class DisallowMultipleComponent : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class ExecuteAlways : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class ExecuteInEditMode : Attribute { }
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class SelectionBaseAttribute : Attribute { }
 
 	[AttributeUsage(AttributeTargets.Class)]
 	public class DefaultExecutionOrder : Attribute
@@ -137,39 +77,6 @@ namespace UnityEngine
 
 		public DefaultExecutionOrder(int order) { this.order = order; }
 	}
-
-	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
-	public sealed class ContextMenu : Attribute
-	{
-		public readonly string menuItem;
-
-		public ContextMenu(string itemName) { menuItem = itemName; }
-
-		public ContextMenu(string itemName, bool isValidateFunction) { menuItem = itemName; }
-	}
-
-	[AttributeUsage(AttributeTargets.Class, Inherited = false)]
-	public sealed class CreateAssetMenuAttribute : Attribute
-	{
-		public string menuName { get; set; }
-		public string fileName { get; set; }
-		public int order { get; set; }
-	}
-
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class AddComponentMenu : Attribute
-	{
-		public readonly string componentMenu;
-		public readonly int componentOrder;
-
-		public AddComponentMenu(string menuName) { componentMenu = menuName; }
-
-		public AddComponentMenu(string menuName, int order)
-		{
-			componentMenu = menuName;
-			componentOrder = order;
-		}
-	}
 }
 
 namespace UnityEngine.Serialization
@@ -177,9 +84,6 @@ namespace UnityEngine.Serialization
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
 	public class FormerlySerializedAsAttribute : Attribute
 	{
-		public string oldName { get; private set; }
-
-		public FormerlySerializedAsAttribute(string oldName) { this.oldName = oldName; }
 	}
 }
 

@@ -8,21 +8,12 @@ namespace UnityEngine
 		internal AudioClip() { }
 
 		public float length { get; private set; }
-		public int frequency { get; private set; } = 44100;
-		public int channels { get; private set; } = 2;
-		public int samples { get { return (int)(length * frequency); } }
 
 		// Stand-in only: a silent clip of the given length in seconds.
 		public static AudioClip Create(string name, float length)
 		{
 			return new AudioClip { name = name, length = length };
 		}
-	}
-
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 
 	public class AudioSource : Behaviour
@@ -36,11 +27,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
-		public float spatialBlend { get; set; }
-		public int priority { get; set; } = 128;
-		public bool ignoreListenerPause { get; set; }
 		public UnityEngine.Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
 		public bool isPlaying
@@ -96,10 +82,6 @@ namespace UnityEngine
 			paused = false;
 		}
 
-		public void Play(ulong delay) { Play(); }
-		public void PlayDelayed(float delay) { Play(); }
-		public void PlayScheduled(double time) { Play(); }
-
 		public void Stop()
 		{
 			playing = false;
@@ -121,8 +103,5 @@ namespace UnityEngine
 
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
-
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 }

@@ -28,22 +28,7 @@ namespace UnityEngine
 			Encapsulate(bounds.center - bounds.extents);
 			Encapsulate(bounds.center + bounds.extents);
 		}
-		public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
-		public void Expand(Vector3 amount) { m_Extents += amount * 0.5f; }
-		public bool Contains(Vector3 point)
-		{
-			Vector3 mn = min, mx = max;
-			return point.x >= mn.x && point.x <= mx.x && point.y >= mn.y && point.y <= mx.y && point.z >= mn.z && point.z <= mx.z;
-		}
-		public bool Intersects(Bounds bounds)
-		{
-			Vector3 mn = min, mx = max, bmn = bounds.min, bmx = bounds.max;
-			return mn.x <= bmx.x && mx.x >= bmn.x && mn.y <= bmx.y && mx.y >= bmn.y && mn.z <= bmx.z && mx.z >= bmn.z;
-		}
-		public Vector3 ClosestPoint(Vector3 point) { return Vector3.Max(min, Vector3.Min(max, point)); }
 
-		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
-		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 		public bool Equals(Bounds other) { return m_Center.Equals(other.m_Center) && m_Extents.Equals(other.m_Extents); }
 		public override bool Equals(object other) { return other is Bounds b && Equals(b); }
 		public override int GetHashCode() { return m_Center.GetHashCode() ^ (m_Extents.GetHashCode() << 2); }

@@ -4,19 +4,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
-
 	public class Camera : Behaviour
 	{
 		public float fieldOfView { get; set; } = 60f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
@@ -26,34 +19,6 @@ namespace UnityEngine
 
 		int BaseWidth { get { return targetTexture != null ? targetTexture.width : Screen.width; } }
 		int BaseHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
-
-		// The first enabled camera tagged MainCamera, like the engine.
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera cam in FindObjectsOfType<Camera>())
-				{
-					if (cam.isActiveAndEnabled && cam.CompareTag("MainCamera")) return cam;
-				}
-				return null;
-			}
-		}
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				var list = new List<Camera>();
-				foreach (Camera cam in FindObjectsOfType<Camera>())
-				{
-					if (cam.isActiveAndEnabled) list.Add(cam);
-				}
-				return list.ToArray();
-			}
-		}
-
-		public static int allCamerasCount { get { return allCameras.Length; } }
 
 		// Half extents of the view at distance 1 (perspective) or the fixed half extents (orthographic).
 		void HalfExtents(out float halfW, out float halfH)
@@ -111,7 +76,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
 
 		public Ray ViewportPointToRay(Vector3 position)
 		{

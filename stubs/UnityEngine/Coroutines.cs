@@ -197,19 +197,7 @@ namespace UnityEngine
 
 		public float progress { get; internal set; }
 
-		public int priority { get; set; }
-
 		public bool allowSceneActivation { get; set; } = true;
-
-		public event Action<AsyncOperation> completed
-		{
-			add
-			{
-				if (isDone) value?.Invoke(this);
-				else completedHandlers += value;
-			}
-			remove { completedHandlers -= value; }
-		}
 
 		internal AsyncOperation()
 		{

@@ -10,8 +10,6 @@ namespace UnityEngine
 		// Raised for every message (type, text); tests can count errors and exceptions with it.
 		public static event Action<LogType, string> Logged;
 
-		public static bool isDebugBuild { get { return true; } }
-
 		private static void Write(LogType type, string text)
 		{
 			string prefix = type == LogType.Log ? "" : "[" + type + "] ";
@@ -27,17 +25,7 @@ namespace UnityEngine
 
 		public static void Log(object message) { Write(LogType.Log, Text(message)); }
 
-		public static void Log(object message, Object context) { Write(LogType.Log, Text(message)); }
-
-		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-
-		public static void LogWarning(object message) { Write(LogType.Warning, Text(message)); }
-
-		public static void LogWarning(object message, Object context) { Write(LogType.Warning, Text(message)); }
-
 		public static void LogError(object message) { Write(LogType.Error, Text(message)); }
-
-		public static void LogError(object message, Object context) { Write(LogType.Error, Text(message)); }
 
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception.ToString()); }
 
@@ -58,22 +46,6 @@ namespace UnityEngine
 				return o.GetType().Name;
 			}
 		}
-
-		public static void Assert(bool condition)
-		{
-			if (!condition) Write(LogType.Assert, "Assertion failed");
-		}
-
-		public static void Assert(bool condition, object message)
-		{
-			if (!condition) Write(LogType.Assert, Text(message));
-		}
-
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f, bool depthTest = true) { }
-
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
 
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f, bool depthTest = true) { }
 	}

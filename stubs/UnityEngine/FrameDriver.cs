@@ -358,11 +358,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static MethodInfo FindMethod(Type type, string name)
-		{
-			return Hooks.Find(type, name, true);
-		}
-
 		internal static bool CallMessage(MonoBehaviour mb, string methodName, object value)
 		{
 			MethodInfo m = Hooks.Find(mb.GetType(), methodName, value == null);

@@ -65,8 +65,6 @@ namespace UnityEngine
 
 		public string tag { get; set; } = "Untagged";
 
-		public bool CompareTag(string tag) { return this.tag == tag; }
-
 		public Scene scene { get { return new Scene(transformRef.root.gameObject.ownScene); } }
 
 		public bool activeSelf { get { return active; } }
@@ -153,23 +151,11 @@ namespace UnityEngine
 			return component != null;
 		}
 
-		public bool TryGetComponent(Type type, out Component component)
-		{
-			component = GetComponent(type);
-			return component != null;
-		}
-
 		public T[] GetComponents<T>()
 		{
 			List<T> list = new List<T>();
 			foreach (Component c in components) if (c is T t && !c.isDestroyed) list.Add(t);
 			return list.ToArray();
-		}
-
-		public void GetComponents<T>(List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponents<T>());
 		}
 
 		public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -192,12 +178,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			CollectInChildren(results, includeInactive);
-		}
-
 		internal void CollectInChildren<T>(List<T> list, bool includeInactive)
 		{
 			if (!includeInactive && !activeInHierarchy) return;
@@ -216,31 +196,9 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public T[] GetComponentsInParent<T>(bool includeInactive = false)
-		{
-			List<T> list = new List<T>();
-			for (Transform t = transformRef; t != null; t = t.parentRef)
-			{
-				if (!includeInactive && !t.owner.activeInHierarchy) continue;
-				list.AddRange(t.owner.GetComponents<T>());
-			}
-			return list.ToArray();
-		}
-
-		// ---- messages ----
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
 		public void SendMessage(string methodName, object value)
 		{
 			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			SendMessage(methodName, null, options);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -257,15 +215,6 @@ namespace UnityEngine
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
-		}
-
-		public static GameObject Find(string name)
-		{
-			foreach (GameObject go in FrameDriver.LiveGameObjects())
-			{
-				if (go.activeInHierarchy && go.name == name) return go;
-			}
-			return null;
 		}
 	}
 

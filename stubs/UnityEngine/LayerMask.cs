@@ -15,11 +15,6 @@ namespace UnityEngine
 
 		static readonly string[] builtInLayers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < builtInLayers.Length ? builtInLayers[layer] : "";
-		}
-
 		public static int NameToLayer(string layerName)
 		{
 			if (string.IsNullOrEmpty(layerName)) return -1;

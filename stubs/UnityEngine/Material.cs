@@ -58,17 +58,11 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public int renderQueue { get; set; } = -1;
 
-		public Color color { get { return GetColor(colorId); } set { SetColor(colorId, value); } }
-		public Texture mainTexture { get { return GetTexture(mainTexId); } set { SetTexture(mainTexId, value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset(mainTexId); } set { SetTextureOffset(mainTexId, value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale(mainTexId); } set { SetTextureScale(mainTexId, value); } }
 
-		public bool HasProperty(string name) { return true; }
-		public bool HasProperty(int nameID) { return true; }
-
 		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 		public void SetColor(int nameID, Color value) { colors[nameID] = value; }
-		public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
 		public Color GetColor(int nameID) { return colors.TryGetValue(nameID, out Color c) ? c : (nameID == colorId ? Color.white : Color.clear); }
 
 		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
@@ -76,28 +70,12 @@ namespace UnityEngine
 		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 		public float GetFloat(int nameID) { return floats.TryGetValue(nameID, out float f) ? f : 0f; }
 
-		public void SetInt(string name, int value) { SetInt(Shader.PropertyToID(name), value); }
-		public void SetInt(int nameID, int value) { ints[nameID] = value; }
-		public int GetInt(string name) { return GetInt(Shader.PropertyToID(name)); }
-		public int GetInt(int nameID) { return ints.TryGetValue(nameID, out int i) ? i : 0; }
-
-		public void SetTexture(string name, Texture value) { SetTexture(Shader.PropertyToID(name), value); }
-		public void SetTexture(int nameID, Texture value) { textures[nameID] = value; }
-		public Texture GetTexture(string name) { return GetTexture(Shader.PropertyToID(name)); }
-		public Texture GetTexture(int nameID) { return textures.TryGetValue(nameID, out Texture t) ? t : null; }
-
-		public void SetTextureOffset(string name, Vector2 value) { SetTextureOffset(Shader.PropertyToID(name), value); }
 		public void SetTextureOffset(int nameID, Vector2 value) { textureOffsets[nameID] = value; }
-		public Vector2 GetTextureOffset(string name) { return GetTextureOffset(Shader.PropertyToID(name)); }
 		public Vector2 GetTextureOffset(int nameID) { return textureOffsets.TryGetValue(nameID, out Vector2 v) ? v : Vector2.zero; }
 
-		public void SetTextureScale(string name, Vector2 value) { SetTextureScale(Shader.PropertyToID(name), value); }
 		public void SetTextureScale(int nameID, Vector2 value) { textureScales[nameID] = value; }
-		public Vector2 GetTextureScale(string name) { return GetTextureScale(Shader.PropertyToID(name)); }
 		public Vector2 GetTextureScale(int nameID) { return textureScales.TryGetValue(nameID, out Vector2 v) ? v : Vector2.one; }
 
 		public void EnableKeyword(string keyword) { keywords.Add(keyword); }
-		public void DisableKeyword(string keyword) { keywords.Remove(keyword); }
-		public bool IsKeywordEnabled(string keyword) { return keywords.Contains(keyword); }
 	}
 }

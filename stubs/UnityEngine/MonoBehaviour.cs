@@ -39,23 +39,9 @@ namespace UnityEngine
 			routine.Stop();
 		}
 
-		public void StopCoroutine(IEnumerator routine)
-		{
-			if (routine == null) return;
-			foreach (Coroutine co in runningCoroutines.ToArray())
-			{
-				if (co.Root == routine) co.Stop();
-			}
-		}
-
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine co in runningCoroutines.ToArray()) co.Stop();
-		}
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
 		}
 	}
 }

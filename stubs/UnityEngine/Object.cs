@@ -63,11 +63,6 @@ namespace UnityEngine
 			return (T)Cloner.Clone(original, parent, false, null, null);
 		}
 
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-		{
-			return (T)Cloner.Clone(original, parent, worldPositionStays, null, null);
-		}
-
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
 			return (T)Cloner.Clone(original, null, true, position, rotation);
@@ -76,31 +71,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
 		{
 			return (T)Cloner.Clone(original, parent, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original)
-		{
-			return Cloner.Clone(original, null, false, null, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent)
-		{
-			return Cloner.Clone(original, parent, false, null, null);
-		}
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-		{
-			return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Cloner.Clone(original, null, true, position, rotation);
-		}
-
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-		{
-			return Cloner.Clone(original, parent, true, position, rotation);
 		}
 
 		// ---- Destroy ----
@@ -121,11 +91,6 @@ namespace UnityEngine
 			FrameDriver.DestroyNow(obj);
 		}
 
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-		{
-			DestroyImmediate(obj);
-		}
-
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject;
@@ -143,12 +108,6 @@ namespace UnityEngine
 		public static T FindObjectOfType<T>(bool includeInactive) where T : Object
 		{
 			foreach (T t in FrameDriver.FindAll<T>(includeInactive)) return t;
-			return null;
-		}
-
-		public static Object FindObjectOfType(Type type)
-		{
-			foreach (Object o in FrameDriver.FindAll(type, false)) return o;
 			return null;
 		}
 

@@ -35,31 +35,5 @@ namespace UnityEngine
 				return new Vector2(Mathf.Cos(angle) * radius, Mathf.Sin(angle) * radius);
 			}
 		}
-
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				float z = Next01() * 2f - 1f;
-				float angle = Next01() * 2f * Mathf.PI;
-				float r = Mathf.Sqrt(1f - z * z);
-				return new Vector3(r * Mathf.Cos(angle), r * Mathf.Sin(angle), z);
-			}
-		}
-
-		public static Vector3 insideUnitSphere
-		{
-			get { return onUnitSphere * (float)Math.Pow(Next01(), 1.0 / 3.0); }
-		}
-
-		public static Quaternion rotation
-		{
-			get
-			{
-				float u1 = Next01(), u2 = Next01() * 2f * Mathf.PI, u3 = Next01() * 2f * Mathf.PI;
-				float a = Mathf.Sqrt(1f - u1), b = Mathf.Sqrt(u1);
-				return new Quaternion(a * Mathf.Sin(u2), a * Mathf.Cos(u2), b * Mathf.Sin(u3), b * Mathf.Cos(u3));
-			}
-		}
 	}
 }

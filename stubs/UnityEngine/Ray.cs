@@ -27,18 +27,6 @@ namespace UnityEngine
 			m_Normal = inNormal.normalized;
 			m_Distance = -Vector3.Dot(m_Normal, inPoint);
 		}
-		public Plane(Vector3 inNormal, float d)
-		{
-			m_Normal = inNormal.normalized;
-			m_Distance = d;
-		}
-
-		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
-		public float distance { get { return m_Distance; } set { m_Distance = value; } }
-
-		public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(m_Normal, point) + m_Distance; }
-		public bool GetSide(Vector3 point) { return GetDistanceToPoint(point) > 0f; }
-		public Vector3 ClosestPointOnPlane(Vector3 point) { return point - m_Normal * GetDistanceToPoint(point); }
 
 		// Like the engine: enter is the distance along the ray (negative when the plane is behind), false when parallel or behind.
 		public bool Raycast(Ray ray, out float enter)
@@ -61,7 +49,5 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform { get { return collider != null ? collider.transform : null; } }
-		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
 	}
 }

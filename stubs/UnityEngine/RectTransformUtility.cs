@@ -5,11 +5,6 @@ namespace UnityEngine
 {
 	public static class RectTransformUtility
 	{
-		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint)
-		{
-			return RectangleContainsScreenPoint(rect, screenPoint, null);
-		}
-
 		// Without a camera the corners are taken as screen pixels (an overlay canvas), otherwise they are projected by the camera.
 		public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
 		{
@@ -33,13 +28,6 @@ namespace UnityEngine
 				else if (cross < 0f) hasNeg = true;
 			}
 			return !(hasPos && hasNeg);
-		}
-
-		public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
-		{
-			if (cam == null) return new Vector2(worldPoint.x, worldPoint.y);
-			Vector3 p = cam.WorldToScreenPoint(worldPoint);
-			return new Vector2(p.x, p.y);
 		}
 	}
 }

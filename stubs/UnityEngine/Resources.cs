@@ -33,11 +33,6 @@ namespace UnityEngine
 			return (T)Load(path, typeof(T));
 		}
 
-		public static Object Load(string path)
-		{
-			return Load(path, typeof(Object));
-		}
-
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Object asset;
@@ -56,11 +51,6 @@ namespace UnityEngine
 		public static ResourceRequest LoadAsync<T>(string path) where T : Object
 		{
 			return LoadAsync(path, typeof(T));
-		}
-
-		public static ResourceRequest LoadAsync(string path)
-		{
-			return LoadAsync(path, typeof(Object));
 		}
 
 		public static ResourceRequest LoadAsync(string path, Type type)

@@ -26,13 +26,7 @@ namespace UnityEngine.SceneManagement
 
 		public string path { get { return data == null ? null : "Assets/Scenes/" + data.name + ".unity"; } }
 
-		public bool isLoaded { get { return data != null && data.isLoaded; } }
-
 		public int handle { get { return data == null ? 0 : data.handle; } }
-
-		public int rootCount { get { return GetRootGameObjects().Length; } }
-
-		public bool IsValid() { return data != null; }
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -50,10 +44,6 @@ namespace UnityEngine.SceneManagement
 		public override bool Equals(object obj) { return obj is Scene s && Equals(s); }
 
 		public override int GetHashCode() { return handle; }
-
-		public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
-
-		public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
 	}
 
 	public static class SceneManager
@@ -94,28 +84,11 @@ namespace UnityEngine.SceneManagement
 			return new LoadSceneOperation(sceneName, mode);
 		}
 
-		// Like the engine, the scene is switched at the start of the next frame.
-		public static void LoadScene(string sceneName)
-		{
-			LoadScene(sceneName, LoadSceneMode.Single);
-		}
-
-		public static void LoadScene(string sceneName, LoadSceneMode mode)
-		{
-			new LoadSceneOperation(sceneName, mode);
-		}
-
 		public static AsyncOperation UnloadSceneAsync(string sceneName)
 		{
 			SceneData target = null;
 			foreach (SceneData s in loaded) if (s.name == sceneName) target = s;
 			if (target != null) Unload(target);
-			return new AsyncOperation();
-		}
-
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
-		{
-			if (scene.data != null && loaded.Contains(scene.data)) Unload(scene.data);
 			return new AsyncOperation();
 		}
 

@@ -7,35 +7,19 @@ namespace UnityEngine
 	{
 		Chinese = 6,
 		English = 10,
-		French = 14,
-		German = 15,
 		Japanese = 22,
 		Korean = 23,
-		Spanish = 34,
 		ChineseSimplified = 40,
-		ChineseTraditional = 41,
-		Unknown = 42
+		ChineseTraditional = 41
 	}
 
 	public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
-
-	public struct RefreshRate
-	{
-		public uint numerator;
-		public uint denominator;
-		public double value { get { return denominator == 0 ? 0.0 : (double)numerator / denominator; } }
-	}
 
 	public struct Resolution
 	{
 		public int width { get; set; }
 		public int height { get; set; }
 		public int refreshRate { get; set; }
-		public RefreshRate refreshRateRatio
-		{
-			get { return new RefreshRate { numerator = (uint)refreshRate, denominator = 1 }; }
-			set { refreshRate = (int)Math.Round(value.value); }
-		}
 
 		public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
 	}
@@ -46,31 +30,21 @@ namespace UnityEngine
 
 		public static int width { get; set; } = 1920;
 		public static int height { get; set; } = 1080;
-		public static float dpi { get; set; } = 96f;
 
 		// The display's own resolution (the stand-in's is 1920x1080 at 60 Hz); SetResolution does not change it.
 		public static Resolution currentResolution { get; set; } = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
-		public static Resolution[] resolutions { get { return new Resolution[] { currentResolution }; } }
 
 		public static bool fullScreen
 		{
 			get { return mode != FullScreenMode.Windowed; }
 			set { mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
 		}
-		public static FullScreenMode fullScreenMode { get { return mode; } set { mode = value; } }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			Screen.width = width;
 			Screen.height = height;
 			Screen.fullScreen = fullscreen;
-		}
-
-		public static void SetResolution(int width, int height, FullScreenMode fullscreenMode)
-		{
-			Screen.width = width;
-			Screen.height = height;
-			mode = fullscreenMode;
 		}
 	}
 
@@ -80,7 +54,6 @@ namespace UnityEngine
 
 		public static string[] names { get; set; } = { "Low", "Medium", "High" };
 		public static int vSyncCount { get; set; } = 1;
-		public static int antiAliasing { get; set; }
 
 		public static int GetQualityLevel() { return level; }
 		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
@@ -102,11 +75,7 @@ namespace UnityEngine
 	{
 		public static Color color { get; set; } = Color.white;
 
-		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
 }

@@ -18,18 +18,6 @@ namespace UnityEngine
 			return so;
 		}
 
-		public static ScriptableObject CreateInstance(string className)
-		{
-			foreach (System.Reflection.Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				foreach (Type t in a.GetTypes())
-				{
-					if ((t.Name == className || t.FullName == className) && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
-				}
-			}
-			return null;
-		}
-
 		internal static void RunCreated(ScriptableObject so)
 		{
 			FrameDriver.Hooks h = FrameDriver.Hooks.For(so.GetType());

@@ -25,8 +25,6 @@ namespace UnityEngine
 
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 
-		public static float fixedTime { get { return (float)fixedNow; } }
-
 		public static double fixedTimeAsDouble { get { return fixedNow; } }
 
 		public static float timeScale

@@ -91,8 +91,6 @@ namespace UnityEngine
 			return parentRef == null ? v : parentRef.TransformPoint(v);
 		}
 
-		public Vector3 TransformPoint(float x, float y, float z) { return TransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 InverseTransformPoint(Vector3 position)
 		{
 			Vector3 v = parentRef == null ? position : parentRef.InverseTransformPoint(position);
@@ -100,15 +98,7 @@ namespace UnityEngine
 			return DivideSafe(v, localScl);
 		}
 
-		public Vector3 InverseTransformPoint(float x, float y, float z) { return InverseTransformPoint(new Vector3(x, y, z)); }
-
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
-
-		public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
-
-		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
-
-		public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
 
 		private static Vector3 DivideSafe(Vector3 v, Vector3 s)
 		{
@@ -127,17 +117,6 @@ namespace UnityEngine
 			else position += TransformDirection(translation);
 		}
 
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			if (relativeTo != null) position += relativeTo.TransformDirection(translation);
-			else position += translation;
-		}
-
 		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
 		{
 			Quaternion q = Quaternion.Euler(eulers);
@@ -154,16 +133,6 @@ namespace UnityEngine
 		{
 			if (relativeTo == Space.Self) localRotation = localRot * Quaternion.AngleAxis(angle, axis);
 			else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void LookAt(Transform target)
-		{
-			if (target != null) LookAt(target.position, Vector3.up);
-		}
-
-		public void LookAt(Transform target, Vector3 worldUp)
-		{
-			if (target != null) LookAt(target.position, worldUp);
 		}
 
 		public void LookAt(Vector3 worldPosition)

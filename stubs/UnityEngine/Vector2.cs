@@ -14,28 +14,6 @@ namespace UnityEngine
 
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector2 index!");
-				}
-			}
-		}
-
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
 		public static Vector2 one { get { return new Vector2(1f, 1f); } }
 		public static Vector2 up { get { return new Vector2(0f, 1f); } }
@@ -55,7 +33,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void Set(float newX, float newY) { x = newX; y = newY; }
 		public void Normalize()
 		{
 			float mag = magnitude;
@@ -70,14 +47,6 @@ namespace UnityEngine
 			t = Mathf.Clamp01(t);
 			return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
 		}
-		public static Vector2 LerpUnclamped(Vector2 a, Vector2 b, float t) { return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t); }
-		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
-		{
-			Vector2 d = target - current;
-			float dist = d.magnitude;
-			if (dist == 0f || (maxDistanceDelta >= 0f && dist <= maxDistanceDelta)) return target;
-			return current + d / dist * maxDistanceDelta;
-		}
 		public static Vector2 Perpendicular(Vector2 inDirection) { return new Vector2(-inDirection.y, inDirection.x); }
 		public static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 		public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
@@ -85,11 +54,6 @@ namespace UnityEngine
 			float sqr = vector.sqrMagnitude;
 			if (sqr > maxLength * maxLength) return vector / (float)Math.Sqrt(sqr) * maxLength;
 			return vector;
-		}
-		public static Vector2 Reflect(Vector2 inDirection, Vector2 inNormal)
-		{
-			float factor = -2f * Dot(inNormal, inDirection);
-			return new Vector2(factor * inNormal.x + inDirection.x, factor * inNormal.y + inDirection.y);
 		}
 		public static float Angle(Vector2 from, Vector2 to)
 		{
@@ -107,8 +71,6 @@ namespace UnityEngine
 
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator *(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
-		public static Vector2 operator /(Vector2 a, Vector2 b) { return new Vector2(a.x / b.x, a.y / b.y); }
 		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
@@ -138,16 +100,6 @@ namespace UnityEngine
 		public int y;
 
 		public Vector2Int(int x, int y) { this.x = x; this.y = y; }
-
-		public static Vector2Int zero { get { return new Vector2Int(0, 0); } }
-		public static Vector2Int one { get { return new Vector2Int(1, 1); } }
-
-		public static Vector2Int operator +(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x + b.x, a.y + b.y); }
-		public static Vector2Int operator -(Vector2Int a, Vector2Int b) { return new Vector2Int(a.x - b.x, a.y - b.y); }
-		public static Vector2Int operator *(Vector2Int a, int b) { return new Vector2Int(a.x * b, a.y * b); }
-		public static bool operator ==(Vector2Int lhs, Vector2Int rhs) { return lhs.x == rhs.x && lhs.y == rhs.y; }
-		public static bool operator !=(Vector2Int lhs, Vector2Int rhs) { return !(lhs == rhs); }
-		public static implicit operator Vector2(Vector2Int v) { return new Vector2(v.x, v.y); }
 
 		public bool Equals(Vector2Int other) { return x == other.x && y == other.y; }
 		public override bool Equals(object other) { return other is Vector2Int v && Equals(v); }

@@ -48,16 +48,12 @@ namespace UnityEngine
 		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
 		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-		public static Vector3 positiveInfinity { get { return new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity); } }
-		public static Vector3 negativeInfinity { get { return new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity); } }
 
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public Vector3 normalized { get { return Normalize(this); } }
 
-		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
 		public void Normalize() { this = Normalize(this); }
-		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
 		public static Vector3 Normalize(Vector3 value)
 		{
@@ -71,8 +67,6 @@ namespace UnityEngine
 			return new Vector3(lhs.y * rhs.z - lhs.z * rhs.y, lhs.z * rhs.x - lhs.x * rhs.z, lhs.x * rhs.y - lhs.y * rhs.x);
 		}
 		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
-		public static float Magnitude(Vector3 vector) { return vector.magnitude; }
-		public static float SqrMagnitude(Vector3 vector) { return vector.sqrMagnitude; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 Min(Vector3 lhs, Vector3 rhs) { return new Vector3(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z)); }
 		public static Vector3 Max(Vector3 lhs, Vector3 rhs) { return new Vector3(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y), Mathf.Max(lhs.z, rhs.z)); }
@@ -118,16 +112,6 @@ namespace UnityEngine
 			float factor = -2f * Dot(inNormal, inDirection);
 			return factor * inNormal + inDirection;
 		}
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqrMag = Dot(onNormal, onNormal);
-			if (sqrMag < Mathf.Epsilon) return zero;
-			return onNormal * (Dot(vector, onNormal) / sqrMag);
-		}
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
-		}
 
 		// Turns the direction of current towards target by at most maxRadiansDelta, and its length by at most maxMagnitudeDelta.
 		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
@@ -155,22 +139,6 @@ namespace UnityEngine
 				dir = Quaternion.AngleAxis(maxRadiansDelta * Mathf.Rad2Deg, axis.normalized) * curDir;
 			}
 			return dir * newMag;
-		}
-
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float aMag = a.magnitude;
-			float bMag = b.magnitude;
-			if (aMag < kEpsilon || bMag < kEpsilon) return Lerp(a, b, t);
-			Vector3 aDir = a / aMag;
-			Vector3 bDir = b / bMag;
-			float angle = (float)Math.Acos(Mathf.Clamp(Dot(aDir, bDir), -1f, 1f));
-			float mag = aMag + (bMag - aMag) * t;
-			if (angle < 1E-06f) return aDir * mag;
-			Vector3 axis = Cross(aDir, bDir);
-			if (axis.sqrMagnitude < 1E-12f) axis = Cross(aDir, Math.Abs(aDir.x) < 0.9f ? right : up);
-			return Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis.normalized) * aDir * mag;
 		}
 
 
