@@ -39,7 +39,7 @@ namespace UnityEngine.EventSystems {
 	}
 
 	public class PointerEventData : BaseEventData {
-		public enum InputButton { Left = 0, Right = 1 }
+		public enum InputButton { Left = 0 }
 
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }

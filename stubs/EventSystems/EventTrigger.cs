@@ -5,7 +5,7 @@ using UnityEngine.Events;
 
 namespace UnityEngine.EventSystems {
 	public enum EventTriggerType {
-		PointerClick = 4, Scroll = 7,
+		PointerClick = 4,
 		Select = 9, Deselect = 10, Move = 11,
 		Submit = 15, Cancel = 16
 	}
