@@ -74,12 +74,6 @@ namespace UnityEngine.InputSystem {
 			}
 			return resetEachFrame && changedFrame != Time.frameCount ? 0 : value;
 		}
-
-		public void Clear() {
-			value = previousValue = pending = 0;
-			hasPending = false;
-			changedFrame = int.MinValue;
-		}
 	}
 
 	public abstract class InputControl {
@@ -168,10 +162,6 @@ namespace UnityEngine.InputSystem {
 
 	public abstract class InputControl<TValue> : InputControl where TValue : struct {
 		public abstract TValue ReadValue();
-
-		public TValue value {
-			get { return ReadValue(); }
-		}
 	}
 
 	public class AxisControl : InputControl<float> {

@@ -124,7 +124,6 @@ namespace UnityEngine.InputSystem {
 		public KeyControl enterKey { get { return m_Keys[Key.Enter]; } }
 		public KeyControl tabKey { get { return m_Keys[Key.Tab]; } }
 		public KeyControl escapeKey { get { return m_Keys[Key.Escape]; } }
-		public KeyControl deleteKey { get { return m_Keys[Key.Delete]; } }
 		public KeyControl upArrowKey { get { return m_Keys[Key.UpArrow]; } }
 		public KeyControl downArrowKey { get { return m_Keys[Key.DownArrow]; } }
 		public KeyControl leftArrowKey { get { return m_Keys[Key.LeftArrow]; } }

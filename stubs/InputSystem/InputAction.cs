@@ -38,27 +38,6 @@ namespace UnityEngine.InputSystem {
 			get { return m_Name; }
 		}
 
-		public InputActionType type {
-			get { return m_Type; }
-		}
-
-		public Guid id {
-			get { return new Guid(m_Id); }
-		}
-
-		public string expectedControlType {
-			get { return m_ExpectedControlType; }
-			set { m_ExpectedControlType = value; }
-		}
-
-		public string processors {
-			get { return m_Processors; }
-		}
-
-		public string interactions {
-			get { return m_Interactions; }
-		}
-
 		public InputActionMap actionMap {
 			get { return m_ActionMap; }
 		}

@@ -38,8 +38,6 @@ namespace UnityEngine.InputSystem {
 			get { return new ReadOnlyArray<InputControlScheme>(m_ControlSchemes); }
 		}
 
-		public ReadOnlyArray<InputDevice>? devices { get; set; }
-
 		public InputAction this[string actionNameOrId] {
 			get {
 				var action = FindAction(actionNameOrId);

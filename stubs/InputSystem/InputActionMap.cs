@@ -20,26 +20,12 @@ namespace UnityEngine.InputSystem {
 			get { return m_Name; }
 		}
 
-		public Guid id {
-			get { return new Guid(m_Id); }
-		}
-
 		public InputActionAsset asset {
 			get { return m_Asset; }
 		}
 
 		public ReadOnlyArray<InputAction> actions {
 			get { return new ReadOnlyArray<InputAction>(m_Actions); }
-		}
-
-		public ReadOnlyArray<InputBinding> bindings {
-			get {
-				var list = new List<InputBinding>();
-				foreach (var a in m_Actions) {
-					list.AddRange(a.m_Bindings);
-				}
-				return new ReadOnlyArray<InputBinding>(list);
-			}
 		}
 
 		public InputAction FindAction(string actionNameOrId, bool throwIfNotFound = false) {

@@ -219,7 +219,6 @@ namespace UnityEngine.InputSystem {
 			private InputAction m_Action;
 			private int m_TargetBindingIndex = -1;
 			private string m_BindingGroup;
-			private string m_ExpectedControlType;
 			private readonly List<string> m_ExcludePaths = new List<string>();
 			private readonly List<string> m_IncludePaths = new List<string>();
 			private readonly List<string> m_CancelPaths = new List<string>();
@@ -231,13 +230,11 @@ namespace UnityEngine.InputSystem {
 			private Action<RebindingOperation, string> m_OnApplyBinding;
 			private readonly List<InputControl> m_Candidates = new List<InputControl>();
 
-			public InputAction action { get { return m_Action; } }
 			public InputControl selectedControl { get; private set; }
 			public bool started { get; private set; }
 			public bool completed { get; private set; }
 			public bool canceled { get; private set; }
 			public double startTime { get; private set; }
-			public string expectedControlType { get { return m_ExpectedControlType; } }
 
 			public RebindingOperation WithAction(InputAction action) {
 				m_Action = action;

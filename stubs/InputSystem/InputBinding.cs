@@ -36,18 +36,11 @@ namespace UnityEngine.InputSystem {
 
 		public string name { get { return m_Name; } set { m_Name = value; } }
 
-		public Guid id {
-			get { return string.IsNullOrEmpty(m_Id) ? Guid.Empty : new Guid(m_Id); }
-			set { m_Id = value.ToString(); }
-		}
-
 		internal string m_IdString { get { return m_Id; } set { m_Id = value; } }
 
 		public string path { get { return m_Path; } set { m_Path = value; } }
 		public string overridePath { get { return m_OverridePath; } set { m_OverridePath = value; } }
-		public string interactions { get { return m_Interactions; } set { m_Interactions = value; } }
 		public string overrideInteractions { get { return m_OverrideInteractions; } set { m_OverrideInteractions = value; } }
-		public string processors { get { return m_Processors; } set { m_Processors = value; } }
 		public string overrideProcessors { get { return m_OverrideProcessors; } set { m_OverrideProcessors = value; } }
 		public string groups { get { return m_Groups; } set { m_Groups = value; } }
 		public string action { get { return m_Action; } set { m_Action = value; } }
