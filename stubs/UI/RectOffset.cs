@@ -3,11 +3,9 @@ namespace UnityEngine {
 	[System.Serializable]
 	public class RectOffset {
 		[SerializeField] private int m_Left;
-		[SerializeField] private int m_Right;
 
 		public RectOffset() { }
 
 		public int left { get { return m_Left; } set { m_Left = value; } }
-		public int right { get { return m_Right; } set { m_Right = value; } }
 	}
 }

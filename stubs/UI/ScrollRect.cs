@@ -20,8 +20,6 @@ namespace UnityEngine.UI {
 
 		private Vector2 m_Velocity;
 
-		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-
 		protected RectTransform viewRect {
 			get { return m_Viewport != null ? m_Viewport : (RectTransform)transform; }
 		}

@@ -10,7 +10,6 @@ namespace UnityEngine.UI {
 
 		[SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
 		[SerializeField] private bool m_Interactable = true;
-		[SerializeField] private Graphic m_TargetGraphic;
 
 		private bool isPointerInside { get; set; }
 		private bool isPointerDown { get; set; }
@@ -19,11 +18,6 @@ namespace UnityEngine.UI {
 		public Navigation navigation {
 			get { return m_Navigation; }
 			set { m_Navigation = value; }
-		}
-
-		public Image image {
-			get { return m_TargetGraphic as Image; }
-			set { m_TargetGraphic = value; }
 		}
 
 		public bool interactable {
