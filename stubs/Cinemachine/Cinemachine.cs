@@ -34,11 +34,6 @@ namespace Cinemachine
 	{
 		public bool PreviousStateIsValid { get; set; }
 
-		public string Name
-		{
-			get { return name; }
-		}
-
 		public abstract Transform Follow { get; set; }
 
 		public virtual void InternalUpdateCameraState(Vector3 worldUp, float deltaTime)
