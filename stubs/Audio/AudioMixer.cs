@@ -22,6 +22,5 @@ namespace UnityEngine.Audio
 
 	public class AudioMixerGroup : Object
 	{
-		public AudioMixer audioMixer { get; set; }
 	}
 }
