@@ -2,7 +2,7 @@
 namespace TMPro {
 	public enum TextAlignmentOptions {
 		TopLeft = 257,
-		Left = 513, Center = 514, Right = 516,
+		Center = 514, Right = 516,
 		Midline = 4098, MidlineRight = 4100
 	}
 }
