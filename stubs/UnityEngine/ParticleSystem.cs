@@ -52,9 +52,7 @@ namespace UnityEngine
 
 			internal MainModule(ParticleSystem system) { this.system = system; }
 
-			public float duration { get { return system.m_Duration; } set { system.m_Duration = value; } }
 			public float simulationSpeed { get { return system.m_SimulationSpeed; } set { system.SetSimulationSpeed(value); } }
-			public MinMaxCurve startDelay { get { return system.m_StartDelay; } set { system.m_StartDelay = value; } }
 			public MinMaxCurve startLifetime { get { return system.m_StartLifetime; } set { system.m_StartLifetime = value; } }
 			public MinMaxCurve startSpeed { get { return system.m_StartSpeed; } set { system.m_StartSpeed = value; } }
 			public MinMaxCurve startRotation { get { return system.m_StartRotation; } set { system.m_StartRotation = value; } }
@@ -64,7 +62,6 @@ namespace UnityEngine
 		float m_Duration = 5f;
 		bool m_Loop = true;
 		float m_SimulationSpeed = 1f;
-		MinMaxCurve m_StartDelay = 0f;
 		MinMaxCurve m_StartLifetime = 5f;
 		MinMaxCurve m_StartSpeed = 5f;
 		MinMaxCurve m_StartRotation = 0f;
@@ -152,11 +149,8 @@ namespace UnityEngine
 	{
 	}
 
-	public enum LightType { Spot, Directional, Point, Area }
-
 	public class Light : Behaviour
 	{
-		public LightType type { get; set; } = LightType.Point;
 		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1f;
 	}

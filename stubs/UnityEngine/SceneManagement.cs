@@ -24,8 +24,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return data == null ? null : data.name; } }
 
-		public string path { get { return data == null ? null : "Assets/Scenes/" + data.name + ".unity"; } }
-
 		public int handle { get { return data == null ? 0 : data.handle; } }
 
 		public GameObject[] GetRootGameObjects()

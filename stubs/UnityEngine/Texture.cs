@@ -44,7 +44,5 @@ namespace UnityEngine
 			for (int i = 1; i < m_Vertices.Length; i++) b.Encapsulate(m_Vertices[i]);
 			bounds = b;
 		}
-
-		public void Clear() { m_Vertices = new Vector3[0]; bounds = new Bounds(); }
 	}
 }
