@@ -1,4 +1,4 @@
-// Stand-in for Cinemachine 2 (namespace Cinemachine): virtual cameras, brain, blends, framing transposer, noise, impulse and confiner; they keep their values and move no camera.
+// Stand-in for Cinemachine 2 (namespace Cinemachine): virtual cameras, brain, blends, framing transposer, noise and confiner; they keep their values and move no camera.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (event data): BaseEventData, AxisEventData, PointerEventData, MoveDirection, RaycastResult.
-using System.Collections.Generic;
+// Stand-in for UnityEngine.EventSystems (event data): BaseEventData, AxisEventData, PointerEventData, MoveDirection.
 
 namespace UnityEngine.EventSystems {
 	public enum MoveDirection { Left, Up, Right, Down, None }

@@ -3,7 +3,6 @@
 // with the value the control had before that frame.
 using System;
 using System.Collections.Generic;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem {
 	internal sealed class ControlState {

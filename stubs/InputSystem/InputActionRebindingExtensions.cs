@@ -6,7 +6,6 @@ using System.IO;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
-using UnityEngine.InputSystem.Utilities;
 
 namespace UnityEngine.InputSystem {
 	public static class InputActionRebindingExtensions {

@@ -1,4 +1,4 @@
-// Stand-in for TMPro (TMP_Text, TextMeshProUGUI, TextMeshPro): keeps the text and its settings; sizes are plain estimates (0.6 × font size per character, one font size per line).
+// Stand-in for TMPro (TMP_Text, TextMeshProUGUI): keeps the text and its settings; sizes are plain estimates (0.6 × font size per character, one font size per line).
 using System;
 using System.Globalization;
 using System.Text;

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.UI (Graphic, MaskableGraphic): keeps colour, material and dirty flags; nothing is drawn.
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 
 namespace UnityEngine.UI {
 	[RequireComponent(typeof(RectTransform))]

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (Image, RawImage): keep sprite/texture and fill settings.
+// Stand-in for UnityEngine.UI (Image): keep the sprite.
 namespace UnityEngine.UI {
 	public class Image : MaskableGraphic {
 		[SerializeField] private Sprite m_Sprite;

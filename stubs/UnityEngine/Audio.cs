@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (audio): AudioSource, AudioClip, AudioListener. Nothing is heard; playback position follows unscaled time.
+// Stand-in for UnityEngine (audio): AudioSource, AudioClip. Nothing is heard; playback position follows unscaled time.
 using System;
 
 namespace UnityEngine

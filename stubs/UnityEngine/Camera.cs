@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine (rendering): Camera, with plain pinhole/orthographic projection maths over Screen's size.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine (engine core): Component and Behaviour.
-using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine (engine core): Random, backed by System.Random; InitState makes it repeatable.
-using System;
 
 namespace UnityEngine
 {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine (rendering): Renderer and its kinds. They keep the values set on them; nothing is drawn.
-using System;
 
 namespace UnityEngine.Rendering
 {

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine (display, settings, gizmos): Screen, Resolution, QualitySettings, Cursor, SystemLanguage, Gizmos. They keep the values set on them; gizmos draw nothing.
-using System;
 
 namespace UnityEngine
 {

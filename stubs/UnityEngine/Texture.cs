@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (rendering): Texture, Texture2D, RenderTexture, Sprite and Mesh. They hold sizes and values; no pixels.
+// Stand-in for UnityEngine (rendering): Texture, RenderTexture, Sprite and Mesh. They hold sizes and values; no pixels.
 using System;
 
 namespace UnityEngine
