@@ -32,10 +32,6 @@ namespace UnityEngine.EventSystems {
 			get { return m_CurrentSelected; }
 		}
 
-		public bool alreadySelecting {
-			get { return m_SelectionGuard; }
-		}
-
 		public BaseInputModule currentInputModule {
 			get {
 				foreach (var module in GetComponents<BaseInputModule>()) {

@@ -6,11 +6,7 @@ namespace UnityEngine.EventSystems {
 		protected virtual void Start() { }
 		protected virtual void OnDisable() { }
 		protected virtual void OnDestroy() { }
-		protected virtual void OnValidate() { }
-		protected virtual void Reset() { }
 		protected virtual void OnRectTransformDimensionsChange() { }
-		protected virtual void OnTransformParentChanged() { }
-		protected virtual void OnCanvasGroupChanged() { }
 
 		public virtual bool IsActive() {
 			return isActiveAndEnabled;

@@ -209,12 +209,5 @@ namespace UnityEngine.UI {
 			hasSelection = false;
 			OnSetProperty();
 		}
-
-		public virtual void Select() {
-			if (EventSystem.current == null || EventSystem.current.alreadySelecting) {
-				return;
-			}
-			EventSystem.current.SetSelectedGameObject(gameObject);
-		}
 	}
 }
