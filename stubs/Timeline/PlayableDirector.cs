@@ -20,7 +20,6 @@ namespace UnityEngine.Playables
 		public DirectorUpdateMode timeUpdateMode = DirectorUpdateMode.GameTime;
 
 		public event Action<PlayableDirector> played;
-		public event Action<PlayableDirector> paused;
 		public event Action<PlayableDirector> stopped;
 
 		readonly Dictionary<Object, Object> bindings = new Dictionary<Object, Object>();
@@ -69,14 +68,6 @@ namespace UnityEngine.Playables
 			state = PlayState.Playing;
 			run.Start();
 			played?.Invoke(this);
-		}
-
-		public void Pause()
-		{
-			if (run == null || state != PlayState.Playing) return;
-			state = PlayState.Paused;
-			run.PauseActive();
-			paused?.Invoke(this);
 		}
 
 		public void Stop()
@@ -226,17 +217,6 @@ namespace UnityEngine.Playables
 						Behaviour(tr.mixer)?.PrepareFrame(tr.mixer, Frame(dt, 1f));
 						Behaviour(tr.mixer)?.ProcessFrame(tr.mixer, Frame(dt, 1f), playerData);
 						if (director.run != this) return;
-					}
-				}
-			}
-
-			public void PauseActive()
-			{
-				foreach (var tr in tracks)
-				{
-					for (int i = 0; i < tr.clips.Length; i++)
-					{
-						if (tr.active[i]) Behaviour(tr.playables[i])?.OnBehaviourPause(tr.playables[i], Frame(0f, 1f));
 					}
 				}
 			}
