@@ -21,7 +21,6 @@ namespace UnityEngine
 
 	public class CanvasRenderer : Component
 	{
-		public void Clear() { }
 	}
 
 	[Serializable]

@@ -3,9 +3,6 @@ using System;
 
 namespace UnityEngine
 {
-	[Flags]
-	public enum CollisionFlags { None = 0 }
-
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
@@ -60,17 +57,6 @@ namespace UnityEngine
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
 		public float skinWidth { get; set; } = 0.08f;
-		public Vector3 velocity { get; private set; }
-		public CollisionFlags collisionFlags { get; private set; }
-
-		// Nothing blocks the move: the transform goes the whole way.
-		public CollisionFlags Move(Vector3 motion)
-		{
-			transform.position = transform.position + motion;
-			velocity = Time.deltaTime > 0f ? motion / Time.deltaTime : Vector3.zero;
-			collisionFlags = CollisionFlags.None;
-			return CollisionFlags.None;
-		}
 	}
 
 	public class Collision

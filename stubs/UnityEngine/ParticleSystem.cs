@@ -130,19 +130,6 @@ namespace UnityEngine
 				ps.elapsed = 0f;
 			}
 		}
-
-		public void Pause() { Pause(true); }
-		public void Pause(bool withChildren)
-		{
-			foreach (ParticleSystem ps in Systems(withChildren))
-			{
-				ps.Advance();
-				if (ps.playing) ps.paused = true;
-			}
-		}
-
-		public void Clear() { }
-		public void Clear(bool withChildren) { }
 	}
 
 	public class ParticleSystemRenderer : Renderer
