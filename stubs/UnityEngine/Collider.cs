@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine (physics module): Collider and its shapes, CharacterController, Collision. Keep values; no contacts happen.
-using System;
 
 namespace UnityEngine
 {
