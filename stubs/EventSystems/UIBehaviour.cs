@@ -6,18 +6,10 @@ namespace UnityEngine.EventSystems {
 		protected virtual void Start() { }
 		protected virtual void OnDisable() { }
 		protected virtual void OnDestroy() { }
-		protected virtual void OnValidate() { }
-		protected virtual void Reset() { }
 		protected virtual void OnRectTransformDimensionsChange() { }
-		protected virtual void OnTransformParentChanged() { }
-		protected virtual void OnCanvasGroupChanged() { }
 
 		public virtual bool IsActive() {
 			return isActiveAndEnabled;
-		}
-
-		public bool IsDestroyed() {
-			return this == null;
 		}
 	}
 }

@@ -1,24 +1,8 @@
 // Stand-in for Steamworks.NET (namespace Steamworks): a Steam client that is not running; nothing initialises and no achievement is stored.
-using System;
 using System.Collections.Generic;
 
 namespace Steamworks
 {
-	public struct AppId_t
-	{
-		public uint m_AppId;
-
-		public AppId_t(uint value)
-		{
-			m_AppId = value;
-		}
-
-		public override string ToString()
-		{
-			return m_AppId.ToString();
-		}
-	}
-
 	public struct CSteamID
 	{
 		public ulong m_SteamID;
@@ -40,19 +24,6 @@ namespace Steamworks
 		{
 			return false;
 		}
-
-		public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
-		{
-			return false;
-		}
-
-		public static void RunCallbacks()
-		{
-		}
-
-		public static void Shutdown()
-		{
-		}
 	}
 
 	public static class SteamUser
@@ -65,11 +36,6 @@ namespace Steamworks
 
 	public static class SteamUserStats
 	{
-		public static bool RequestCurrentStats()
-		{
-			return false;
-		}
-
 		/// <summary>
 		/// The names SetAchievement was asked for, in order; the platform still stores none of them.
 		/// </summary>

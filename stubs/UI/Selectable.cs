@@ -3,48 +3,21 @@ using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI {
-	public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler {
-		public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
+	public class Selectable : UIBehaviour, IMoveHandler, ISelectHandler, IDeselectHandler {
 		protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
 
 		private static readonly List<Selectable> s_Selectables = new List<Selectable>();
 
 		[SerializeField] private Navigation m_Navigation = Navigation.defaultNavigation;
-		[SerializeField] private Transition m_Transition = Transition.ColorTint;
 		[SerializeField] private bool m_Interactable = true;
-		[SerializeField] private Graphic m_TargetGraphic;
 
 		private bool isPointerInside { get; set; }
 		private bool isPointerDown { get; set; }
 		private bool hasSelection { get; set; }
 
-		public static Selectable[] allSelectablesArray {
-			get { return s_Selectables.ToArray(); }
-		}
-
-		public static int allSelectableCount {
-			get { return s_Selectables.Count; }
-		}
-
 		public Navigation navigation {
 			get { return m_Navigation; }
 			set { m_Navigation = value; }
-		}
-
-		public Transition transition {
-			get { return m_Transition; }
-			set { m_Transition = value; }
-		}
-
-		public Graphic targetGraphic {
-			get { return m_TargetGraphic; }
-			set { m_TargetGraphic = value; }
-		}
-
-		public Image image {
-			get { return m_TargetGraphic as Image; }
-			set { m_TargetGraphic = value; }
 		}
 
 		public bool interactable {
@@ -127,14 +100,6 @@ namespace UnityEngine.UI {
 		}
 
 		protected virtual void DoStateTransition(SelectionState state, bool instant) { }
-
-		protected bool IsHighlighted() {
-			return IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-		}
-
-		protected bool IsPressed() {
-			return IsActive() && IsInteractable() && isPointerDown;
-		}
 
 		public Selectable FindSelectable(Vector3 dir) {
 			dir = dir.normalized;
@@ -225,25 +190,6 @@ namespace UnityEngine.UI {
 			}
 		}
 
-		public virtual void OnPointerDown(PointerEventData eventData) {
-			if (eventData.button != PointerEventData.InputButton.Left) {
-				return;
-			}
-			if (IsInteractable() && navigation.mode != Navigation.Mode.None && EventSystem.current != null) {
-				EventSystem.current.SetSelectedGameObject(gameObject, eventData);
-			}
-			isPointerDown = true;
-			OnSetProperty();
-		}
-
-		public virtual void OnPointerUp(PointerEventData eventData) {
-			if (eventData.button != PointerEventData.InputButton.Left) {
-				return;
-			}
-			isPointerDown = false;
-			OnSetProperty();
-		}
-
 		public virtual void OnPointerEnter(PointerEventData eventData) {
 			isPointerInside = true;
 			OnSetProperty();
@@ -262,13 +208,6 @@ namespace UnityEngine.UI {
 		public virtual void OnDeselect(BaseEventData eventData) {
 			hasSelection = false;
 			OnSetProperty();
-		}
-
-		public virtual void Select() {
-			if (EventSystem.current == null || EventSystem.current.alreadySelecting) {
-				return;
-			}
-			EventSystem.current.SetSelectedGameObject(gameObject);
 		}
 	}
 }

@@ -8,17 +8,10 @@ namespace UnityEngine
 	{
 		int m_Mask;
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 		public static implicit operator LayerMask(int intVal) { LayerMask m; m.m_Mask = intVal; return m; }
 
 		static readonly string[] builtInLayers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < builtInLayers.Length ? builtInLayers[layer] : "";
-		}
 
 		public static int NameToLayer(string layerName)
 		{
