@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.InputSystem (InputAction): reads the controls its effective bindings name, with composites
-// ("2DVector"/"Dpad" with up/down/left/right parts, "1DAxis") giving a combined value.
+// ("2DVector"/"Dpad" with up/down/left/right parts, "1DAxis") giving a combined value. An action switched on in a
+// frame reports no press or release of that frame, as the frame's input was read before.
 using System;
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Utilities;
