@@ -61,13 +61,9 @@ namespace Alvimex {
 		}
 
 		/// <summary>
-		/// The base only answers a submit on a disabled item; subclasses do the real work.
+		/// Reached only while the item is interactable; subclasses do the work.
 		/// </summary>
-		protected virtual void Submit() {
-			if (!IsInteractable()) {
-				UISE.DisableSubmit();
-			}
-		}
+		protected virtual void Submit() { }
 
 		/// <summary>
 		/// The pointer selects the item it enters, without saving the previous selection, so the
