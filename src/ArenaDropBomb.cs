@@ -79,7 +79,7 @@ namespace Alvimex
             base.OnSpawned(pool);
             //プレイヤーに攻撃してくる爆弾
             //グラウンドプレイヤーと同じ地点に落とす
-            float duration = 2 * startY / (-Physics.gravity.y * gs.gravityScale);
+            float duration = Mathf.Sqrt(2 * startY / (-Physics.gravity.y * gs.gravityScale));
             // The bomb is aimed where the player will be after that time at the current velocity,
             // clamped to the room bounds.
             Vector3 spawnPos = SingletonMonoBehaviour<PlayingManager>.Inst.Room.ClampRoomPos(player.transform.position + player.GetVelocity() * duration);
