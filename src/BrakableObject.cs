@@ -93,7 +93,7 @@ namespace Alvimex
 
                 // Player melee tilts the brake particles by -30 degrees for a rightward push and
                 // 150 otherwise, so they follow the swing.
-                if (obj.TryGetComponent(out ParticleSystem ps))
+                if (obj != null && obj.TryGetComponent(out ParticleSystem ps))
                 {
                     ParticleSystem.MainModule pm = ps.main;
                     pm.startRotation = (((forceDir == 1) ? -30 : 150) * Mathf.Deg2Rad);
