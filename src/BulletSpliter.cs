@@ -54,9 +54,9 @@ namespace Alvimex
             }
 
             // Bullets are spread evenly from -angle/2 to +angle/2. With num 5 and angle 90, they
-            // sit at -45, -22.5, 0, 22.5 and 45. When num is 1, the step divides by zero.
-            var startAngle = -angle / 2f;
-            var anglePerBullet = angle / (float)(num - 1);
+            // sit at -45, -22.5, 0, 22.5 and 45. When num is 1, the single bullet goes straight.
+            var startAngle = num > 1 ? -angle / 2f : 0f;
+            var anglePerBullet = num > 1 ? angle / (float)(num - 1) : 0f;
             for (int i = 0; i < num; i++)
             {
                 var obj = Pool.EnemyAttacks.Spawn(bulletPrefab, pos, Quaternion.LookRotation(forward));
