@@ -173,8 +173,8 @@ namespace Alvimex
             // ignored.
             hittedGameObjects[otherObj] = true;
 
-            // isHitPosCenter reads targetBase, which the obstacle path does not check for null.
-            c.ProcessHit(new HitInfo(isHitPosCenter ? c.targetBase.center.position - Vector3.forward * 0.2f :
+            // isHitPosCenter reads targetBase, so an obstacle without one uses the closest point.
+            c.ProcessHit(new HitInfo(isHitPosCenter && c.targetBase != null ? c.targetBase.center.position - Vector3.forward * 0.2f :
                 other.ClosestPoint(transform.position),
                 (transform.position - other.transform.position).normalized, c, this));
         }
