@@ -115,7 +115,7 @@ namespace Alvimex
         protected virtual void GoToTarget(Vector3 pos)
         {
             Vector3 dir;
-            if (isPredict)
+            if (isPredict && target != null)
             {
                 // Prediction reads target, which is null during null homing.
                 var t = Vector3.Distance(pos, transform.position) / speed;
