@@ -583,8 +583,8 @@ namespace Alvimex
 
 		public string GetDir4Str()
 		{
-			// Only NE or SE is returned; west directions map to NE and east to SE.
-			return (dir4 == Dir4.SW || dir4 == Dir4.NW ? 
+			// Only NE or SE is returned; north directions map to NE and south to SE, as ScaleX mirrors east and west.
+			return (dir4 == Dir4.NE || dir4 == Dir4.NW ? 
 				Dir4.NE : Dir4.SE).FastToString();
 		}
 
