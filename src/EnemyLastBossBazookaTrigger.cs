@@ -89,8 +89,8 @@ namespace Alvimex
 
         void CenterShot()
         {
-            // The count comes from arcNum; centerNum is not used here.
-            for (var i = 0; i < arcNum; i++)
+            // The count comes from centerNum.
+            for (var i = 0; i < centerNum; i++)
             {
                 var p = GetBullet();
 
