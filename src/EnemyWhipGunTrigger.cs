@@ -22,8 +22,8 @@ namespace Alvimex {
             // +30 and steps toward -30.
             float currentAngle = dir *angle / 2f;
             // Integer division: angle 60 with multiNum 4 gives 20, but angle 50 gives 16, so the
-            // fan falls short. multiNum 1 divides by zero.
-            int betweenAngle = angle / (multiNum - 1);
+            // fan falls short. A single bullet takes no step.
+            int betweenAngle = multiNum == 1 ? 0 : angle / (multiNum - 1);
             for (int i = 0; i < multiNum; i++) {
                 CalcShotVector();
                 var p = SpawnBullet().GetComponent<EnemyProjectile>();
