@@ -58,6 +58,11 @@ namespace Alvimex
             {
                 tmpMax = max;
 
+                for (int i = 0; i < hearts.Count && i < max; i++)
+                {
+                    hearts[i].gameObject.SetActive(true);
+                }
+
                 if (hearts.Count > max)
                 {
                     for (int i = max; i < hearts.Count; i++)
