@@ -118,9 +118,9 @@ namespace Alvimex {
             if (target == idol) {
                 // 線と円オンプをなくす
                 foreach (var c in circles)
-                    c.gameObject.SetActive(false);
+                    if (c != null) c.gameObject.SetActive(false);
                 foreach (var l in lines)
-                    l.gameObject.SetActive(false);
+                    if (l != null) l.gameObject.SetActive(false);
 
                 foreach (var r in revivers) {
                     r.Kill();
