@@ -359,6 +359,9 @@ namespace Alvimex {
 			if (disableInputs.Count > 0) {
 				string except = disableInputs.Peek();
 				TogglePlayerInputExcept(false, except);
+				if (!string.IsNullOrEmpty(except)) {
+					playerInput.actions.FindAction(except)?.Enable();
+				}
 			} else {
 				TogglePlayerInputExcept(true);
 				// Re-enabling the whole map would also turn Fire and Melee back on, so the attack
