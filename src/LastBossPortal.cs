@@ -41,9 +41,10 @@ namespace Alvimex{
         /// </summary>
         public void Cancel(){
             OffSoon();
-            // Only the coroutine stored in this field is stopped; the fades started by On and Off
-            // are not stored here and keep running.
+            // Stops the coroutine stored in this field along with the fades started by On and Off.
             this.StopCoroutineNullOK(coroutine);
+            StopAllCoroutines();
+            portalCircle.DOKill();
         }
         public void OffSoon(){
             particle.Stop();

@@ -44,6 +44,7 @@ namespace Alvimex{
 
 		public void ToggleSoon(bool toggle){
 			if(!isMain)return;
+			StopAllCoroutines();
 
 			SetColor(left, toggle? sideOnFogColor : sideOffFogColor,toggle?  sideOnColor : sideOffColor);
 			SetColor(front, toggle? frontOnFogColor : frontOffFogColor, toggle? frontOnColor : frontOffColor);

@@ -269,13 +269,13 @@ namespace DG.Tweening
 			tweens.RemoveAll(t => !t.active);
 		}
 
-		internal static int KillAll(bool complete)
+		internal static int KillAll(bool complete, object target = null)
 		{
 			var snapshot = tweens.ToArray();
 			int n = 0;
 			foreach (var t in snapshot)
 			{
-				if (!t.active) continue;
+				if (!t.active || (target != null && t.target != target)) continue;
 				t.DoKill(complete);
 				n++;
 			}
