@@ -63,7 +63,7 @@ namespace Alvimex {
 		/// </summary>
 		public static void SetNavigationByPosition(Selectable[] selects, Navigation.Mode mode = Navigation.Mode.Vertical) {
 			int targetAxis = mode == Navigation.Mode.Horizontal ? 0 : 1;
-			System.Array.Sort(selects, (a, b) => (int)(b.transform.position[targetAxis] - a.transform.position[targetAxis]));
+			System.Array.Sort(selects, (a, b) => b.transform.position[targetAxis].CompareTo(a.transform.position[targetAxis]));
 			for (int i = 0; i < selects.Length; i++) {
 				var nav = selects[i].navigation;
 				nav.mode = Navigation.Mode.Explicit;
