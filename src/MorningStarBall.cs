@@ -113,7 +113,7 @@ namespace Alvimex
         public void OnParry(Vector3 dir)
         {
             Vector3 robokoXZPos = Roboko.transform.position-transform.position;
-            robokoXZPos.y = transform.position.y;
+            robokoXZPos.y = 0f;
             // Any parry direction within parriedAdjustAngle of the owner is snapped to aim
             // straight at it.
             if(Vector3.Angle(robokoXZPos, dir) < parriedAdjustAngle)
