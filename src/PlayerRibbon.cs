@@ -58,6 +58,10 @@ namespace Alvimex
             ScreenEffect.Inst.Flash(0.1f, 0f, 0.1f, new Color(1f, 0f, 0f, 0.1f));
             GUIManager.Inst.PlaySpeedLine(duration, speedLineAlpha, speedLineColor);
             AssetManager.GetEffects().ribbonEffect.Play();
+            if (ribbonEffect != null)
+            {
+                Destroy(ribbonEffect);
+            }
             ribbonEffect = Instantiate(AssetManager.GetEffects().ribbonEffectPrefab, transform.position, Quaternion.identity, transform);
             ribbonEffect.transform.localPosition = new Vector3(0, 0, 0.2f);
             characterEffect.EnablePowerUp();
