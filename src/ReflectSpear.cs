@@ -36,6 +36,7 @@ namespace Alvimex
                     base.OnNoDamage(hitInfo);
                 }
                 OnStrongHit?.Invoke(-hitInfo.normal);
+                return;
             }
             else
             if (HasDamageSourceFlag(DamageSourceFlags.ShieldAndReflectPenetrate))
