@@ -354,8 +354,8 @@ namespace Alvimex
             var track = skAnim.AnimationState.SetAnimation(0, "Melee/SuperSpearSwingEnd", false);
             yield return new WaitUntil(() => track.IsComplete);
 
-            // Movement comes back only after the end animation, so a Stun during the jump leaves
-            // it off.
+            // Movement comes back after the end animation; SpecialJump_Exit also restores it
+            // when the state is left early.
             CharacterMovement.enabled = true;
             fsm.ChangeState(EnemyStates.Move);
         }
@@ -363,6 +363,7 @@ namespace Alvimex
         {
             superMeleeChargeEffect.SetActive(false);
             superMeleeChargeEndEffect.SetActive(false);
+            CharacterMovement.enabled = true;
         }
         private void Dead_Enter()
         {

@@ -366,6 +366,51 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ShortRangeBossParriedDuringItsJumpMovesAgain()
+		{
+			var player = StartPlay();
+			var room = new GameObject("BossRoom").AddComponent<BossRoom>();
+			(room.minCorner, room.maxCorner) = (new Vector3(-10, 0, -10), new Vector3(10, 0, 10));
+			PlayingManager.Inst.Room = room;
+			var prefab = EnemyPrefab<ShortRangeRobokoBoss>("ShortRangeRobokoBoss");
+			var go = prefab.gameObject;
+			foreach (var t in new[] { typeof(RobokoDash), typeof(KdCharacterTargetJump) }) go.AddComponent(t);
+			Filled(go.GetComponent<RobokoDash>());
+			Set(go.GetComponent<RobokoDash>(), "ghost", Node(go, "Ghost"));
+			Filled(prefab);
+			Set(prefab, "superMeleeChargeEffect", Node(go, "Charge"));
+			Set(prefab, "superMeleeChargeEndEffect", Node(go, "ChargeEnd"));
+			Set(prefab, "windmillSmoke", Node(go, "Smoke", typeof(ParticleSystem)).GetComponent<ParticleSystem>());
+			var spear = Node(go, "Spear", typeof(ReflectSpear), typeof(Parriable));
+			spear.GetComponent<ReflectSpear>().parriable = spear.GetComponent<Parriable>();
+			Set(prefab, "reflectSpear", spear.GetComponent<ReflectSpear>());
+			var light = Node(go, "Light", typeof(Light), typeof(LightEffect)).GetComponent<LightEffect>();
+			Set(light, "targetLight", light.GetComponent<Light>());
+			Set(light, "settings", new[] { new LightEffect.LightSetting() });
+			Set(prefab, "windmillLight", light);
+			foreach (var f in new[] { "dashDecision", "superMeleeDecision", "windMillDecision" }) Set(prefab, f, new DecisionSet());
+			// A long charge keeps it on the ground; Repeat with a long delay keeps it standing until
+			// the test picks its state.
+			Set(prefab, "superMeleeWait", new WaitPair { delay = 9 });
+			Set(prefab, "stunDuration", 0.5f);
+			Set(prefab, "isRepeatState", true);
+			Set(prefab, "repeatDelay", 99f);
+			prefab.debugSkipInit = true;
+			var boss = UnityEngine.Object.Instantiate(prefab, player.transform.position + Vector3.right * 5, Quaternion.identity);
+			Step(2);
+			var fsm = (MonsterLove.StateMachine.StateMachine<EnemyStates, Driver>)typeof(Enemy).GetField("fsm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(boss);
+			fsm.ChangeState(EnemyStates.SpecialJump);
+			Step(5);
+			Assert.False(boss.CharacterMovement.enabled);
+
+			boss.OnParry(Vector3.right);
+			Assert.Equal(EnemyStates.Stun, fsm.State);
+			Until(() => fsm.State == EnemyStates.Move);
+			Assert.True(boss.CharacterMovement.enabled);
+			NoErrors();
+		}
+
+		[Fact]
 		public void EnemyDamageRules()
 		{
 			StartPlay();
