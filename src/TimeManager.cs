@@ -83,7 +83,15 @@ namespace Alvimex
             // as often in real time as at normal speed.
             Time.fixedDeltaTime = defaultFixedTimeStep * timeScale; // バレットタイムのため遅くしたスピードで物理演算する
             yield return new WaitForSecondsRealtime(duration);
-            ResetTimeScale();
+            // If a real pause began during the slow motion, time stays frozen.
+            if (isPausing)
+            {
+                Time.fixedDeltaTime = defaultFixedTimeStep;
+            }
+            else
+            {
+                ResetTimeScale();
+            }
         }
 
         public void ResetTimeScale()

@@ -687,6 +687,14 @@ namespace Game.Tests
 			Assert.Equal(1f, Time.timeScale);
 			Assert.Equal(0.02f, Time.fixedDeltaTime, 5);
 
+			// A pause that starts during slow motion keeps time frozen after it ends.
+			time.ToggleBossDestorySlowMotion(0.1f, 0.2f);
+			KdSubject.Trigger(new SystemEventData(SystemEventTypes.PauseStart));
+			Step(10);
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Equal(0.02f, Time.fixedDeltaTime, 5);
+			KdSubject.Trigger(new SystemEventData(SystemEventTypes.PauseEnd));
+
 			// Slow motion cancels a running hit-stop, so it is not cut short when the hit-stop ends.
 			time.HitStop(0.2f);
 			time.ToggleBossDestorySlowMotion(1f, 0.5f);
