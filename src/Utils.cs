@@ -661,7 +661,7 @@ namespace Alvimex
         public static string ToPercentage(float num)
         {
             // Treats num as a multiplier. For example, 1.25 gives "+25%", and 0.9 gives "+-10%".
-            return "+" + ((int)((num - 1) * 100)) + "%";
+            return "+" + Mathf.RoundToInt((num - 1) * 100) + "%";
         }
 
         //ランダムな順序の整数列をn個作る
