@@ -38,8 +38,12 @@ namespace Alvimex
 
         public void SetVignette(float intensity)
         {
-            if (vignette == null)
+            if (vignette == null || !volume.profile.components.Contains(vignette))
             {
+                if (vignette != null)
+                {
+                    vignette.intensity.value = defaultVignetteIntensity;
+                }
                 volume.profile.TryGet(out vignette);
             }
             // Calling SetVignette twice in a row records the first override as the default, so
