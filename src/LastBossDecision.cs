@@ -65,12 +65,11 @@ namespace Alvimex
 			// special never comes twice in a row.
 			EnemyStates next = nextSpecialList.PopRandom();
 			nextSpecialList.RemoveAll((EnemyStates s) => s == next);
-			EnemyStates[] array = specialStates;
-			foreach (EnemyStates enemyStates in array)
+			foreach (EnemyStates state in specialStates)
 			{
-				if (enemyStates != next)
+				if (state != next)
 				{
-					nextSpecialList.Add(enemyStates);
+					nextSpecialList.Add(state);
 				}
 			}
 			return next;

@@ -94,8 +94,7 @@ namespace Alvimex
 			elecLaserMuzzle = elecLaserEffect.Play();
 			// Waits for the colOffDuration of the first laser, assuming every laser shares it.
 			yield return new WaitForSeconds(elecLasers[0].colOffDuration);
-			GroundLaser[] array = elecLasers;
-			foreach (GroundLaser groundLaser in array)
+			foreach (GroundLaser groundLaser in elecLasers)
 			{
 				groundLaser.gameObject.SetActive(false);
 			}

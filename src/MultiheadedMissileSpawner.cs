@@ -120,12 +120,11 @@ namespace Alvimex
 
 		public void OnMeleeKilled()
 		{
-			HomingMissileInMultiheaded[] array = homings;
-			foreach (HomingMissileInMultiheaded homingMissileInMultiheaded in array)
+			foreach (HomingMissileInMultiheaded homing in homings)
 			{
-				if (!(homingMissileInMultiheaded == null))
+				if (!(homing == null))
 				{
-					homingMissileInMultiheaded.GetComponent<HomingMissile>().Kill();
+					homing.GetComponent<HomingMissile>().Kill();
 				}
 			}
 		}
