@@ -46,7 +46,7 @@ namespace Alvimex
 			boosterParticle.transform.forward = -v;
 			// Tilts 30 degrees about its own right axis, with the sign flipped when the boss faces
 			// NE.
-			boosterParticle.transform.Rotate(boosterParticle.transform.right, (float)(((DirEnumEx.Normalize(lastBoss.GetDir4()) != Dir4.NE) ? 1 : (-1)) * 30));
+			boosterParticle.transform.Rotate(boosterParticle.transform.right, ((DirEnumEx.Normalize(lastBoss.GetDir4()) != Dir4.NE) ? 1 : -1) * 30);
 		}
 
 		private void SetPosition()

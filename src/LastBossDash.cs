@@ -143,14 +143,14 @@ namespace Alvimex
 			SetDashDestination();
 			// Forward when the dash goes the same x way the boss faces; otherwise it is a back
 			// dash using backDashSpeed.
-			bool isForward = Mathf.Sign(dashDir.x) == (float)lastBoss.GetDir();
+			bool isForward = Mathf.Sign(dashDir.x) == lastBoss.GetDir();
 			Dir4 lastBossDir4 = ((lastBoss.GetToPlayerDirZ() != 1) ? Dir4.SE : Dir4.NE);
 			string text = DirEnumEx.FastToString(lastBossDir4) + (isForward ? "/Dash" : "/BackDash");
 			movement.MovementSpeed = (isForward ? dashSpeed : backDashSpeed);
 			movement.SetMovement(new Vector2(dashDir.x, dashDir.z));
 			// Aims the homing gun back along the dash when going forward and along it when going
 			// backward.
-			homingGunTrigger.shotPoint.right = (float)(isForward ? (-1) : 1) * dashDir;
+			homingGunTrigger.shotPoint.right = (isForward ? -1 : 1) * dashDir;
 			// The homing gun only fires outside easy mode.
 			if (!SingletonMonoBehaviour<GameManager>.Inst.IsEasy())
 			{

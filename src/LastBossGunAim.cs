@@ -45,7 +45,7 @@ namespace Alvimex
 		{
 			// Moves currentX toward tmpX at toXSpeed and keeps it between the larger of the facing
 			// minimum and tmpX, and 0.
-			currentX = Mathf.Clamp(currentX + (float)dir * toXSpeed * Time.deltaTime, Mathf.Max(GetMinX(), tmpX), 0f);
+			currentX = Mathf.Clamp(currentX + dir * toXSpeed * Time.deltaTime, Mathf.Max(GetMinX(), tmpX), 0f);
 			base.transform.SetLocalPositionX(currentX);
 			if (lastBoss.skAnim.AnimationState.GetCurrent(trackIndex) != null)
 			{

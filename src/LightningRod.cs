@@ -84,7 +84,7 @@ namespace Alvimex
 				elecLasers[i].gameObject.SetActive(true);
 				// Spreads the lasers evenly around the rod, e.g. 4 lasers at 0, 90, 180 and 270
 				// degrees.
-				elecLasers[i].transform.SetEulerAnglesY((float)i * 360f / (float)elecLasers.Length);
+				elecLasers[i].transform.SetEulerAnglesY(i * 360f / elecLasers.Length);
 				elecLasers[i].colOnDuration = elecLaserDelay;
 				elecLasers[i].Play();
 			}

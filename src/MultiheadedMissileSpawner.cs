@@ -103,7 +103,7 @@ namespace Alvimex
 			dirT.forward = normalized;
 			// Spreads angleMax evenly over the missiles. missileNum must be above 1, or this
 			// divides by zero.
-			float num = (float)angleMax / (float)(missileNum - 1);
+			float num = (float)angleMax / (missileNum - 1);
 			for (int i = 0; i < missileNum; i++)
 			{
 				// Rotates the right vector around the aim direction, centring the fan; the offset
