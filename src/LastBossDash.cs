@@ -300,10 +300,10 @@ namespace Alvimex
 		{
 			// Angle from world forward; points within dashableAngle of straight up or down the z
 			// axis are rejected, so dashes keep a sideways part.
-			float num = Vector3.Angle(pos - base.transform.position, Vector3.forward);
+			float angle = Vector3.Angle(pos - base.transform.position, Vector3.forward);
 			// A box cast on the player-hittable layers must find nothing along the path for the
 			// point to count.
-			if (num > dashableAngle && num < 180f - dashableAngle && !Physics.BoxCast(base.transform.position, Vector3.one * dashCubeCastSize, pos - base.transform.GetXZPosition(), Quaternion.identity, Vector3.Distance(base.transform.position, pos), (int)LayerMasks.playerHittableMask))
+			if (angle > dashableAngle && angle < 180f - dashableAngle && !Physics.BoxCast(base.transform.position, Vector3.one * dashCubeCastSize, pos - base.transform.GetXZPosition(), Quaternion.identity, Vector3.Distance(base.transform.position, pos), (int)LayerMasks.playerHittableMask))
 			{
 				return true;
 			}

@@ -50,12 +50,12 @@ namespace Alvimex
 			if (lastBoss.skAnim.AnimationState.GetCurrent(trackIndex) != null)
 			{
 				Vector3 cameraPoint = Utils.GetCameraPoint(baseDistanceTransform.position, Consts.defaultYPlane);
-				float num = Vector3.Distance(player.center.position, cameraPoint) - offsetX;
+				float distance = Vector3.Distance(player.center.position, cameraPoint) - offsetX;
 				// Pulls the gun in only when the player is on the far side of the camera point
 				// from the boss.
 				if (Vector3.Dot(player.center.position - lastBoss.transform.GetXZPosition(), player.transform.GetXZPosition() - cameraPoint) < 0f)
 				{
-					SetX(Mathf.Clamp(0f - num, GetMinX(), 0f));
+					SetX(Mathf.Clamp(0f - distance, GetMinX(), 0f));
 				}
 			}
 			else

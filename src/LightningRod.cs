@@ -64,13 +64,13 @@ namespace Alvimex
 
 		private void Idle_Update()
 		{
-			float num = electLaserInterval;
+			float interval = electLaserInterval;
 			if (isFirstThunder)
 			{
 				// The first strike comes one second sooner than the later ones.
-				num -= 1f;
+				interval -= 1f;
 			}
-			if (fsm.tmpTime >= num)
+			if (fsm.tmpTime >= interval)
 			{
 				fsm.ChangeState(EnemyStates.Shot);
 			}

@@ -103,17 +103,17 @@ namespace Alvimex
 			dirT.forward = normalized;
 			// Spreads angleMax evenly over the missiles. missileNum must be above 1, or this
 			// divides by zero.
-			float num = (float)angleMax / (missileNum - 1);
+			float angleStep = (float)angleMax / (missileNum - 1);
 			for (int i = 0; i < missileNum; i++)
 			{
 				// Rotates the right vector around the aim direction, centring the fan; the offset
 				// uses integer division, e.g. angleMax 90 gives 45 to 135 degrees.
-				Vector3 direction = Quaternion.AngleAxis((180 - angleMax) / 2 + num * i, dirT.forward) * dirT.right;
-				Transform transform = Pool.EnemyAttacks.Spawn(missilePrefab, base.transform.position, Quaternion.LookRotation(direction));
-				EnemyProjectile component = transform.GetComponent<EnemyProjectile>();
-				component.bulletSpeed = missileSpeed;
-				component.Shot();
-				homings[i] = transform.GetComponent<HomingMissileInMultiheaded>();
+				Vector3 direction = Quaternion.AngleAxis((180 - angleMax) / 2 + angleStep * i, dirT.forward) * dirT.right;
+				Transform missile = Pool.EnemyAttacks.Spawn(missilePrefab, base.transform.position, Quaternion.LookRotation(direction));
+				EnemyProjectile projectile = missile.GetComponent<EnemyProjectile>();
+				projectile.bulletSpeed = missileSpeed;
+				projectile.Shot();
+				homings[i] = missile.GetComponent<HomingMissileInMultiheaded>();
 				homings[i].Spawner = this;
 			}
 		}
