@@ -45,7 +45,7 @@ namespace Alvimex
 				return;
 			}
 
-			// Starts just above zero so the division on line 921 never divides by zero.
+			// Starts just above zero so the division below never divides by zero.
 			float distanceMax = 1E-05f;
 			int indexMax = 0;
 			for (int i = 0; i < homings.Length; i++)
