@@ -145,7 +145,7 @@ namespace Alvimex
 			// dash using backDashSpeed.
 			bool isForward = Mathf.Sign(dashDir.x) == lastBoss.GetDir();
 			Dir4 lastBossDir4 = ((lastBoss.GetToPlayerDirZ() != 1) ? Dir4.SE : Dir4.NE);
-			string text = DirEnumEx.FastToString(lastBossDir4) + (isForward ? "/Dash" : "/BackDash");
+			string dashAnimation = DirEnumEx.FastToString(lastBossDir4) + (isForward ? "/Dash" : "/BackDash");
 			movement.MovementSpeed = (isForward ? dashSpeed : backDashSpeed);
 			movement.SetMovement(new Vector2(dashDir.x, dashDir.z));
 			// Aims the homing gun back along the dash when going forward and along it when going
@@ -158,7 +158,7 @@ namespace Alvimex
 			}
 			DashEffectStart(dashDir, isForward, lastBossDir4, isCharge: false);
 			lastBoss.SetFunnelIdle(DirEnumEx.Normalize(lastBossDir4));
-			t = skAnim.AnimationState.SetAnimation(0, text + "ing", loop: true);
+			t = skAnim.AnimationState.SetAnimation(0, dashAnimation + "ing", loop: true);
 			t.MixDuration = 0.1f;
 			// Ends on reaching or passing the destination, or on hitting a wall, so a blocked dash
 			// cannot wait forever.

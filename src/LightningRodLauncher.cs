@@ -76,8 +76,8 @@ namespace Alvimex
 			}
 			// The first rod uses the right-hand launch animation and every later rod uses the
 			// left-hand one.
-			string text = ((lightningRodIndex != 0) ? "L" : "R");
-			TrackEntry t = skAnim.AnimationState.SetAnimation(0, "LaunchLightningRod_" + text, loop: false);
+			string hand = ((lightningRodIndex != 0) ? "L" : "R");
+			TrackEntry t = skAnim.AnimationState.SetAnimation(0, "LaunchLightningRod_" + hand, loop: false);
 			lastBoss.SetFunnelIdle(Dir4.SE);
 			yield return new WaitUntil(() => t.IsComplete);
 			skAnim.AnimationState.SetAnimation(0, "SE/Idle", loop: true);
