@@ -38,7 +38,7 @@ namespace Alvimex
                 // An inactive symbol keeps its component disabled and shows only the darkened
                 // cylinder, with no character or name.
                 enabled = false;
-                cylinderSR.material.SetColor("_EmissionColor", Color.black);
+                cylinderSR.material.SetColor(Consts.emissionColorId, Color.black);
                 return;
             }
 

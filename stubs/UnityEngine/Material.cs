@@ -61,7 +61,6 @@ namespace UnityEngine
 		public Vector2 mainTextureOffset { get { return GetTextureOffset(mainTexId); } set { SetTextureOffset(mainTexId, value); } }
 		public Vector2 mainTextureScale { get { return GetTextureScale(mainTexId); } set { SetTextureScale(mainTexId, value); } }
 
-		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
 		public void SetColor(int nameID, Color value) { colors[nameID] = value; }
 		public Color GetColor(int nameID) { return colors.TryGetValue(nameID, out Color c) ? c : (nameID == colorId ? Color.white : Color.clear); }
 
