@@ -30,8 +30,8 @@ namespace Alvimex {
             var tmp = Pool.PlayerAttacks.Spawn(gunBulletPrefab.transform, spawnPos, Quaternion.identity);
 
             if(SkillImpl.IsBulletVelocityUpMode()) {
-                // This multiplies the stored Velocity, so it grows with each shot while the mode
-                // is on.
+                // This multiplies the stored Velocity, which PlayerGun sets afresh before each
+                // shot.
                 Velocity *= velocityUpMulti;
             }
 
