@@ -143,14 +143,14 @@ namespace Alvimex
 			SetDashDestination();
 			// Forward when the dash goes the same x way the boss faces; otherwise it is a back
 			// dash using backDashSpeed.
-			bool isForward = Mathf.Sign(dashDir.x) == (float)lastBoss.GetDir();
+			bool isForward = Mathf.Sign(dashDir.x) == lastBoss.GetDir();
 			Dir4 lastBossDir4 = ((lastBoss.GetToPlayerDirZ() != 1) ? Dir4.SE : Dir4.NE);
-			string text = DirEnumEx.FastToString(lastBossDir4) + (isForward ? "/Dash" : "/BackDash");
+			string dashAnimation = DirEnumEx.FastToString(lastBossDir4) + (isForward ? "/Dash" : "/BackDash");
 			movement.MovementSpeed = (isForward ? dashSpeed : backDashSpeed);
 			movement.SetMovement(new Vector2(dashDir.x, dashDir.z));
 			// Aims the homing gun back along the dash when going forward and along it when going
 			// backward.
-			homingGunTrigger.shotPoint.right = (float)(isForward ? (-1) : 1) * dashDir;
+			homingGunTrigger.shotPoint.right = (isForward ? -1 : 1) * dashDir;
 			// The homing gun only fires outside easy mode.
 			if (!SingletonMonoBehaviour<GameManager>.Inst.IsEasy())
 			{
@@ -158,7 +158,7 @@ namespace Alvimex
 			}
 			DashEffectStart(dashDir, isForward, lastBossDir4, isCharge: false);
 			lastBoss.SetFunnelIdle(DirEnumEx.Normalize(lastBossDir4));
-			t = skAnim.AnimationState.SetAnimation(0, text + "ing", loop: true);
+			t = skAnim.AnimationState.SetAnimation(0, dashAnimation + "ing", loop: true);
 			t.MixDuration = 0.1f;
 			// Ends on reaching or passing the destination, or on hitting a wall, so a blocked dash
 			// cannot wait forever.
@@ -300,10 +300,10 @@ namespace Alvimex
 		{
 			// Angle from world forward; points within dashableAngle of straight up or down the z
 			// axis are rejected, so dashes keep a sideways part.
-			float num = Vector3.Angle(pos - base.transform.position, Vector3.forward);
+			float angle = Vector3.Angle(pos - base.transform.position, Vector3.forward);
 			// A box cast on the player-hittable layers must find nothing along the path for the
 			// point to count.
-			if (num > dashableAngle && num < 180f - dashableAngle && !Physics.BoxCast(base.transform.position, Vector3.one * dashCubeCastSize, pos - base.transform.GetXZPosition(), Quaternion.identity, Vector3.Distance(base.transform.position, pos), (int)LayerMasks.playerHittableMask))
+			if (angle > dashableAngle && angle < 180f - dashableAngle && !Physics.BoxCast(base.transform.position, Vector3.one * dashCubeCastSize, pos - base.transform.GetXZPosition(), Quaternion.identity, Vector3.Distance(base.transform.position, pos), (int)LayerMasks.playerHittableMask))
 			{
 				return true;
 			}

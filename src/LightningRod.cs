@@ -64,13 +64,13 @@ namespace Alvimex
 
 		private void Idle_Update()
 		{
-			float num = electLaserInterval;
+			float interval = electLaserInterval;
 			if (isFirstThunder)
 			{
 				// The first strike comes one second sooner than the later ones.
-				num -= 1f;
+				interval -= 1f;
 			}
-			if (fsm.tmpTime >= num)
+			if (fsm.tmpTime >= interval)
 			{
 				fsm.ChangeState(EnemyStates.Shot);
 			}
@@ -84,7 +84,7 @@ namespace Alvimex
 				elecLasers[i].gameObject.SetActive(true);
 				// Spreads the lasers evenly around the rod, e.g. 4 lasers at 0, 90, 180 and 270
 				// degrees.
-				elecLasers[i].transform.SetEulerAnglesY((float)i * 360f / (float)elecLasers.Length);
+				elecLasers[i].transform.SetEulerAnglesY(i * 360f / elecLasers.Length);
 				elecLasers[i].colOnDuration = elecLaserDelay;
 				elecLasers[i].Play();
 			}
@@ -94,8 +94,7 @@ namespace Alvimex
 			elecLaserMuzzle = elecLaserEffect.Play();
 			// Waits for the colOffDuration of the first laser, assuming every laser shares it.
 			yield return new WaitForSeconds(elecLasers[0].colOffDuration);
-			GroundLaser[] array = elecLasers;
-			foreach (GroundLaser groundLaser in array)
+			foreach (GroundLaser groundLaser in elecLasers)
 			{
 				groundLaser.gameObject.SetActive(false);
 			}

@@ -45,7 +45,7 @@ namespace Alvimex
 				return;
 			}
 
-			// Starts just above zero so the division on line 921 never divides by zero.
+			// Starts just above zero so the division below never divides by zero.
 			float distanceMax = 1E-05f;
 			int indexMax = 0;
 			for (int i = 0; i < homings.Length; i++)
@@ -103,29 +103,28 @@ namespace Alvimex
 			dirT.forward = normalized;
 			// Spreads angleMax evenly over the missiles. missileNum must be above 1, or this
 			// divides by zero.
-			float num = (float)angleMax / (float)(missileNum - 1);
+			float angleStep = (float)angleMax / (missileNum - 1);
 			for (int i = 0; i < missileNum; i++)
 			{
 				// Rotates the right vector around the aim direction, centring the fan; the offset
 				// uses integer division, e.g. angleMax 90 gives 45 to 135 degrees.
-				Vector3 direction = Quaternion.AngleAxis((180 - angleMax) / 2 + num * i, dirT.forward) * dirT.right;
-				Transform transform = Pool.EnemyAttacks.Spawn(missilePrefab, base.transform.position, Quaternion.LookRotation(direction));
-				EnemyProjectile component = transform.GetComponent<EnemyProjectile>();
-				component.bulletSpeed = missileSpeed;
-				component.Shot();
-				homings[i] = transform.GetComponent<HomingMissileInMultiheaded>();
+				Vector3 direction = Quaternion.AngleAxis((180 - angleMax) / 2 + angleStep * i, dirT.forward) * dirT.right;
+				Transform missile = Pool.EnemyAttacks.Spawn(missilePrefab, base.transform.position, Quaternion.LookRotation(direction));
+				EnemyProjectile projectile = missile.GetComponent<EnemyProjectile>();
+				projectile.bulletSpeed = missileSpeed;
+				projectile.Shot();
+				homings[i] = missile.GetComponent<HomingMissileInMultiheaded>();
 				homings[i].Spawner = this;
 			}
 		}
 
 		public void OnMeleeKilled()
 		{
-			HomingMissileInMultiheaded[] array = homings;
-			foreach (HomingMissileInMultiheaded homingMissileInMultiheaded in array)
+			foreach (HomingMissileInMultiheaded homing in homings)
 			{
-				if (!(homingMissileInMultiheaded == null))
+				if (!(homing == null))
 				{
-					homingMissileInMultiheaded.GetComponent<HomingMissile>().Kill();
+					homing.GetComponent<HomingMissile>().Kill();
 				}
 			}
 		}
