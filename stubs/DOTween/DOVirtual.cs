@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): DOVirtual (virtual tweens of a value handed to a callback, eased values), the DOTween static class and DOKill.
+// Stand-in for DOTween (DG.Tweening): DOVirtual (virtual tweens of a value handed to a callback, eased values) and the DOTween static class.
 using System;
 using UnityEngine;
 
@@ -31,15 +31,6 @@ namespace DG.Tweening
 		public static int KillAll(bool complete = false)
 		{
 			return TweenManager.KillAll(complete);
-		}
-	}
-
-	public static class ComponentTweenExtensions
-	{
-		// Kills the tweens made by a shortcut on this component.
-		public static int DOKill(this Component target, bool complete = false)
-		{
-			return TweenManager.KillAll(complete, target);
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): the DO* shortcut tweens on Transform, RectTransform, CanvasGroup, Image, SpriteRenderer, AudioSource, Material and TMP text.
+// Stand-in for DOTween (DG.Tweening): the DO* shortcut tweens on Transform, RectTransform, CanvasGroup, Image, SpriteRenderer, AudioSource, Material and TMP text, and DOKill.
 using System;
 using TMPro;
 using UnityEngine;
@@ -72,6 +72,12 @@ namespace DG.Tweening
 		public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
 		{
 			return new ValueTweener<Vector2>(() => target.anchoredPosition, v => target.anchoredPosition = v, endValue, duration, LerpV2, target);
+		}
+
+		// Kills the tweens made by a shortcut on this component.
+		public static int DOKill(this Component target, bool complete = false)
+		{
+			return TweenManager.KillAll(complete, target);
 		}
 
 		// Fades
