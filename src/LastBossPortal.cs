@@ -25,8 +25,6 @@ namespace Alvimex{
         Color portalMachineColor;
         Color portalMachineFogColor;
         
-        Coroutine coroutine;
-        
         void Awake(){
             // The starting material colours are cached as the "on" targets, so the scene must be
             // set up lit; fades to on return to these values.
@@ -36,13 +34,12 @@ namespace Alvimex{
         }
 
         /// <summary>
-        /// Switches everything off at once before stopping the coroutine, so a skip leaves no
+        /// Switches everything off at once before stopping the fades, so a skip leaves no
         /// half-faded state.
         /// </summary>
         public void Cancel(){
             OffSoon();
-            // Stops the coroutine stored in this field along with the fades started by On and Off.
-            this.StopCoroutineNullOK(coroutine);
+            // Stops the fades started by On and Off.
             StopAllCoroutines();
             portalCircle.DOKill();
         }
