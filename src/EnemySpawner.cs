@@ -15,7 +15,7 @@ namespace Alvimex
         public bool isOnlyStrongRoboko;
 
         public List<Enemy> enemies = new List<Enemy>(5);
-        private Dictionary<Enemy, int> spawnCount = new Dictionary<Enemy, int>(5);
+        private Dictionary<EnemyTypes, int> spawnCount = new Dictionary<EnemyTypes, int>(5);
         private List<Enemy> aliveEnemies = new List<Enemy>(5);
         private readonly float spawnDistanceToPlayerOffset = 3f;
         private readonly float spawnDistanceToEnemy = 4f;
@@ -48,11 +48,11 @@ namespace Alvimex
         /// </summary>
         public void AddDesignatedEnemy(Enemy enemy)
         {
-            if (!spawnCount.ContainsKey(enemy))
+            if (!spawnCount.ContainsKey(enemy.enemyType))
             {
-                spawnCount[enemy] = 0;
+                spawnCount[enemy.enemyType] = 0;
             }
-            spawnCount[enemy]++;
+            spawnCount[enemy.enemyType]++;
             enemies.Add(enemy);
         }
 
@@ -79,13 +79,13 @@ namespace Alvimex
                     continue;
                 }
 
-                if (!spawnCount.ContainsKey(info.enemy))
+                if (!spawnCount.ContainsKey(info.enemy.enemyType))
                 {
-                    spawnCount[info.enemy] = 0;
+                    spawnCount[info.enemy.enemyType] = 0;
                 }
 
                 // DisabledMaxSpawn lets any type ignore its maxSpawn limit.
-                if (!DisabledMaxSpawn && spawnCount[info.enemy] >= info.maxSpawn)
+                if (!DisabledMaxSpawn && spawnCount[info.enemy.enemyType] >= info.maxSpawn)
                 {
                     continue;
                 }
@@ -110,8 +110,8 @@ namespace Alvimex
                     ((Roboko)enemy).DesignatedRobokoLevel = RobokoLevels.Elite;
                 }
 
-                // The count is tracked per prefab, not per instance.
-                spawnCount[info.enemy]++;
+                // The count is tracked per enemy type, so designated enemies share it.
+                spawnCount[info.enemy.enemyType]++;
                 enemies.Add(enemy);
 
                 return enemy;

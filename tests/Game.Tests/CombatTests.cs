@@ -290,6 +290,11 @@ namespace Game.Tests
 			Room();
 			var table = ScriptableObject.CreateInstance<EnemyScriptableObject>();
 			table.spawnInfos = new[] { new EnemySpawnInfo { enemy = EnemyPrefab<KnifeRoboko>("KnifeRoboko"), maxSpawn = 1 } };
+			table.spawnInfos[0].enemy.enemyType = EnemyTypes.MeleeRoboko;
+			// A designated enemy of the same type already fills that type's maxSpawn.
+			var designated = UnityEngine.Object.Instantiate(table.spawnInfos[0].enemy, new Vector3(-8, 0, -8), Quaternion.identity);
+			Assert.Null(new EnemySpawner(PlayingManager.Inst.NavMeshPath, 2f, new Enemy[] { designated }).Spawn(PlayingManager.Inst.Room.transform, Vector3.zero, table));
+			UnityEngine.Object.Destroy(designated.gameObject);
 			var spawner = new EnemySpawner(PlayingManager.Inst.NavMeshPath, 2f);
 			var enemy = spawner.Spawn(PlayingManager.Inst.Room.transform, Vector3.zero, table);
 			Assert.True(Vector3.Distance(enemy.transform.position, player.transform.position) >= 5f);
